@@ -226,6 +226,7 @@ namespace Melrito
                             if (threadParams.objectLength < 10)
                             {
                                 threadParams.status = downloadStatus.webFileNotExist;
+                                writerFile.Close(); objResponse.Close();
                                 break;
                             }
                             stm = objResponse.GetResponseStream();
@@ -307,13 +308,12 @@ namespace Melrito
                                 }
                             } while (true);
                         }
-                        catch (FieldAccessException e01)
+                        catch (UnauthorizedAccessException e01)
                         {
                             // Each exception type maps to its own status, and all the file and web
                             // errors below are retried. Other exception types, such as IOException
-                            // or UnauthorizedAccessException from the file calls, reach the
-                            // outermost catch. That catch ends the thread without setting
-                            // hndEventResponse or closing the events.
+                            // from the file calls, reach the outermost catch. That catch ends the
+                            // thread without setting hndEventResponse or closing the events.
                             threadParams.status = downloadStatus.errFileOpAccess;
                             threadParams.errMsg = string.Format("Error occured during file process. Msg = {0} !", e01.Message);
                         }

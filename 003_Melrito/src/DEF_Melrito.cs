@@ -25,7 +25,8 @@ namespace Melrito
         errUserForceStop,
         errMoveFileFail,
         extracting,
-        extractFinished
+        extractFinished,
+        Completed = extractFinished, TransJobCompleteSuccessful = extractFinished
     };
     public struct DownLoadItem
     {

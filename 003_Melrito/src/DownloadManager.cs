@@ -218,15 +218,15 @@ namespace Melrito
                 inx.threadParams.RaiseDownloadManagerEvent += completedEvent;
                 //
                 if (TempFolder == null) TempFolder = "";
-                TempFolder.Trim();
+                TempFolder = TempFolder.Trim();
                 inx.threadParams.TempFolder = TempFolder.Length == 0 ? strTempFolder : TempFolder;
                 //
                 if (DestFolder == null) DestFolder = "";
-                DestFolder.Trim();
+                DestFolder = DestFolder.Trim();
                 inx.threadParams.DestinationFolder = DestFolder.Length == 0 ? strDestinationFolder : DestFolder;
                 //
                 if (filename == null) filename = "";
-                filename.Trim();
+                filename = filename.Trim();
                 pos = URL.LastIndexOf('/');
                 if (pos < 0)
                 {

@@ -165,8 +165,9 @@ namespace prinoDor.unInstall2
         }
 
         /// <summary>
-        /// Names are compared after ToUpper, so case is ignored; if Kill throws for one match,
-        /// break leaves the loop and later matches are not tried.
+        /// Names are compared after ToUpper, so case is ignored; a process whose name cannot be read
+        /// (it has ended) is skipped; if Kill throws for one match, break leaves the loop and later
+        /// matches are not tried.
         /// </summary>
         private void Kill(string sApp)
         {
@@ -174,7 +175,8 @@ namespace prinoDor.unInstall2
             Process[] processes = Process.GetProcesses();
             foreach (Process process in processes)
             {
-                if (process.ProcessName.ToUpper() == str)
+                string name; try { name = process.ProcessName; } catch { continue; }
+                if (name.ToUpper() == str)
                 {
                     try
                     {
