@@ -568,7 +568,7 @@ namespace prinoDor.Music
         public delegate void AddNewItemDelgete(MusicFileInfoObject entry);
         public void AddNewItemInTreeListView(MusicFileInfoObject entry)
         {
-
+            AddAItemInTreeListView(entry, strThreadFlg);
         }
 
         public void AddNewItem(string FullPath)

@@ -522,6 +522,7 @@ namespace prinoDor.Music
 
 		public void AddNewItemInTreeListView(MusicFileInfoObject entry, bool isEdit)
 		{
+			AddAItemInTreeListView(entry, strThreadFlg);
 		}
 
 		public void AddNewItem(string FullPath)

@@ -453,7 +453,8 @@ namespace prinoDor.Music
 
                             SearchAllMusicInPlayLists(objpams);
                         }
-                        else if (null != objfileinfo && formatfilterList.Contains(extName))
+                        else if (null != objfileinfo && formatfilterList.Contains(extName)
+                            && PlayListManager.GetMusicEntryFromPlayList((PlayListItem)objpams[0]).Exists(m => string.Equals(Path.GetFullPath(Constants.strModuleMusicFullPath.TrimEnd('\\') + m.FullPath), items[i].FullName, StringComparison.OrdinalIgnoreCase)))
                         {
                             if ((objfileinfo.Album != null && objfileinfo.Album.ToLower().IndexOf(keyword.ToLower()) > -1) ||
                               (objfileinfo.Artist != null && objfileinfo.Artist.ToLower().IndexOf(keyword.ToLower()) > -1) ||

@@ -378,7 +378,8 @@ namespace prinoDor.Music
                         }
                         else
                         {
-                            if (musicExts.Contains(extension))
+                            if (musicExts.Contains(extension)
+                                && PlayListManager.GetMusicEntryFromPlayList((PlayListItem)forFindhtb[0]).Exists(m => string.Equals(Path.GetFullPath(Constants.strModuleMusicFullPath.TrimEnd('\\') + m.FullPath), fs[i].FullName, StringComparison.OrdinalIgnoreCase)))
                             {
                                 // A null album, artist or name simply fails its part of the test.
                                 if ((fi.Album != null && fi.Album.ToLower().IndexOf(keyword.ToLower()) > -1) || (fi.Artist != null && fi.Artist.ToLower().IndexOf(keyword.ToLower()) > -1) || (fi.Name != null && fi.Name.ToLower().IndexOf(keyword.ToLower()) > -1))

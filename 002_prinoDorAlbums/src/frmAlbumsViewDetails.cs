@@ -13,11 +13,9 @@ using Telerik.WinControls;
 using prinoDor.Utility;
 using System.Runtime.InteropServices;
 using System.ComponentModel;
-using prinoDor.Utility.Dlg;
 using prinoDor.Libraries;
 using System.Diagnostics;
 using prinoDorBLL;
-using prinoDor.UI_Interface;
 
 namespace prinoDor.Albums
 {
@@ -1333,7 +1331,7 @@ namespace prinoDor.Albums
                 }
                 catch (System.ComponentModel.Win32Exception)
                 {
-                    Process.Start("rundll32.exe", "shell32,OpenAs_RunDLL " + fullPath);
+                    try { Process.Start("rundll32.exe", "shell32,OpenAs_RunDLL " + fullPath); } catch (System.ComponentModel.Win32Exception) { }
                 }
             }
         }
@@ -1441,12 +1439,12 @@ namespace prinoDor.Albums
         {
             IsRenameinProcess = false;
 
-            if (FileTreeListView.SelectedItems == null || FileTreeListView.SelectedItems.Count == 0)
+            if (e.Item == null || e.Label == null)
             {
                 return;
             }
 
-            TreeListViewItem lvItem = FileTreeListView.SelectedItems[_FileManager.FilePathList.Count - 1];
+            TreeListViewItem lvItem = e.Item;
 
             if (e.Label.ToLower().Trim() == lvItem.Text.ToLower().Trim())
                 return;

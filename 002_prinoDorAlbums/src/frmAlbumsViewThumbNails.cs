@@ -912,7 +912,7 @@ namespace prinoDor.Albums
                 }
                 catch (System.ComponentModel.Win32Exception)
                 {
-                    System.Diagnostics.Process.Start("rundll32.exe", "shell32,OpenAs_RunDLL " + fullPath);
+                    try { System.Diagnostics.Process.Start("rundll32.exe", "shell32,OpenAs_RunDLL " + fullPath); } catch (System.ComponentModel.Win32Exception) { }
                 }
             }
         }
@@ -1355,9 +1355,9 @@ namespace prinoDor.Albums
             if (item != null)
             {
                 string newFileName = e.Label;
-                string newFileFullPath = TreeManager.CurrentFolderPath.TrimEnd('\\') + "\\" + newFileName;
                 TreeViewFolderData tvFolderData = (TreeViewFolderData)item.Tag;
                 string oldFileFullPath = tvFolderData.FullPath;
+                string newFileFullPath = Path.GetDirectoryName(oldFileFullPath).TrimEnd('\\') + "\\" + newFileName;
                 if (!_FileManager.FileRename(oldFileFullPath, newFileFullPath, e))
                 {
                     e.CancelEdit = true;

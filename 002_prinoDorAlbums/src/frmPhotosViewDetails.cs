@@ -726,7 +726,7 @@ namespace prinoDor.Albums
             }
             catch (System.ComponentModel.Win32Exception)
             {
-                System.Diagnostics.Process.Start("rundll32.exe", "shell32,OpenAs_RunDLL " + fullPath);
+                try { System.Diagnostics.Process.Start("rundll32.exe", "shell32,OpenAs_RunDLL " + fullPath); } catch (System.ComponentModel.Win32Exception) { }
             }
         }
 

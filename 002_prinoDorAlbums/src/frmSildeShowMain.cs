@@ -125,9 +125,9 @@ namespace prinoDor.Albums
             else
             {
                 this.timer1.Stop();
-                // Redraws the constructor's path. If that file cannot be opened, AddSiglePicture
-                // stops the timer and disposes the form.
-                this.AddSiglePicture(strFullPath);
+                // Redraws the constructor's path when it is a file; a folder keeps what bind showed.
+                if (File.Exists(strFullPath))
+                    this.AddSiglePicture(strFullPath);
             }
 
             ChangeNowPhoto += new deleChangeNowPhoto(NowPhoto);
@@ -331,12 +331,10 @@ namespace prinoDor.Albums
                 {
                     try
                     {
-                        // Any failure to open or decode stops the show and disposes this form,
-                        // then returns without touching the picture.
+                        // Any failure to open or decode skips this file and returns without
+                        // touching the picture.
                         if (fs != null)
                             fs.Dispose();
-                        this.timer1.Stop();
-                        this.Dispose();
                     }
                     catch
                     { }
@@ -564,11 +562,12 @@ namespace prinoDor.Albums
 
             this.picbackimage.Location = new System.Drawing.Point(picbackimage.Location.X, height);
 
+            FileStream fs = null;
             try
             {
                 // Reloads the current path from disk and fits it again to the box's new size; any
                 // failure keeps the current image.
-                FileStream fs  = new FileStream(_Filepath, FileMode.Open, FileAccess.Read);
+                fs  = new FileStream(_Filepath, FileMode.Open, FileAccess.Read);
                 Image img = System.Drawing.Image.FromStream(fs, true, false);
 
                 float newHeight = this.picbackimage.Height;
@@ -606,6 +605,11 @@ namespace prinoDor.Albums
             }
             catch
             { }
+            finally
+            {
+                if (fs != null)
+                    fs.Dispose();
+            }
         }
 
         /// <summary>

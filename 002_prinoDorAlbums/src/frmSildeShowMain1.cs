@@ -130,8 +130,8 @@ namespace prinoDor.Albums
                     string strpath = this.Filepath.Trim().ToLower();
                     if (strpath.ToLower().EndsWith(".png") || strpath.ToLower().EndsWith(".gif") || strpath.ToLower().EndsWith(".jpg") || strpath.ToLower().EndsWith(".jpeg") || strpath.ToLower().EndsWith(".bmp") || strpath.ToLower().EndsWith(".cdr") || strpath.ToLower().EndsWith(".psd"))
                     {
-                        // "D:\Pics\a.jpg" gives "D:\Pics\"; the trailing backslash is kept.
-                        string filepath = this.Filepath.Substring(0, this.Filepath.LastIndexOf('\\') + 1);
+                        // "D:\Pics\a.jpg" gives "D:\Pics\"; the trailing separator is kept.
+                        string filepath = this.Filepath.Substring(0, this.Filepath.LastIndexOf(Path.DirectorySeparatorChar) + 1);
                         if (frmSildeShowMain.strCurrNodeText == "My Photos" && Filepath.Contains("Photos\\"))
                         {
                             // With that node selected, "D:\App\Photos\Trip\a.jpg" becomes
@@ -308,11 +308,7 @@ namespace prinoDor.Albums
                         {
                             fs.Dispose();
                         }
-                        // A file that cannot be opened or decoded ends the whole slideshow: both
-                        // timers stop and the form disposes itself.
-                        this.timer1.Stop();
-                        this.timer2.Stop();
-                        this.Dispose();
+                        // A file that cannot be opened or decoded is skipped; the slideshow goes on.
                     }
                     catch
                     {

@@ -356,7 +356,7 @@ namespace prinoDor.Video
                             }
 
                         }
-                        else if (ExtensionNamelist.Contains(fsinfolist[i].Extension.ToLower()))
+                        else if (Extensionlist.Contains(fsinfolist[i].Extension.ToLower()))
                         {
                             try
                             {
@@ -632,7 +632,7 @@ namespace prinoDor.Video
                 }
                 catch (System.ComponentModel.Win32Exception)
                 {
-                    System.Diagnostics.Process.Start("rundll32.exe", "shell32,OpenAs_RunDLL " + fullPath);
+                    try { System.Diagnostics.Process.Start("rundll32.exe", "shell32,OpenAs_RunDLL " + fullPath); } catch (System.ComponentModel.Win32Exception) { }
                 }
             }
         }
@@ -1257,13 +1257,13 @@ namespace prinoDor.Video
         private void FileTreeListView_AfterLabelEdit(object sender, TreeListViewLabelEditEventArgs e)
         {
             this.IsRenameinProcess = false;
-            if (FileTreeListView.SelectedItems == null || FileTreeListView.SelectedItems.Count == 0)
+            if (e.Item == null)
             {
                 return;
             }
 
 
-            TreeListViewItem item = FileTreeListView.SelectedItems[_FileManager.FilePathList.Count - 1];
+            TreeListViewItem item = e.Item;
             if (string.IsNullOrEmpty(e.Label))
             {
                 e.Cancel = true;

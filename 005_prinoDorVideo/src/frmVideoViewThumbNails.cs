@@ -924,7 +924,7 @@ namespace prinoDor.Video
                 }
                 catch (System.ComponentModel.Win32Exception)
                 {
-                    Process.Start("rundll32.exe", @"shell32,OpenAs_RunDLL " + fullPath);
+                    try { Process.Start("rundll32.exe", @"shell32,OpenAs_RunDLL " + fullPath); } catch (System.ComponentModel.Win32Exception) { }
                 }
                 #endregion
             }

@@ -20,6 +20,7 @@ namespace Telerik.WinControls.UI
     {
         private readonly RadTreeNodeCollection nodes;
         private RadTreeNode selectedNode;
+        private bool selectionPending;
 
         public RadTreeView()
         {
@@ -34,15 +35,20 @@ namespace Telerik.WinControls.UI
         public new RadTreeNodeCollection Nodes { get { return nodes; } }
 
         /// <summary>Setting a node selects it and raises SelectedNodeChanged; a node not yet in the tree is
-        /// shown selected once it is added.</summary>
+        /// shown selected once it is added. A selected node removed from the tree is no longer selected.</summary>
         public new RadTreeNode SelectedNode
         {
-            get { return selectedNode; }
+            get
+            {
+                if (selectedNode != null && !selectionPending && selectedNode.TreeView != this) selectedNode = null;
+                return selectedNode;
+            }
             set
             {
-                if (value == selectedNode) return;
+                if (value == SelectedNode) return;
                 selectedNode = value;
-                if (value == null || value.TreeView == this) base.SelectedNode = value;
+                selectionPending = value != null && value.TreeView != this;
+                if (!selectionPending) base.SelectedNode = value;
                 if (value != null && SelectedNodeChanged != null) SelectedNodeChanged(this, new RadTreeViewEventArgs(value));
             }
         }
@@ -61,13 +67,15 @@ namespace Telerik.WinControls.UI
 
         internal void NodeAdded(RadTreeNode node)
         {
-            if (node == selectedNode) base.SelectedNode = node;
+            if (node != selectedNode || !selectionPending) return;
+            selectionPending = false;
+            base.SelectedNode = node;
         }
 
         protected override void OnAfterSelect(TreeViewEventArgs e)
         {
             base.OnAfterSelect(e);
-            if (e.Action != TreeViewAction.Unknown && e.Node != selectedNode) SelectedNode = e.Node as RadTreeNode;
+            if (e.Action != TreeViewAction.Unknown && e.Node != SelectedNode) SelectedNode = e.Node as RadTreeNode;
         }
     }
 

@@ -66,7 +66,8 @@ namespace prinoDorBLL
        
         void fileWatcher_EventPathAvailability(object sender, FileWatcher.WatcherExEventArgs e)
         {
-            OnFileChanged.Invoke(FileOperationType.PathAvailability,"", "");
+            if (OnFileChanged != null)
+                OnFileChanged.Invoke(FileOperationType.PathAvailability,"", "");
         }
 
         void fileWatcher_EventDeleted(object sender, FileWatcher.WatcherExEventArgs e)
@@ -86,7 +87,8 @@ namespace prinoDorBLL
 
         public void CancelListener()
         {
-            fileWatcher.Stop();
+            if (fileWatcher != null)
+                fileWatcher.Stop();
         }
 
         private void OnDeleted(object source, FileSystemEventArgs e)
@@ -167,6 +169,14 @@ namespace prinoDorBLL
             if ((strFullName.IndexOf(Constants.strModuleMusicFullPath) > -1 || strFullName.IndexOf(Constants.strModuleAlbumFullPath) > -1) && !blnFileIsDir)
             {
                 strRealFolderName = strFullName;
+                //each music or photo file has its own entry: a renamed one is still under the old path, a created one has none yet
+                if (FileType == FileOperationType.Renamed && SystemInfo.htprinoDorFiles != null && SystemInfo.htprinoDorFiles[strOldFullName] != null && strOldFullName != strFullName)
+                {
+                    SystemInfo.htprinoDorFiles[strFullName] = SystemInfo.htprinoDorFiles[strOldFullName];
+                    SystemInfo.htprinoDorFiles.Remove(strOldFullName);
+                }
+                else if (FileType == FileOperationType.Created && SystemInfo.htprinoDorFiles != null && SystemInfo.htprinoDorFiles[strFullName] == null)
+                    SystemInfo.htprinoDorFiles[strFullName] = new List<object>();
             }
             else
             {

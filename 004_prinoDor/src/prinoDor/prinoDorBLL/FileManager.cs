@@ -196,8 +196,7 @@ namespace prinoDor.prinoDorBLL
                         {
                             unzipAppPath += @"\";
                         }
-                        unzipAppPath += AppName + Path.GetExtension(theEntry.Name);
-                        FileStream streamWriter = File.Create(unzipAppPath);
+                        FileStream streamWriter = File.Create(unzipAppPath + AppName + Path.GetExtension(theEntry.Name));
                         int size = 2048;
                         byte[] data = new byte[2048];
                         while (true)
@@ -1416,7 +1415,7 @@ namespace prinoDor.prinoDorBLL
             string strFileName = string.Empty;
             try
             {
-                strFileName = NewFullPath.Replace(parten, "");
+                strFileName = Path.GetFileName(NewFullPath);
             }
             catch
             {

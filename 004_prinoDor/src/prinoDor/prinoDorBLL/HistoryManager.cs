@@ -47,7 +47,8 @@ namespace prinoDor.prinoDorBLL
         private void ClearHashItem()
         {
             // First removes entries whose directories are gone and clamps the cursor to the new
-            // last index, then drops one of each pair of adjacent equal paths.
+            // last index, then drops one of each pair of adjacent equal paths; the cursor moves
+            // down with each removal before it, so it stays on its entry.
             int i;
             if (history != null)
             {
@@ -56,6 +57,7 @@ namespace prinoDor.prinoDorBLL
                     if (!Directory.Exists(history[i].ToString()))
                     {
                         history.RemoveRange(i, 1);
+                        if (i < position) position--;
                         i--;
                     }
                 }
@@ -68,7 +70,7 @@ namespace prinoDor.prinoDorBLL
             while (j < history.Count - 1)
             {
                 if (history[j] == history[++j])
-                    history.RemoveRange(j, 1);
+                { history.RemoveRange(j, 1); if (j <= position) position--; j--; }
             }
         }
 
@@ -85,8 +87,8 @@ namespace prinoDor.prinoDorBLL
 
         public string Back_Folder()
         {
-            if (position < 1) return null;
             ClearHashItem();
+            if (position < 1) return null;
 
             int i = --position;
             while (position > 0 && (!Directory.Exists(history[i])))
@@ -100,9 +102,9 @@ namespace prinoDor.prinoDorBLL
 
         public string Forward_Folder()
         {
+            ClearHashItem();
             if (position >= history.Count - 1) return null;
 
-            ClearHashItem();
 
             int i = ++position;
             while (position < history.Count - 1 && (!Directory.Exists(history[i])))

@@ -36,6 +36,29 @@ namespace prinoDor.prinoDorBLL
         {
         }
 
+        /// <summary>
+        /// Shows the module view <paramref name="strFormType"/> of <paramref name="objAttach"/>'s assembly in m_rpal
+        /// in place of the current one; the views read the tree from their Tag while they load.
+        /// </summary>
+        public Form ShowForm(TreeNodObjAttach objAttach, string strFormType)
+        {
+            if (CurrentForm != null)
+            {
+                CurrentForm.GetType().GetMethod("DeActiveWindow").Invoke(CurrentForm, new object[] { false });
+                CurrentForm.Close();
+            }
+            ObjAttach = objAttach;
+            TreeManager.CurrentFolderPath = objAttach.FolderFullPath;
+            CurrentForm = (Form)Activator.CreateInstance(System.Reflection.Assembly.Load(objAttach.AssemblyName).GetType(strFormType, true), objAttach, false);
+            CurrentForm.Tag = MainTreeView;
+            CurrentForm.TopLevel = false;
+            CurrentForm.Dock = DockStyle.Fill;
+            CurrentForm.Opacity = 1;
+            m_rpal.Controls.Add(CurrentForm);
+            CurrentForm.Show();
+            return CurrentForm;
+        }
+
 
 
         public static int GetItemCount()

@@ -93,7 +93,7 @@ namespace prinoDor.prinoDorBLL
             Hashtable _hashNavigationItems = GetNavigationItems();
 
             string strNewName = NavigationItemName.Replace(" ", "");
-            if (_hashNavigationItems.Contains(strNewName) && strNewName != _hashNavigationItems[strNewName])
+            if (_hashNavigationItems.Contains(strNewName) && strNewName != (string)_hashNavigationItems[strNewName])
             {
                 strName = _hashNavigationItems[strNewName].ToString();
             }

@@ -5,8 +5,6 @@ using System.Windows.Forms;
 using System.Drawing;
 using prinoDor.Utility;
 using Telerik.WinControls.UI;
-using Melrito.Kindle.Collections;
-using Melrito.Kindle.Collections.Specialized;
 using prinoDor.Entities;
 using System.Collections.Generic;
 using System.Collections;
@@ -328,7 +326,7 @@ namespace prinoDor.prinoDorBLL
             path = path + "\\";
             path = Path.GetFullPath(path);
             strParentPath = strParentPath.TrimEnd('\\');
-            strParentPath = strParentPath + "\\";
+            strParentPath = Path.GetFullPath(strParentPath + "\\");
             if (path.Length == 0)
             {
                 return strParentPath;
@@ -359,7 +357,7 @@ namespace prinoDor.prinoDorBLL
             path = path + "\\";
             path = Path.GetFullPath(path);
             strParentPath = strParentPath.TrimEnd('\\');
-            strParentPath = strParentPath + "\\";
+            strParentPath = Path.GetFullPath(strParentPath + "\\");
             if (path.Length==0)
             {
                 return strParentPath;
@@ -420,16 +418,16 @@ namespace prinoDor.prinoDorBLL
             }
             if (path.Contains(strMyMusicNode))
             {
-                ParentTreeNodeObjAttach.NodeName = "radNodMyAlbums";
-                ParentTreeNodeObjAttach.NodeText = "Photo Albums";
+                ParentTreeNodeObjAttach.NodeName = "radNodMyMusics";
+                ParentTreeNodeObjAttach.NodeText = "My Music";
                 ParentTreeNodeObjAttach.AssemblyFullPath = "";
-                ParentTreeNodeObjAttach.AssemblyName = "prinoDor.Albums";
-                ParentTreeNodeObjAttach.ModuleName = "MyAlbums";
-                ParentTreeNodeObjAttach.FolderFullPath = Constants.strApplicationStartupPath + "\\..\\Photos";
-                ParentTreeNodeObjAttach.HasThreeMode = true;
-                ParentTreeNodeObjAttach.strCarouselModePath = "prinoDor.Albums.frmAlbumsViewCarousel";
-                ParentTreeNodeObjAttach.strDetailsModePath = "prinoDor.Albums.frmAlbumsViewDetails";
-                ParentTreeNodeObjAttach.strThumbnailsModePath = "prinoDor.Albums.frmAlbumsViewThumbNails";
+                ParentTreeNodeObjAttach.AssemblyName = "prinoDor.Music";
+                ParentTreeNodeObjAttach.ModuleName = "MyMusic";
+                ParentTreeNodeObjAttach.FolderFullPath = Constants.strApplicationStartupPath + "\\..\\Music";
+                ParentTreeNodeObjAttach.HasThreeMode = false;
+                ParentTreeNodeObjAttach.strCarouselModePath = "";
+                ParentTreeNodeObjAttach.strDetailsModePath = "prinoDor.Music.frmMusicViewDetails";
+                ParentTreeNodeObjAttach.strThumbnailsModePath = "prinoDor.Music.frmMusicViewThumbNails";
                 return ParentTreeNodeObjAttach;
             }
             if (path.Contains(strMyVideoNode))
@@ -470,7 +468,7 @@ namespace prinoDor.prinoDorBLL
             path = Path.GetFullPath(path);
             string strRootPath = Path.GetFullPath(ParentTreeNodeObjAttach.FolderFullPath);
             strRootPath = strRootPath.TrimEnd('\\');
-            strRootPath = strRootPath + "\\";
+            strRootPath = Path.GetFullPath(strRootPath + "\\");
 
             List<string> strList = new List<string>();
             while (!path.Equals(strRootPath))
@@ -523,7 +521,7 @@ namespace prinoDor.prinoDorBLL
             path = Path.GetFullPath(path);
             string strRootPath = Path.GetFullPath(ParentTreeNodeObjAttach.FolderFullPath);
             strRootPath = strRootPath.TrimEnd('\\');
-            strRootPath = strRootPath + "\\";
+            strRootPath = Path.GetFullPath(strRootPath + "\\");
             if (path.Equals(strRootPath))
             {
                 //在根节点下创建节点

@@ -319,7 +319,7 @@ namespace prinoDor.prinoDorBLL
                                                                strImageURL.Length -
                                                                strImageURL.LastIndexOf('/') - 1);
                 XmlDocument xmldoc = new XmlDocument();
-                xmldoc.Load(Constants.strAppConfigPath);
+                lock (XMLHelper.ConfigLock) xmldoc.Load(Constants.strAppConfigPath);
                 XmlNode node = xmldoc.SelectSingleNode("//HomeBannerImage");
                 if (node != null)
                 {
@@ -336,7 +336,7 @@ namespace prinoDor.prinoDorBLL
                 if (blMain)
                 {
                     node.InnerText = strNewImageName;
-                    xmldoc.Save(Constants.strAppConfigPath);
+                    lock (XMLHelper.ConfigLock) xmldoc.Save(Constants.strAppConfigPath);
                 }
                 return blMain;
             }
@@ -511,9 +511,9 @@ namespace prinoDor.prinoDorBLL
                     UrFoozWebPostAction postAction = new UrFoozWebPostAction(postPostData, GETDASHBANNER_URL);
 
                     postAction.Completed += DoUpdateDashBoard;
+                    clientDoneDoAdsbanner.Reset();
                     postAction.Post();
 
-                    clientDoneDoAdsbanner.Reset();
                     if (clientDoneDoAdsbanner.WaitOne(new TimeSpan(0, 0, 0, 60*1, 0), false) == false)
                     {
                         clientDoneDoAdsbanner.Set();
@@ -544,7 +544,7 @@ namespace prinoDor.prinoDorBLL
             try
             {
                 XmlDocument doc = new XmlDocument();
-                doc.Load(Constants.strAppConfigPath);
+                lock (XMLHelper.ConfigLock) doc.Load(Constants.strAppConfigPath);
 
                 XmlNode node = doc.SelectSingleNode("//WhatsNew");
 
@@ -695,7 +695,8 @@ namespace prinoDor.prinoDorBLL
                                             node.Attributes["region"].Value = strRegion;
                                             node.Attributes["country"].Value = strCountry;
                                             node.Attributes["UpdateWhatsNewSuccess"].Value = "False";
-                                            blUpdateTag = true;
+                                            lock (XMLHelper.ConfigLock) doc.Save(Constants.strAppConfigPath);
+                                            blUpdateTag = false;
                                             byte[] postPostData = Encoding.ASCII.GetBytes(string.Format(GETINFO_DATA_TEMPLATE, this.API_KEY, this._uuid, strSessionID, banner_ids));
                                             UrFoozWebPostAction postAction = new UrFoozWebPostAction(postPostData, GETWHATSBANNER_URL);
 
@@ -707,7 +708,7 @@ namespace prinoDor.prinoDorBLL
 
                                 if (blUpdateTag && doc != null)
                                 {
-                                    doc.Save(Constants.strAppConfigPath);
+                                    lock (XMLHelper.ConfigLock) doc.Save(Constants.strAppConfigPath);
                                     blUpdateTag = false;
                                 }
 
@@ -724,9 +725,9 @@ namespace prinoDor.prinoDorBLL
                                             UrFoozWebPostAction postAction = new UrFoozWebPostAction(postPostData, GETDASHBANNER_URL);
 
                                             postAction.Completed += DoUpdateDashBoard;
+                                            clientDoneDoAdsbanner.Reset();
                                             postAction.Post();
 
-                                            clientDoneDoAdsbanner.Reset();
                                             if (clientDoneDoAdsbanner.WaitOne(new TimeSpan(0, 0, 0, 60*1, 0), false) == false)
                                             {
                                                 clientDoneDoAdsbanner.Set();
@@ -738,7 +739,7 @@ namespace prinoDor.prinoDorBLL
                 }
                 if (blUpdateTag&&doc!=null)
                 {
-                    doc.Save(Constants.strAppConfigPath);
+                    lock (XMLHelper.ConfigLock) doc.Save(Constants.strAppConfigPath);
                 }
             }
             catch
@@ -750,6 +751,11 @@ namespace prinoDor.prinoDorBLL
         private void DoUpdateDashBoard(string strResult)
         {
             prinoDor.prinoDorBLL.Manager.AdsManager.ReloadContent();
+            if (!checkJsonStatus(strResult))
+            {
+                clientDoneDoAdsbanner.Set();
+                return;
+            }
 
             JsonTextParser parser = new JsonTextParser();
             JsonObject obj = parser.Parse(strResult);
@@ -815,9 +821,9 @@ namespace prinoDor.prinoDorBLL
                                         item.AppID = Guid.NewGuid().ToString();
                                         item.AppName = "AdsBanner" + appName;
                                         item.Desc = appName;
+                                        clientDoneAdsbanner.Reset();
                                         SystemInfo.prinoDorDM.JobAdd(bannerURL + path, item, ref jobId, System.IO.Path.GetTempPath(),
                                                                     System.IO.Path.GetTempPath(), appName + "Ads.zip", MyAdsCompleted);
-                                        clientDoneAdsbanner.Reset();
                                         if (clientDoneAdsbanner.WaitOne(new TimeSpan(0, 0, 0, 60 * 1, 0), false) == false)
                                         {
                                             clientDoneAdsbanner.Set();
@@ -1208,11 +1214,11 @@ namespace prinoDor.prinoDorBLL
                 System.IO.Directory.Move(strLastTempFilePath, strLastFilePath);
 
                 XmlDocument doc = new XmlDocument();
-                doc.Load(Constants.strAppConfigPath);
+                lock (XMLHelper.ConfigLock) doc.Load(Constants.strAppConfigPath);
 
                 XmlNode node = doc.SelectSingleNode("//WhatsNew");
                 node.Attributes["UpdateWhatsNewSuccess"].Value = "True";
-                doc.Save(Constants.strAppConfigPath);
+                lock (XMLHelper.ConfigLock) doc.Save(Constants.strAppConfigPath);
             }
             catch (System.IO.IOException ex1)
             {

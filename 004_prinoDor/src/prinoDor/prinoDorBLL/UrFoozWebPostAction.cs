@@ -109,9 +109,7 @@ namespace prinoDor.prinoDorBLL
                 HttpWebRequest req = (HttpWebRequest)iar.AsyncState;
                 WebResponse resp = req.EndGetResponse(iar);
                 Stream stream = resp.GetResponseStream();
-                byte[] memBlock = new byte[resp.ContentLength];
-                stream.Read(memBlock, 0, (int)resp.ContentLength);
-                string strResponse = System.Text.Encoding.ASCII.GetString(memBlock, 0, memBlock.Length);
+                string strResponse = new StreamReader(stream, System.Text.Encoding.ASCII).ReadToEnd();
 
                 if (_completed != null)
                 {

@@ -31,7 +31,6 @@ namespace prinoDor.prinoDorBLL
             foreach (string dir in Directory.GetDirectories(mp3Path))
             {
                 ReadFileMp3(Path.GetFullPath(dir));
-                return;
             }
 
             List<object> filelist = null;
@@ -63,7 +62,6 @@ namespace prinoDor.prinoDorBLL
             foreach (string dir in Directory.GetDirectories(photoPath))
             {
                 ReadFilePhoto(Path.GetFullPath(dir));
-                return;
             }
 
             List<object> filelist = null;

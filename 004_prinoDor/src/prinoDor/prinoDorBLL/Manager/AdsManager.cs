@@ -40,13 +40,15 @@ namespace prinoDor.prinoDorBLL.Manager
 
             try
             {
-                foreach (DictionaryEntry de in hashpath)
+                Hashtable kept = new Hashtable();
+                for (int i = 0; i < hashpath.Count; i++)
                 {
-                    if (!File.Exists(de.Value as string))
+                    if (File.Exists(hashpath[i] as string))
                     {
-                        hashpath.Remove(de.Key);
+                        kept.Add(kept.Count, hashpath[i]);
                     }
                 }
+                hashpath = kept;
             }
             catch
             {
@@ -57,7 +59,7 @@ namespace prinoDor.prinoDorBLL.Manager
             {
                 index++;
             }
-            else if (index==hashpath.Count-1)
+            else
             {
                 index = 0;
             }

@@ -1,0 +1,279 @@
+using System;
+using System.Collections.Generic;
+using System.Drawing;
+using System.IO;
+using System.Linq;
+using System.Reflection;
+using System.Runtime.ExceptionServices;
+using System.Threading;
+using System.Windows.Forms;
+using prinoDor.Entities;
+using prinoDor.prinoDorBLL;
+using prinoDor.Utility;
+using Xunit;
+
+namespace prinoDor.Tests
+{
+    /// <summary>
+    /// Music playback and the photo slideshow of the main window as Program.Main creates it (SystemInfo.Init,
+    /// new frmMain), shown under Xvfb on testdrive/Music/Player and testdrive/Photos/Player Album.
+    /// </summary>
+    public class PlayerTests
+    {
+        static readonly string Music = Path.Combine(Constants.strModuleMusicFullPath, "Player");
+        static readonly string Album = Path.Combine(Constants.strModuleAlbumFullPath, "Player Album");
+
+        static PlayerTests()
+        {
+            Directory.CreateDirectory(Music);
+            Directory.CreateDirectory(Album);
+            // MPEG audio frames: "pl short" lasts a quarter second at 128 kbit/s, the others a minute at 32 kbit/s.
+            File.WriteAllBytes(Path.Combine(Music, "pl short.mp3"), Frames(0x90, 417, 10));
+            File.WriteAllBytes(Path.Combine(Music, "pl long1.mp3"), Frames(0x10, 104, 2300));
+            File.WriteAllBytes(Path.Combine(Music, "pl long2.mp3"), Frames(0x10, 104, 2300));
+            for (int i = 1; i <= 3; i++)
+                using (Bitmap picture = new Bitmap(20 * i, 10))
+                    picture.Save(Path.Combine(Album, "pa" + i + ".png"), System.Drawing.Imaging.ImageFormat.Png);
+            File.WriteAllText(Path.Combine(Album, "pa2 broken.jpg"), "not a picture");
+        }
+
+        static byte[] Frames(byte rate, int length, int count)
+        {
+            return Enumerable.Repeat(new byte[] { 0xFF, 0xFB, rate, 0x00 }.Concat(new byte[length - 4]), count).SelectMany(b => b).ToArray();
+        }
+
+        [Fact]
+        public void A_double_click_on_a_track_plays_it_and_highlights_its_row_in_a_folder_and_a_playlist_view()
+        {
+            OnMainWindow(form =>
+            {
+                OpenMusic(form);
+                PlayAndCheck(form, "pl long1.mp3");
+
+                PlayListItem list = new PlayListItem { PlayListName = "Player list " + Guid.NewGuid().ToString("N"), PlayListIndex = PlayListManager.GetMaxPlayListIndex() };
+                PlayListManager.AddPlayList(list);
+                foreach (string track in new[] { "pl long2.mp3", "pl long1.mp3" })
+                    PlayListManager.AddMusicInPlayList(list, new MusicItem { FullPath = "\\Player\\" + track, MusicName = track });
+                TreeManager.LoadPlayList(form.MainTree, "radNodMyPlayList");
+                form.MainTree.Nodes.Find(list.PlayListName, true).Single().Selected = true;
+                WaitFor(() => form.CurrentAttach.IsBelongPlayList && Rows(form).Count == 2);
+                PlayAndCheck(form, "pl long2.mp3");
+                Func<string, MessageBoxButtons, DialogResult> showMessage = SystemInfo.ShowMessage;
+                SystemInfo.ShowMessage = delegate { return DialogResult.Yes; };
+                try { PlayListManager.DelPlayList(list); }
+                finally { SystemInfo.ShowMessage = showMessage; }
+            });
+        }
+
+        [Fact]
+        public void Next_previous_and_the_end_of_a_track_step_through_the_play_order()
+        {
+            OnMainWindow(form =>
+            {
+                OpenMusic(form);
+                int start = PlayAndCheck(form, "pl short.mp3");
+                int count = SystemInfo.infoHashlist.Count;
+                WaitFor(() => Playing(form, (start + 1) % count));
+                form.btnNext.PerformClick();
+                Assert.True(Playing(form, (start + 2) % count));
+                form.btnPrevious.PerformClick();
+                Assert.True(Playing(form, (start + 1) % count));
+                form.btnPause.PerformClick();
+                Assert.Equal(WMPLib.WMPPlayState.wmppsPaused, form.mediaPlayer.playState);
+                form.btnPlay.PerformClick();
+                Assert.True(Playing(form, (start + 1) % count));
+            });
+        }
+
+        [Fact]
+        public void Deleting_the_playing_track_from_the_view_stops_it_and_Next_plays_from_the_order_left()
+        {
+            string gone = Path.Combine(Music, "pl gone.mp3");
+            File.WriteAllBytes(gone, Frames(0x10, 104, 2300));
+            OnMainWindow(form =>
+            {
+                OpenMusic(form, 4);
+                PlayAndCheck(form, "pl gone.mp3");
+                form.CurrentView.GetType().GetMethod("radMenuDelete_Click").Invoke(form.CurrentView, new object[] { null, EventArgs.Empty });
+                Assert.False(File.Exists(gone));
+                Assert.Equal(WMPLib.WMPPlayState.wmppsStopped, form.mediaPlayer.playState);
+                Assert.Equal(3, SystemInfo.infoHashlist.Count);
+                form.btnNext.PerformClick();
+                Assert.True(Playing(form, SystemInfo.MusicIndex));
+                Assert.NotEqual(gone, form.mediaPlayer.URL);
+            });
+        }
+
+        [Fact]
+        public void An_album_or_a_broken_picture_clicked_shows_in_the_preview()
+        {
+            OnMainWindow(form =>
+            {
+                OpenAlbums(form, false);
+                Select(form, Album);
+                WaitFor(() => frmSildeShowMainPath().StartsWith(Album) && Shows(form));
+                Form preview = form.slideShowPreview;
+                OpenAlbums(form, true);
+                Select(form, Path.Combine(Album, "pa2 broken.jpg"));
+                Application.DoEvents();
+                Assert.NotSame(preview, form.slideShowPreview);
+                Assert.False(form.slideShowPreview.IsDisposed);
+            });
+        }
+
+        [Fact]
+        public void Play_steps_the_pictures_past_a_broken_one()
+        {
+            OnMainWindow(form =>
+            {
+                OpenAlbums(form, true);
+                Bar(form, "Play");
+                HashSet<string> shown = new HashSet<string>();
+                WaitFor(() => shown.Add(frmSildeShowMainPath()) && shown.Count(p => p.EndsWith(".png")) >= 3, 30);
+                Assert.False(form.slideShowPreview.IsDisposed);
+            });
+        }
+
+        [Fact]
+        public void Max_opens_the_full_screen_slideshow_modally()
+        {
+            OnMainWindow(form =>
+            {
+                OpenAlbums(form, true);
+                Form shown = null;
+                Image picture = null;
+                System.Windows.Forms.Timer close = new System.Windows.Forms.Timer { Interval = 500 };
+                close.Tick += delegate
+                {
+                    shown = Application.OpenForms.Cast<Form>().FirstOrDefault(f => f.GetType().Name == "frmSildeShowMain1");
+                    if (shown == null)
+                        return;
+                    picture = shown.BackgroundImage;
+                    shown.Close();
+                };
+                close.Start();
+                Bar(form, "Max");
+                close.Stop();
+                Assert.NotNull(picture);
+                Assert.False(shown.Visible);
+            });
+        }
+
+        static void OpenMusic(frmMain form, int rows = 3)
+        {
+            ClickModule(form, "radNodMyMusics");
+            WaitFor(() => form.MainTree.Nodes.Find("Player", true).Length == 1);
+            form.MainTree.Nodes.Find("Player", true)[0].Selected = true;
+            WaitFor(() => form.CurrentView.GetType().Name == "frmMusicViewDetails" && form.CurrentAttach.FolderFullPath == Music && Rows(form).Count == rows);
+        }
+
+        /// <summary>The album root, or (<paramref name="inside"/>) the test album opened by a double-click on it.</summary>
+        static void OpenAlbums(frmMain form, bool inside)
+        {
+            ClickModule(form, "radNodMyAlbums");
+            WaitFor(() => form.CurrentView.GetType().Name == "frmAlbumsViewDetails" && form.slideShowBar != null && Rows(form).Any(r => FileOf(r) == Album));
+            if (!inside)
+                return;
+            form.CurrentView.GetType().GetMethod("FullPathExecute", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(form.CurrentView, new object[] { Album });
+            WaitFor(() => form.CurrentAttach.FolderFullPath == Album && Rows(form).Count == 4 && Shows(form));
+        }
+
+        static void ClickModule(frmMain form, string module)
+        {
+            form.Controls.OfType<ToolStrip>().Select(s => s.Items[module]).First(i => i != null).PerformClick();
+        }
+
+        /// <summary>Double-clicks the row of <paramref name="track"/>; returns its row index, which must then be playing and highlighted.</summary>
+        static int PlayAndCheck(frmMain form, string track)
+        {
+            ListViewItem row = Rows(form).First(r => FileOf(r) == Path.Combine(Music, track));
+            row.ListView.SelectedItems.Clear();
+            row.Selected = true;
+            foreach (string raise in new[] { "OnMouseDoubleClick", "OnDoubleClick" })
+                typeof(ListView).GetMethod(raise, BindingFlags.NonPublic | BindingFlags.Instance).Invoke(row.ListView, new object[] { new MouseEventArgs(MouseButtons.Left, 2, 1, 1, 0) });
+            Assert.True(Playing(form, row.Index));
+            return row.Index;
+        }
+
+        /// <summary>The player plays the row at <paramref name="index"/> and that row alone is highlighted.</summary>
+        static bool Playing(frmMain form, int index)
+        {
+            ListViewItem row = Rows(form)[index];
+            return form.mediaPlayer.URL == FileOf(row) && form.mediaPlayer.playState == WMPLib.WMPPlayState.wmppsPlaying
+                && SystemInfo.MusicIndex == index && row.ListView.SelectedItems.Count == 1 && row.Selected;
+        }
+
+        static void Select(frmMain form, string path)
+        {
+            ListViewItem row = Rows(form).First(r => FileOf(r) == path);
+            row.Focused = true;
+            row.Selected = true;
+        }
+
+        static bool Shows(frmMain form)
+        {
+            return form.slideShowPreview != null && !form.slideShowPreview.IsDisposed && form.slideShowPreview.Visible
+                && form.slideShowPreview.Controls.OfType<PictureBox>().Single().Image != null;
+        }
+
+        static string frmSildeShowMainPath()
+        {
+            return (string)Type.GetType("prinoDor.Albums.frmSildeShowMain, prinoDor.Albums").GetField("strRecordpath").GetValue(null);
+        }
+
+        /// <summary>Clicks the slideshow bar's button tagged <paramref name="tag"/>.</summary>
+        static void Bar(frmMain form, string tag)
+        {
+            PictureBox button = form.slideShowBar.Controls[0].Controls.OfType<PictureBox>().Single(p => (string)p.Tag == tag);
+            typeof(Control).GetMethod("OnClick", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(button, new object[] { EventArgs.Empty });
+        }
+
+        static List<ListViewItem> Rows(frmMain form)
+        {
+            ListView list = form.CurrentView.Controls.OfType<ListView>().FirstOrDefault()
+                ?? form.CurrentView.Controls.Cast<Control>().SelectMany(c => c.Controls.OfType<ListView>()).First();
+            return list.Items.Cast<ListViewItem>().ToList();
+        }
+
+        static string FileOf(ListViewItem row)
+        {
+            return ((TreeViewFolderData)row.Tag).FullPath;
+        }
+
+        static void OnMainWindow(Action<frmMain> test)
+        {
+            ExceptionDispatchInfo error = null;
+            Thread ui = new Thread(() =>
+            {
+                try
+                {
+                    SystemInfo.Init();
+                    using (frmMain form = new frmMain())
+                    {
+                        form.Show();
+                        WaitFor(() => form.CurrentView != null);
+                        test(form);
+                        form.Close();
+                    }
+                }
+                catch (Exception e) { error = ExceptionDispatchInfo.Capture(e); }
+            });
+            ui.SetApartmentState(ApartmentState.STA);
+            ui.Start();
+            ui.Join();
+            if (error != null)
+                error.Throw();
+        }
+
+        static void WaitFor(Func<bool> done, int seconds = 20)
+        {
+            DateTime end = DateTime.Now.AddSeconds(seconds);
+            while (!done())
+            {
+                Assert.True(DateTime.Now < end, "timed out");
+                Application.DoEvents();
+                Thread.Sleep(20);
+            }
+        }
+    }
+}
