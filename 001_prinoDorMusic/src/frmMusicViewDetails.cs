@@ -224,9 +224,6 @@ namespace prinoDor.Music
             myThread.thrd = scan;
             myThread.state = SearchThreadState.SEARCH_THREAD_UNKNOWN;
             thrdList.AddItem(myThread);
-            scan.Start(htp);
-
-
             FileTreeListView.Columns[0].Width = 194;
             FileTreeListView.Columns[1].Width = 57;
             FileTreeListView.Columns[2].Width = 97;
@@ -234,6 +231,9 @@ namespace prinoDor.Music
             {
                 FileTreeListView.Columns[i].Width = 77;
             }
+            scan.Start(htp);
+
+
         }
 
         /// <summary>

@@ -164,8 +164,6 @@ namespace prinoDor.Music
 
             this.thrdList.AddItem(objthrdinfo);
 
-            loadThread.Start(objpams);
-
             this.FileTreeListView.Columns[0].Width = 194;
             for (int i = 1; i < 2; i++)
             {
@@ -178,6 +176,8 @@ namespace prinoDor.Music
             {
                 this.FileTreeListView.Columns[i].Width = 77;
             }
+            loadThread.Start(objpams);
+
         }
         /// <summary>
         /// change language text
