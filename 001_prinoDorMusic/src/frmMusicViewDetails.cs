@@ -784,7 +784,7 @@ namespace prinoDor.Music
 
         public void radMenuPaste_Click(System.Object sender, System.EventArgs e)
         {
-            IDataObject _IDataObject = Clipboard.GetDataObject();
+            IDataObject _IDataObject = Clipboard.GetDataObject() ?? new DataObject();
             if (!_IDataObject.GetDataPresent(DataFormats.FileDrop))
             {
                 return;
@@ -991,7 +991,7 @@ namespace prinoDor.Music
                 this.myGridViewMenu.radMenuCut.Enabled = true;
                 this.myGridViewMenu.radMenuRename.Enabled = true;
             }
-            IDataObject data = Clipboard.GetDataObject();
+            IDataObject data = Clipboard.GetDataObject() ?? new DataObject();
             if (!data.GetDataPresent(DataFormats.FileDrop))
             {
                 this.myGridViewMenu.radMenuPaste.Enabled = false;

@@ -815,7 +815,7 @@ namespace prinoDor.Music
 
 		private void radMenuPaste_Click(object sender, EventArgs e)
 		{
-			IDataObject dataObject = Clipboard.GetDataObject();
+			IDataObject dataObject = Clipboard.GetDataObject() ?? new DataObject();
 			if (!dataObject.GetDataPresent(DataFormats.FileDrop))
 			{
 				return;
@@ -938,7 +938,7 @@ namespace prinoDor.Music
 				myGridViewMenu.radMenuCut.Enabled = true;
 				myGridViewMenu.radMenuRename.Enabled = true;
 			}
-			IDataObject dataObject = Clipboard.GetDataObject();
+			IDataObject dataObject = Clipboard.GetDataObject() ?? new DataObject();
 			if (!dataObject.GetDataPresent(DataFormats.FileDrop))
 			{
 				myGridViewMenu.radMenuPaste.Enabled = false;

@@ -714,7 +714,7 @@ namespace prinoDor.Albums
                 this.myGridViewMenu.radMenuRename.Enabled = true;
             }
 
-            IDataObject iData = Clipboard.GetDataObject();
+            IDataObject iData = Clipboard.GetDataObject() ?? new DataObject();
 
             if (!iData.GetDataPresent(DataFormats.FileDrop))
             {
@@ -802,7 +802,7 @@ namespace prinoDor.Albums
         public void radMenuPaste_Click(object sender, EventArgs e)
         {
             string strDestinationFullPath = string.Empty;
-            IDataObject iData = Clipboard.GetDataObject();
+            IDataObject iData = Clipboard.GetDataObject() ?? new DataObject();
             if (!iData.GetDataPresent(DataFormats.FileDrop))
                 return;
 
@@ -1512,7 +1512,7 @@ namespace prinoDor.Albums
 
             string NewFileFullPath = Path.GetDirectoryName(e.OldFileFullPath.TrimEnd('\\')) + "\\" + fileName;
             TreeListViewItem findlvItem = (TreeListViewItem)SystemInfo.htTableTreeListViewItem[NewFileFullPath];
-            if ((FileTreeListView.SelectedItems != null && FileTreeListView.SelectedItems[_FileManager.FilePathList.Count - 1] != null) && findlvItem != null)
+            if ((FileTreeListView.SelectedItems != null && _FileManager.FilePathList.Count > 0 && FileTreeListView.SelectedItems.Count >= _FileManager.FilePathList.Count) && findlvItem != null)
             {
                 TreeListViewItem lvItem = FileTreeListView.SelectedItems[_FileManager.FilePathList.Count - 1];
                 lvItem.Remove();

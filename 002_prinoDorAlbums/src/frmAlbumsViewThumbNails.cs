@@ -1001,7 +1001,7 @@ namespace prinoDor.Albums
         private void radMenuPaste_Click(object sender, EventArgs e)
         {
             string fullpath = string.Empty;
-            IDataObject iData = Clipboard.GetDataObject();
+            IDataObject iData = Clipboard.GetDataObject() ?? new DataObject();
             if (iData.GetDataPresent(DataFormats.FileDrop))
             {
                 MemoryStream dropEffects = (MemoryStream)iData.GetData("Preferred DropEffect", true);
@@ -1187,7 +1187,7 @@ namespace prinoDor.Albums
                 myGridViewMenu.radMenuRename.Enabled = true;
             }
 
-            IDataObject iData = Clipboard.GetDataObject();
+            IDataObject iData = Clipboard.GetDataObject() ?? new DataObject();
             if (!(iData.GetDataPresent(DataFormats.FileDrop)))
             {//剪切板为空时
                 myGridViewMenu.radMenuPaste.Enabled = false;
@@ -1418,7 +1418,7 @@ namespace prinoDor.Albums
             }
             string newFilePath = Path.GetDirectoryName(e.OldFileFullPath.TrimEnd('\\')) + "\\" + newFileName;
             ListViewItem lvitem = SystemInfo.htTableListViewItem[Path.GetFullPath(newFilePath).TrimEnd('\\')] as ListViewItem;
-            if ((filelistView.SelectedItems != null) && (filelistView.SelectedItems[_FileManager.FilePathList.Count - 1] != null) && (lvitem != null))
+            if ((filelistView.SelectedItems != null) && (_FileManager.FilePathList.Count > 0 && filelistView.SelectedItems.Count >= _FileManager.FilePathList.Count) && (lvitem != null))
             {
                 e.LEEventArgs.CancelEdit = true;
                 ListViewItem Lvitemp = filelistView.SelectedItems[_FileManager.FilePathList.Count - 1];

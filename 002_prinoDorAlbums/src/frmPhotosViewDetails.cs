@@ -1126,7 +1126,7 @@ namespace prinoDor.Albums
         public void radMenuPaste_Click(object sender, EventArgs e)
         {
             string toPath = string.Empty;
-            IDataObject data = Clipboard.GetDataObject();
+            IDataObject data = Clipboard.GetDataObject() ?? new DataObject();
             if (!data.GetDataPresent(DataFormats.FileDrop))
                 return;
 
@@ -1475,7 +1475,7 @@ namespace prinoDor.Albums
             TreeListViewItem lvOldItem = SystemInfo.htTableTreeListViewItem[newpath] as TreeListViewItem;
             if(FileTreeListView.SelectedItems != null)
             {
-                if (FileTreeListView.SelectedItems[_FileManager.FilePathList.Count - 1] != null)
+                if (_FileManager.FilePathList.Count > 0 && FileTreeListView.SelectedItems.Count >= _FileManager.FilePathList.Count)
                 {
                     if (lvOldItem != null)
                     {
@@ -1512,7 +1512,7 @@ namespace prinoDor.Albums
                 myGridViewMenu.radMenuCut.Enabled = true;
                 myGridViewMenu.radMenuRename.Enabled = true;
             }
-            IDataObject data = Clipboard.GetDataObject();
+            IDataObject data = Clipboard.GetDataObject() ?? new DataObject();
             if (!data.GetDataPresent(DataFormats.FileDrop))
             {
                 myGridViewMenu.radMenuPaste.Enabled = false;

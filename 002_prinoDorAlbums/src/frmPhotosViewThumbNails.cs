@@ -1062,7 +1062,7 @@ namespace prinoDor.Albums
         private void radMenuPaste_Click(object sender, EventArgs e)
         {
 
-            IDataObject iData = Clipboard.GetDataObject();
+            IDataObject iData = Clipboard.GetDataObject() ?? new DataObject();
             if (iData.GetDataPresent(DataFormats.FileDrop))
             {
 
@@ -1218,7 +1218,7 @@ namespace prinoDor.Albums
             }
 
             //Paste
-            IDataObject iData = Clipboard.GetDataObject();
+            IDataObject iData = Clipboard.GetDataObject() ?? new DataObject();
             if (iData.GetDataPresent(DataFormats.FileDrop))
             {
                     //if they have access to selected directory than paste option is available
@@ -1415,7 +1415,7 @@ namespace prinoDor.Albums
 
             //判断命名是否存在
             ListViewItem NewItem = SystemInfo.htTableListViewItem[path] as ListViewItem;
-            if (this.filelistView.SelectedItems != null && this.filelistView.SelectedItems[this._FileManager.FilePathList.Count - 1] != null && NewItem != null)
+            if (this.filelistView.SelectedItems != null && this._FileManager.FilePathList.Count > 0 && this.filelistView.SelectedItems.Count >= this._FileManager.FilePathList.Count && NewItem != null)
             {
                 e.LEEventArgs.CancelEdit = true;
                 ListViewItem lvi = this.filelistView.SelectedItems[this._FileManager.FilePathList.Count - 1];

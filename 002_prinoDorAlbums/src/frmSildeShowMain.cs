@@ -5,7 +5,8 @@
  * picture. After that, timer ticks and the Forward methods all read the shared
  * PhotoAlbumViewerElement.hashPath, move _index with wrap-around and hand a path to
  * AddSiglePicture. AddSiglePicture decodes the file, scales it and records it as the current path.
- * SizeChang and NowPhoto redraw that same path whenever the window or the picture changes.
+ * SizeChang redraws that same path whenever the window changes; NowPhoto shows the picture the
+ * full-screen slideshow hands back.
  */
 using System;
 using System.Collections;
@@ -568,40 +569,7 @@ namespace prinoDor.Albums
                 // Reloads the current path from disk and fits it again to the box's new size; any
                 // failure keeps the current image.
                 fs  = new FileStream(_Filepath, FileMode.Open, FileAccess.Read);
-                Image img = System.Drawing.Image.FromStream(fs, true, false);
-
-                float newHeight = this.picbackimage.Height;
-                float newWidth = this.picbackimage.Width;
-                float oldHeight = img.Height;
-                float oldWidth = img.Width;
-
-                //当图片的宽度大于显示图片控件的宽度时
-                float widthPercent = newHeight / oldHeight;
-                float heightPercent = newWidth / oldWidth;
-                double expHeight = 0;
-                double expWidth = 0;
-
-                if (widthPercent > heightPercent)
-                {
-                    expHeight = Convert.ToInt32(oldHeight * heightPercent);
-                    expWidth = Convert.ToInt32(oldWidth * heightPercent);
-                }
-                else
-                {
-                    expHeight = Convert.ToInt32(oldHeight * widthPercent);
-                    expWidth = Convert.ToInt32(oldWidth * widthPercent);
-                }
-
-                Bitmap bmp = new Bitmap((int)expWidth, (int)expHeight);
-
-                Graphics g = Graphics.FromImage(bmp);
-                g.InterpolationMode = System.Drawing.Drawing2D.InterpolationMode.High;
-                g.SmoothingMode = System.Drawing.Drawing2D.SmoothingMode.HighQuality;
-                g.DrawImage(img, new Rectangle(0, 0, (int)expWidth, (int)expHeight),
-                           new Rectangle(0, 0, img.Width, img.Height), GraphicsUnit.Pixel);
-                g.Dispose();
-
-                this.picbackimage.Image = bmp;
+                FitPicture(System.Drawing.Image.FromStream(fs, true, false));
             }
             catch
             { }
@@ -613,6 +581,45 @@ namespace prinoDor.Albums
         }
 
         /// <summary>
+        /// Shows the picture scaled to fit the box.
+        /// </summary>
+        private void FitPicture(Image img)
+        {
+            float newHeight = this.picbackimage.Height;
+            float newWidth = this.picbackimage.Width;
+            float oldHeight = img.Height;
+            float oldWidth = img.Width;
+
+            //当图片的宽度大于显示图片控件的宽度时
+            float widthPercent = newHeight / oldHeight;
+            float heightPercent = newWidth / oldWidth;
+            double expHeight = 0;
+            double expWidth = 0;
+
+            if (widthPercent > heightPercent)
+            {
+                expHeight = Convert.ToInt32(oldHeight * heightPercent);
+                expWidth = Convert.ToInt32(oldWidth * heightPercent);
+            }
+            else
+            {
+                expHeight = Convert.ToInt32(oldHeight * widthPercent);
+                expWidth = Convert.ToInt32(oldWidth * widthPercent);
+            }
+
+            Bitmap bmp = new Bitmap((int)expWidth, (int)expHeight);
+
+            Graphics g = Graphics.FromImage(bmp);
+            g.InterpolationMode = System.Drawing.Drawing2D.InterpolationMode.High;
+            g.SmoothingMode = System.Drawing.Drawing2D.SmoothingMode.HighQuality;
+            g.DrawImage(img, new Rectangle(0, 0, (int)expWidth, (int)expHeight),
+                       new Rectangle(0, 0, img.Width, img.Height), GraphicsUnit.Pixel);
+            g.Dispose();
+
+            this.picbackimage.Image = bmp;
+        }
+
+        /// <summary>
         /// 代理窗体
         /// </summary>
         /// <param name="bitmap"></param>
@@ -620,11 +627,12 @@ namespace prinoDor.Albums
 
         private void NowPhoto(Bitmap bitmap)
         {
-            this.picbackimage.Image = bitmap;
-
-            // The bitmap pushed through ChangeNowPhoto stays on screen only if reloading _Filepath
-            // fails.
-            SizeChang();
+            try
+            {
+                FitPicture(bitmap);
+            }
+            catch
+            { }
         }
     }
 }

@@ -855,7 +855,7 @@ namespace prinoDor.Video
             }
 
 
-            IDataObject idata = Clipboard.GetDataObject();
+            IDataObject idata = Clipboard.GetDataObject() ?? new DataObject();
             if (idata.GetDataPresent(DataFormats.FileDrop))
             {
 
@@ -950,7 +950,7 @@ namespace prinoDor.Video
         public void radMenuPaste_Click(object sender, EventArgs e)
         {
             string flag = string.Empty;
-            IDataObject idata = Clipboard.GetDataObject();
+            IDataObject idata = Clipboard.GetDataObject() ?? new DataObject();
             if (!idata.GetDataPresent(DataFormats.FileDrop))
             {
                 return;
@@ -1361,7 +1361,7 @@ namespace prinoDor.Video
             strFullPath = Path.GetDirectoryName(e.OldFileFullPath.TrimEnd(new char[] { '\\' })) + "\\" + name;
             TreeListViewItem item = SystemInfo.htTableTreeListViewItem[strFullPath] as TreeListViewItem;
 
-            if (FileTreeListView.SelectedItems != null && FileTreeListView.SelectedItems[_FileManager.FilePathList.Count - 1] != null && item != null)
+            if (FileTreeListView.SelectedItems != null && _FileManager.FilePathList.Count > 0 && FileTreeListView.SelectedItems.Count >= _FileManager.FilePathList.Count && item != null)
             {
                 TreeListViewItem oldItem = FileTreeListView.SelectedItems[_FileManager.FilePathList.Count - 1];
                 oldItem.Remove();

@@ -822,7 +822,7 @@ namespace prinoDor.Video
             string NewName = IOPath.GetDirectoryName(e.OldFileFullPath.TrimEnd('\\')) + "\\" + filename;
 
             ListViewItem lvia = SystemInfo.htTableListViewItem[System.IO.Path.GetFullPath(NewName).TrimEnd('\\')] as ListViewItem;
-            if ((this.filelistView.SelectedItems != null) && (this.filelistView.SelectedItems[_FileManager.FilePathList.Count - 1] != null) && lvia != null)
+            if ((this.filelistView.SelectedItems != null) && (_FileManager.FilePathList.Count > 0 && this.filelistView.SelectedItems.Count >= _FileManager.FilePathList.Count) && lvia != null)
             {
                 e.LEEventArgs.CancelEdit = true;
                 ListViewItem lvi = this.filelistView.SelectedItems[_FileManager.FilePathList.Count - 1];
@@ -984,7 +984,7 @@ namespace prinoDor.Video
 
         private void radMenuPaste_Click(object sender, EventArgs e)
         {
-            IDataObject ido = Clipboard.GetDataObject();
+            IDataObject ido = Clipboard.GetDataObject() ?? new DataObject();
             if (!ido.GetDataPresent(DataFormats.FileDrop))
             {
                 return;
@@ -1097,7 +1097,7 @@ namespace prinoDor.Video
             }
 
 
-            IDataObject ido = Clipboard.GetDataObject();
+            IDataObject ido = Clipboard.GetDataObject() ?? new DataObject();
             if (!ido.GetDataPresent(DataFormats.FileDrop))
             {
                 this.myGridViewMenu.radMenuPaste.Enabled = false;

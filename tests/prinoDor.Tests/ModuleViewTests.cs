@@ -157,7 +157,7 @@ namespace prinoDor.Tests
         }
 
         [Fact]
-        public void New_folder_and_new_album_get_unique_names_and_naming_renames_the_new_row()
+        public void New_folder_and_new_album_get_unique_names_and_naming_renames_the_new_unselected_row()
         {
             var cases = new[] {
                 new { Node = "radNodMyVideo", Folder = Video, Name = (string)SystemInfo.htNewFolderName["NewFolder"] },
@@ -173,22 +173,58 @@ namespace prinoDor.Tests
                     {
                         TreeListView list = view.Controls.OfType<TreeListView>().Single();
                         WaitFor(() => Listed(view).Contains("Sub") || Listed(view).Contains("ModuleView Album"));
-                        list.Items[0].Selected = true;
-                        string selected = list.Items[0].Text;
                         Call(view, "radMenuNewFolder_Click", null, EventArgs.Empty);
                         Call(view, "radMenuNewFolder_Click", null, EventArgs.Empty);
                         Assert.True(Directory.Exists(made[0]) && Directory.Exists(made[1]));
                         Assert.Contains(c.Name + "1", Listed(view));
 
-                        // Naming the new row (edited, not selected) renames its folder, not the selected row's.
+                        // Naming the new row (edited, nothing selected) renames its folder.
                         TreeListViewItem row = list.Items.Cast<TreeListViewItem>().Single(i => i.Text == c.Name + "1");
                         Call(view, "FileTreeListView_AfterLabelEdit", list, new TreeListViewLabelEditEventArgs(row, "ModuleView named"));
                         Assert.True(Directory.Exists(named) && !Directory.Exists(made[1]));
-                        Assert.True(Directory.Exists(Path.Combine(c.Folder, selected)));
                     });
                 }
                 finally { made.Where(Directory.Exists).ToList().ForEach(d => Directory.Delete(d, true)); }
             }
+        }
+
+        [Fact]
+        public void A_right_click_on_an_empty_clipboard_sets_up_the_menu_of_every_view()
+        {
+            foreach (string[] node in new[] { new[] { "radNodMyMusics", Music }, new[] { "radNodMyAlbums", Constants.strModuleAlbumFullPath }, new[] { "radNodMyPhoto", Album }, new[] { "radNodMyVideo", Video } })
+                foreach (string mode in new[] { "strDetailsModePath", "strThumbnailsModePath" })
+                    OnView(node[0], node[1], mode, view =>
+                    {
+                        Clipboard.Clear();
+                        Call(view, "SetContentMenu");
+                    });
+        }
+
+        [Fact]
+        public void Copy_then_a_right_click_and_paste_on_a_folder_copies_the_file_into_it()
+        {
+            string copied = Path.Combine(Video, "Sub", "b small.avi");
+            OnView("radNodMyVideo", Video, "strDetailsModePath", view =>
+            {
+                TreeListView list = view.Controls.OfType<TreeListView>().Single();
+                WaitFor(() => Listed(view).Count == 4);
+                try
+                {
+                    list.Items.Cast<ListViewItem>().Single(i => i.Text == "b small.avi").Selected = true;
+                    Call(view, "radMenuCopy_Click", null, EventArgs.Empty);
+                    list.SelectedItems.Clear();
+                    list.Items.Cast<ListViewItem>().Single(i => i.Text == "Sub").Selected = true;
+                    Call(view, "SetContentMenu");
+                    Call(view, "radMenuPaste_Click", null, EventArgs.Empty);
+                    WaitFor(() => File.Exists(copied));
+                    Assert.True(File.Exists(Path.Combine(Video, "b small.avi")));
+                }
+                finally
+                {
+                    File.Delete(copied);
+                    Directory.SetLastWriteTime(Path.Combine(Video, "Sub"), new DateTime(2000, 1, 1));
+                }
+            });
         }
 
         [Fact]

@@ -86,7 +86,7 @@ namespace prinoDor.Tests
         }
 
         [Fact]
-        public void Deleting_the_playing_track_from_the_view_stops_it_and_Next_plays_from_the_order_left()
+        public void Deleting_the_playing_track_from_the_view_stops_it_shows_nothing_playing_and_Next_plays_from_the_order_left()
         {
             string gone = Path.Combine(Music, "pl gone.mp3");
             File.WriteAllBytes(gone, Frames(0x10, 104, 2300));
@@ -97,6 +97,8 @@ namespace prinoDor.Tests
                 form.CurrentView.GetType().GetMethod("radMenuDelete_Click").Invoke(form.CurrentView, new object[] { null, EventArgs.Empty });
                 Assert.False(File.Exists(gone));
                 Assert.Equal(WMPLib.WMPPlayState.wmppsStopped, form.mediaPlayer.playState);
+                Assert.Equal("", ((Label)typeof(frmMain).GetField("lblPlaying", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(form)).Text);
+                Assert.DoesNotContain(Rows(form), r => r.Selected);
                 Assert.Equal(3, SystemInfo.infoHashlist.Count);
                 form.btnNext.PerformClick();
                 Assert.True(Playing(form, SystemInfo.MusicIndex));
@@ -135,11 +137,13 @@ namespace prinoDor.Tests
         }
 
         [Fact]
-        public void Max_opens_the_full_screen_slideshow_modally()
+        public void Max_opens_the_full_screen_slideshow_modally_and_the_preview_keeps_its_last_picture()
         {
             OnMainWindow(form =>
             {
                 OpenAlbums(form, true);
+                // The full-screen show moves on to a picture (pa1 2:1, pa3 6:1) other than the preview's.
+                int last = frmSildeShowMainPath().EndsWith("pa3.png") ? 1 : 3;
                 Form shown = null;
                 Image picture = null;
                 System.Windows.Forms.Timer close = new System.Windows.Forms.Timer { Interval = 500 };
@@ -148,6 +152,7 @@ namespace prinoDor.Tests
                     shown = Application.OpenForms.Cast<Form>().FirstOrDefault(f => f.GetType().Name == "frmSildeShowMain1");
                     if (shown == null)
                         return;
+                    shown.GetType().GetMethod("AddSiglePicture").Invoke(shown, new object[] { Path.Combine(Album, "pa" + last + ".png") });
                     picture = shown.BackgroundImage;
                     shown.Close();
                 };
@@ -156,6 +161,8 @@ namespace prinoDor.Tests
                 close.Stop();
                 Assert.NotNull(picture);
                 Assert.False(shown.Visible);
+                Image preview = form.slideShowPreview.Controls.OfType<PictureBox>().Single().Image;
+                Assert.InRange(preview.Width / (double)preview.Height, last * 2 - 0.5, last * 2 + 0.5);
             });
         }
 

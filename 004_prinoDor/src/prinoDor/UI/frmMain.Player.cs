@@ -1,6 +1,7 @@
 using System;
 using System.Drawing;
 using System.IO;
+using System.Linq;
 using System.Reflection;
 using System.Windows.Forms;
 using AxWMPLib;
@@ -76,11 +77,18 @@ namespace prinoDor
             Call(CurrentView, "MusicIndex_click", null, EventArgs.Empty);
         }
 
-        /// <summary>A view deleted music files and rebuilt the play order; a deleted track that is playing stops.</summary>
+        /// <summary>
+        /// A view deleted music files and rebuilt the play order; a deleted track that is playing stops
+        /// and nothing shows as playing (the rebuilt order lacks it, so the view highlighted its first row).
+        /// </summary>
         private void MusicDeleted()
         {
-            if (!FileManager.FileExists(mediaPlayer.URL))
-                Run(mp3Player, "Stop");
+            if (FileManager.FileExists(mediaPlayer.URL))
+                return;
+            Run(mp3Player, "Stop");
+            lblPlaying.Text = "";
+            foreach (ListView list in CurrentView.Controls.OfType<ListView>())
+                list.SelectedItems.Clear();
         }
 
         partial void OnViewOpened(Form view)
@@ -124,6 +132,9 @@ namespace prinoDor
             slideShowPreview.Dock = DockStyle.Top;
             pnlRight.Controls.Add(slideShowPreview);
             slideShowPreview.Show();
+            // Showing the preview takes the keyboard; the view's list that was clicked gets it back.
+            if (CurrentView.ActiveControl != null)
+                CurrentView.ActiveControl.Focus();
         }
 
         partial void OnViewClosing(Form view)

@@ -383,6 +383,7 @@ namespace prinoDor.prinoDorBLL
             var moveEffect = new MemoryStream(4);
             byte[] bytes = new byte[] { 5, 0, 0, 0 };
             moveEffect.Write(bytes, 0, bytes.Length);
+            moveEffect.Position = 0;
             d.SetData("Preferred DropEffect", moveEffect);
             Clipboard.SetDataObject(d);
         }
@@ -404,6 +405,7 @@ namespace prinoDor.prinoDorBLL
             var moveEffect = new MemoryStream(4);
             byte[] bytes = new byte[] { 2, 0, 0, 0 };
             moveEffect.Write(bytes, 0, bytes.Length);
+            moveEffect.Position = 0;
             d.SetData("Preferred DropEffect", moveEffect);
             Clipboard.SetDataObject(d);
         }
@@ -586,7 +588,7 @@ namespace prinoDor.prinoDorBLL
             try
             {
                 //Get the compentent of data
-                IDataObject file = Clipboard.GetDataObject();
+                IDataObject file = Clipboard.GetDataObject() ?? new DataObject();
                 if (!file.GetDataPresent(DataFormats.FileDrop))
                 {
                     return false;
@@ -686,7 +688,7 @@ namespace prinoDor.prinoDorBLL
         public bool PasteFiles(string fullpath, List<string> ExtensionNameList, List<string> AllFileList)
         {
             //Get the data in the Clipboard
-            IDataObject file = Clipboard.GetDataObject();
+            IDataObject file = Clipboard.GetDataObject() ?? new DataObject();
             if (!file.GetDataPresent(DataFormats.FileDrop))
             {
                 return false;
