@@ -12,6 +12,7 @@ using prinoDor.prinoDorBLL;
 using prinoDor.Utility;
 using Telerik.WinControls.UI;
 using Xunit;
+using static prinoDor.Tests.TestHelper;
 
 namespace prinoDor.Tests
 {
@@ -33,7 +34,7 @@ namespace prinoDor.Tests
 
         public BusinessTests()
         {
-            SystemInfo.Init();
+            Start();
             SystemInfo.ShowMessage = (text, buttons) => { messages.Add(text); return answer; };
             Directory.CreateDirectory(dir);
             made.Add(dir);
@@ -60,13 +61,6 @@ namespace prinoDor.Tests
             Directory.CreateDirectory(Path.GetDirectoryName(path));
             File.WriteAllBytes(path, new byte[size]);
             return path;
-        }
-
-        static void WaitFor(Func<bool> done)
-        {
-            for (int i = 0; i < 200 && !done(); i++)
-                Thread.Sleep(50);
-            Assert.True(done());
         }
 
         [Fact]
@@ -381,9 +375,31 @@ namespace prinoDor.Tests
                 new FileManager().GetAllFilesByKeyWordFromDirectory(folder, "s", found, new List<string> { ".txt" });
                 lvm.AddSearchItems(found);
                 Assert.Equal(new[] { "s.txt" }, view.Items.Cast<ListViewItem>().Select(i => i.Text));
-                Assert.Equal(Path.Combine(folder, "sub", "s.txt"), ((TreeViewFolderData)lvm.FindItemByParentPath(Path.Combine(folder, "sub")).Single().Tag).FullPath);
-                Assert.Empty(lvm.FindItemByParentPath(Path.Combine(folder, "other")));
             }
+        }
+
+        [Fact]
+        public void The_rows_under_a_folder_are_its_own_and_not_those_of_a_folder_whose_name_starts_alike()
+        {
+            string album = Path.Combine(dir, "Album1");
+            Touch(Path.Combine(album, "a.png"));
+            Touch(Path.Combine(dir, "Album10", "b.png"));
+            using (Form form = new Form())
+            {
+                ListViewManager lvm = new ListViewManager(new ListView { LargeImageList = new ImageList() }, form);
+                List<DirectorySource> found = new List<DirectorySource>();
+                new FileManager().GetAllFilesByKeyWordFromDirectory(dir, "", found, new List<string> { ".png" });
+                lvm.AddSearchItems(found);
+                Assert.Equal(new[] { Path.Combine(album, "a.png") }, lvm.FindItemByParentPath(album).Select(i => ((TreeViewFolderData)i.Tag).FullPath));
+            }
+        }
+
+        [Fact]
+        public void The_parents_of_a_folder_below_a_root_are_listed_once_each_from_the_top()
+        {
+            string deep = Dir("docs", "deep");
+            Assert.Equal(new[] { Path.Combine(dir, "docs"), deep }, FileManager.GetAllParentFullPath(dir, deep));
+            Assert.Equal(new[] { dir }, FileManager.GetAllParentFullPath(dir, dir));
         }
     }
 }

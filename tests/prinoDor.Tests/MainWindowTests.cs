@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Diagnostics;
 using System.IO;
 using System.Linq;
 using System.Reflection;
@@ -12,6 +13,7 @@ using prinoDor.prinoDorBLL;
 using prinoDor.Utility;
 using Telerik.WinControls.UI;
 using Xunit;
+using static prinoDor.Tests.TestHelper;
 
 namespace prinoDor.Tests
 {
@@ -31,10 +33,8 @@ namespace prinoDor.Tests
             Directory.CreateDirectory(Music);
             Directory.CreateDirectory(Album);
             Directory.CreateDirectory(Path.Combine(Video, "Sub"));
-            // MPEG audio frames (128 kbit/s, 44.1 kHz), so the music views take it for an mp3.
-            File.WriteAllBytes(Path.Combine(Music, "mw song.mp3"), Enumerable.Repeat(new byte[] { 0xFF, 0xFB, 0x90, 0x00 }.Concat(new byte[413]), 10).SelectMany(b => b).ToArray());
-            using (System.Drawing.Bitmap picture = new System.Drawing.Bitmap(8, 8))
-                picture.Save(Path.Combine(Album, "mw pic.png"), System.Drawing.Imaging.ImageFormat.Png);
+            File.WriteAllBytes(Path.Combine(Music, "mw song.mp3"), Mp3());
+            Picture(Path.Combine(Album, "mw pic.png"));
             File.WriteAllBytes(Path.Combine(Video, "mw clip.avi"), new byte[100]);
         }
 
@@ -163,6 +163,55 @@ namespace prinoDor.Tests
         }
 
         [Fact]
+        public void A_double_click_on_a_picture_hands_it_to_the_desktop_opener()
+        {
+            string picture = Path.Combine(Album, "mw pic.png");
+            WithOpener(opened => OnMainWindow(form =>
+            {
+                Open(form, "radNodMyAlbums", Constants.strModuleAlbumFullPath);
+                DoubleClick(form, Album);
+                WaitFor(() => At(form, Album));
+                DoubleClick(form, picture);
+                WaitFor(() => opened().Contains(picture));
+            }));
+        }
+
+        [Fact]
+        public void A_system_navigation_item_shows_its_module_and_home_opens_its_folder()
+        {
+            WithOpener(opened => OnMainWindow(form =>
+            {
+                ListView bar = (ListView)typeof(frmMain).GetField("lvNavigation", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(form);
+                foreach (string item in new[] { "Video", "Home" })
+                {
+                    bar.Items.Cast<ListViewItem>().Single(i => i.Text == item).Selected = true;
+                    typeof(ListView).GetMethod("OnItemActivate", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(bar, new object[] { EventArgs.Empty });
+                }
+                WaitFor(() => Opened(form, "prinoDor.Video.frmVideoViewDetails") && opened().Contains(Constants.strModuleHomeFullPath));
+            }));
+        }
+
+        /// <summary>Runs <paramref name="test"/> from the program's folder (as the README starts it) with a logging
+        /// xdg-open first on PATH; the test reads the lines it logged.</summary>
+        static void WithOpener(Action<Func<string[]>> test)
+        {
+            string bin = Path.Combine(Path.GetTempPath(), "opener_" + Guid.NewGuid().ToString("N")), log = Path.Combine(bin, "log");
+            Directory.CreateDirectory(bin);
+            File.WriteAllText(Path.Combine(bin, "xdg-open"), "#!/bin/sh\necho \"$@\" >> '" + log + "'\n");
+            Process.Start("chmod", "+x " + Path.Combine(bin, "xdg-open")).WaitForExit();
+            string path = Environment.GetEnvironmentVariable("PATH"), folder = Environment.CurrentDirectory;
+            Environment.SetEnvironmentVariable("PATH", bin + ":" + path);
+            Environment.CurrentDirectory = Constants.strApplicationStartupPath;
+            try { test(() => File.Exists(log) ? File.ReadAllLines(log) : new string[0]); }
+            finally
+            {
+                Environment.SetEnvironmentVariable("PATH", path);
+                Environment.CurrentDirectory = folder;
+                Directory.Delete(bin, true);
+            }
+        }
+
+        [Fact]
         public void A_second_start_is_refused_while_one_runs()
         {
             // This process holds the program's instance lock (or another running prinoDor does).
@@ -171,60 +220,6 @@ namespace prinoDor.Tests
             start.SetApartmentState(ApartmentState.STA);
             start.Start();
             Assert.True(start.Join(TimeSpan.FromSeconds(20)), "Program.Main went on to open a main window");
-        }
-
-        static void OnMainWindow(Action<frmMain> test)
-        {
-            ExceptionDispatchInfo error = null;
-            List<string> messages = new List<string>();
-            Func<string, MessageBoxButtons, DialogResult> showMessage = SystemInfo.ShowMessage;
-            // No message box: an error box fails the test, a question (delete playlist) is answered Yes.
-            SystemInfo.ShowMessage = delegate (string text, MessageBoxButtons buttons)
-            {
-                if (buttons == MessageBoxButtons.OK)
-                    messages.Add(text + Environment.StackTrace);
-                return DialogResult.Yes;
-            };
-            Thread ui = new Thread(() =>
-            {
-                try
-                {
-                    SystemInfo.Init();
-                    using (frmMain form = new frmMain())
-                    {
-                        form.Show();
-                        WaitFor(() => form.CurrentAttach.FolderFullPath != null && form.CurrentView.Visible);
-                        test(form);
-                        form.Close();
-                    }
-                }
-                catch (Exception e) { error = ExceptionDispatchInfo.Capture(e); }
-            });
-            ui.SetApartmentState(ApartmentState.STA);
-            ui.Start();
-            ui.Join();
-            SystemInfo.ShowMessage = showMessage;
-            if (error != null)
-                error.Throw();
-            Assert.True(messages.Count == 0, string.Join("\n", messages));
-        }
-
-        static void WaitFor(Func<bool> done)
-        {
-            DateTime end = DateTime.Now.AddSeconds(20);
-            while (!done())
-            {
-                Assert.True(DateTime.Now < end, "timed out");
-                Application.DoEvents();
-                Thread.Sleep(20);
-            }
-        }
-
-        static IEnumerable<string> Modules()
-        {
-            XmlDocument doc = new XmlDocument();
-            doc.Load(Constants.strTreeManagerFullPath);
-            return doc.SelectNodes("/Tree/TreeMannger/FirstLevelNode").Cast<XmlNode>().Select(n => n.Attributes["Name"].Value).ToList();
         }
 
         static List<string> PlayLists()

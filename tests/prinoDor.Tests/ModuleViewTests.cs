@@ -14,6 +14,7 @@ using prinoDor.prinoDorBLL;
 using prinoDor.Utility;
 using Telerik.WinControls.UI;
 using Xunit;
+using static prinoDor.Tests.TestHelper;
 
 namespace prinoDor.Tests
 {
@@ -30,14 +31,14 @@ namespace prinoDor.Tests
 
         static ModuleViewTests()
         {
-            SystemInfo.Init();
+            Start();
             Directory.CreateDirectory(Path.Combine(Music, "Sub"));
             File.WriteAllBytes(Path.Combine(Music, "mv one.mp3"), Mp3("Zed Artist"));
             File.WriteAllBytes(Path.Combine(Music, "Sub", "mv two.mp3"), Mp3("Other"));
             File.WriteAllText(Path.Combine(Music, "mv notes.txt"), "not music");
             Directory.CreateDirectory(Path.Combine(Album, "Sub"));
-            Picture(Path.Combine(Album, "mv pic.png"), 2004);
-            Picture(Path.Combine(Album, "Sub", "mv deep.png"), 2005);
+            Picture(Path.Combine(Album, "mv pic.png"), year: 2004);
+            Picture(Path.Combine(Album, "Sub", "mv deep.png"), year: 2005);
             File.WriteAllText(Path.Combine(Album, "mv notes.txt"), "not a photo");
             Directory.CreateDirectory(Path.Combine(Video, "Sub"));
             // Name, size and date orders all differ: size small < mid < big, date big < mid < small.
@@ -253,15 +254,14 @@ namespace prinoDor.Tests
         /// (null: the node's own folder) as NavigationManager does, then runs <paramref name="test"/> on the UI thread.</summary>
         static void OnView(string node, string folder, string mode, Action<Form> test)
         {
-            ExceptionDispatchInfo error = null;
-            Thread ui = new Thread(() =>
+            Func<string, MessageBoxButtons, DialogResult> showMessage = SystemInfo.ShowMessage;
+            List<string> messages = new List<string>();
+            SystemInfo.ShowMessage = (text, buttons) => { messages.Add(text); return DialogResult.Yes; };
+            try
             {
-                Func<string, MessageBoxButtons, DialogResult> showMessage = SystemInfo.ShowMessage;
-                List<string> messages = new List<string>();
-                SystemInfo.ShowMessage = (text, buttons) => { messages.Add(text); return DialogResult.Yes; };
-                try
+                OnUiThread(() =>
                 {
-                    SystemInfo.Init();
+                    Start();
                     RadTreeView tree = new RadTreeView { Dock = DockStyle.Left };
                     RadTreeNode found = null;
                     foreach (string module in Modules())
@@ -291,34 +291,10 @@ namespace prinoDor.Tests
                         test(view);
                         view.Close();
                     }
-                    Assert.Empty(messages);
-                }
-                catch (Exception e) { error = ExceptionDispatchInfo.Capture(e); }
-                finally { SystemInfo.ShowMessage = showMessage; }
-            });
-            ui.SetApartmentState(ApartmentState.STA);
-            ui.Start();
-            ui.Join();
-            if (error != null)
-                error.Throw();
-        }
-
-        static IEnumerable<string> Modules()
-        {
-            XmlDocument doc = new XmlDocument();
-            doc.Load(Constants.strTreeManagerFullPath);
-            return doc.SelectNodes("/Tree/TreeMannger/FirstLevelNode").Cast<XmlNode>().Select(n => n.Attributes["Name"].Value).ToList();
-        }
-
-        static void WaitFor(Func<bool> done)
-        {
-            DateTime end = DateTime.Now.AddSeconds(20);
-            while (!done())
-            {
-                Assert.True(DateTime.Now < end, "timed out");
-                Application.DoEvents();
-                Thread.Sleep(20);
+                });
             }
+            finally { SystemInfo.ShowMessage = showMessage; }
+            Assert.Empty(messages);
         }
 
         static IEnumerable<ListView> Lists(Control control)
@@ -349,23 +325,6 @@ namespace prinoDor.Tests
         static void Call(Form view, string method, params object[] args)
         {
             view.GetType().GetMethod(method, BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.Instance).Invoke(view, args);
-        }
-
-        /// <summary>MPEG audio frames (128 kbit/s, 44.1 kHz) and an ID3v1 tag naming the artist.</summary>
-        static byte[] Mp3(string artist)
-        {
-            byte[] frames = Enumerable.Repeat(new byte[] { 0xFF, 0xFB, 0x90, 0x00 }.Concat(new byte[413]), 10).SelectMany(b => b).ToArray();
-            byte[] tag = new byte[128];
-            Encoding.ASCII.GetBytes("TAG").CopyTo(tag, 0);
-            Encoding.ASCII.GetBytes(artist).CopyTo(tag, 33);
-            return frames.Concat(tag).ToArray();
-        }
-
-        static void Picture(string path, int year)
-        {
-            using (System.Drawing.Bitmap picture = new System.Drawing.Bitmap(8, 8))
-                picture.Save(path, System.Drawing.Imaging.ImageFormat.Png);
-            File.SetLastWriteTime(path, new DateTime(year, 1, 1));
         }
 
         static void Clip(string name, int size, int year)

@@ -11,6 +11,7 @@ using prinoDor.Entities;
 using prinoDor.prinoDorBLL;
 using prinoDor.Utility;
 using Xunit;
+using static prinoDor.Tests.TestHelper;
 
 namespace prinoDor.Tests
 {
@@ -27,19 +28,13 @@ namespace prinoDor.Tests
         {
             Directory.CreateDirectory(Music);
             Directory.CreateDirectory(Album);
-            // MPEG audio frames: "pl short" lasts a quarter second at 128 kbit/s, the others a minute at 32 kbit/s.
-            File.WriteAllBytes(Path.Combine(Music, "pl short.mp3"), Frames(0x90, 417, 10));
-            File.WriteAllBytes(Path.Combine(Music, "pl long1.mp3"), Frames(0x10, 104, 2300));
-            File.WriteAllBytes(Path.Combine(Music, "pl long2.mp3"), Frames(0x10, 104, 2300));
+            // "pl short" lasts a quarter second at 128 kbit/s, the others a minute at 32 kbit/s.
+            File.WriteAllBytes(Path.Combine(Music, "pl short.mp3"), Mp3());
+            File.WriteAllBytes(Path.Combine(Music, "pl long1.mp3"), Mp3(null, 0x10, 104, 2300));
+            File.WriteAllBytes(Path.Combine(Music, "pl long2.mp3"), Mp3(null, 0x10, 104, 2300));
             for (int i = 1; i <= 3; i++)
-                using (Bitmap picture = new Bitmap(20 * i, 10))
-                    picture.Save(Path.Combine(Album, "pa" + i + ".png"), System.Drawing.Imaging.ImageFormat.Png);
+                Picture(Path.Combine(Album, "pa" + i + ".png"), 20 * i, 10);
             File.WriteAllText(Path.Combine(Album, "pa2 broken.jpg"), "not a picture");
-        }
-
-        static byte[] Frames(byte rate, int length, int count)
-        {
-            return Enumerable.Repeat(new byte[] { 0xFF, 0xFB, rate, 0x00 }.Concat(new byte[length - 4]), count).SelectMany(b => b).ToArray();
         }
 
         [Fact]
@@ -89,7 +84,7 @@ namespace prinoDor.Tests
         public void Deleting_the_playing_track_from_the_view_stops_it_shows_nothing_playing_and_Next_plays_from_the_order_left()
         {
             string gone = Path.Combine(Music, "pl gone.mp3");
-            File.WriteAllBytes(gone, Frames(0x10, 104, 2300));
+            File.WriteAllBytes(gone, Mp3(null, 0x10, 104, 2300));
             OnMainWindow(form =>
             {
                 OpenMusic(form, 4);
@@ -247,40 +242,5 @@ namespace prinoDor.Tests
             return ((TreeViewFolderData)row.Tag).FullPath;
         }
 
-        static void OnMainWindow(Action<frmMain> test)
-        {
-            ExceptionDispatchInfo error = null;
-            Thread ui = new Thread(() =>
-            {
-                try
-                {
-                    SystemInfo.Init();
-                    using (frmMain form = new frmMain())
-                    {
-                        form.Show();
-                        WaitFor(() => form.CurrentView != null);
-                        test(form);
-                        form.Close();
-                    }
-                }
-                catch (Exception e) { error = ExceptionDispatchInfo.Capture(e); }
-            });
-            ui.SetApartmentState(ApartmentState.STA);
-            ui.Start();
-            ui.Join();
-            if (error != null)
-                error.Throw();
-        }
-
-        static void WaitFor(Func<bool> done, int seconds = 20)
-        {
-            DateTime end = DateTime.Now.AddSeconds(seconds);
-            while (!done())
-            {
-                Assert.True(DateTime.Now < end, "timed out");
-                Application.DoEvents();
-                Thread.Sleep(20);
-            }
-        }
     }
 }

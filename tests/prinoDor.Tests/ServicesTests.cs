@@ -178,12 +178,14 @@ namespace prinoDor.Tests
         }
 
         [Fact]
-        public void Session_downloads_the_dash_banners_it_names()
+        public void Session_downloads_the_dash_banners_it_names_and_deletes_their_zips()
         {
             Zip("dash", 3, "theme/index.htm");
             Client("1.0.0.0").UpdateWhatsNewImage();
             WaitFor(() => File.Exists(Path.Combine(region, lang, "Banner3", "index.htm")) && Attr(Constants.strAdsDownloadPath, DashXPath, "UpdateDashBoardSuccess") == "True"
                 && Attr(Constants.strAdsDownloadPath, DashXPath, "Dashbanner_ids") == "3");
+            // The downloaded zip is deleted once unpacked.
+            WaitFor(() => !File.Exists(Path.GetTempPath() + "3Ads.zip"));
         }
 
         [Fact]

@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Diagnostics;
 using System.Drawing;
 using System.IO;
+using System.Linq;
 using System.Net;
 using System.Security.Cryptography;
 using System.Text;
@@ -67,6 +68,8 @@ namespace prinoDor
                 NavigationItems item = SelectedNavigationItem();
                 if (item != null && item.FunctionType != "System")
                     OpenUrl(item.FullPath);
+                else if (item != null)
+                    OpenModuleFolder(Path.Combine(Constants.strprinoDorRoot, item.StringTag));
             };
             LoadNavigationItems();
 
@@ -128,8 +131,21 @@ namespace prinoDor
             }
             catch (Exception ex)
             {
-                SystemInfo.SysInformation(ex.Message);
+                // Windows' URL opener, as the views fall back to its "Open with".
+                try { Process.Start("rundll32.exe", "url.dll,FileProtocolHandler " + url); }
+                catch (System.ComponentModel.Win32Exception) { SystemInfo.SysInformation(ex.Message); }
             }
+        }
+
+        /// <summary>A system navigation item: its module in the tree, as the tool bar's module button shows it, else its folder opened.</summary>
+        private void OpenModuleFolder(string folder)
+        {
+            string node = TreeManager.GetTreeNodObjAttachByPath(folder).NodeName;
+            ToolStripItem module = node == null ? null : Controls.OfType<ToolStrip>().First().Items[node];
+            if (module != null)
+                module.PerformClick();
+            else
+                OpenUrl(folder);
         }
 
         /// <summary>Shows the next banner page, or hides the banner area when there is none.</summary>

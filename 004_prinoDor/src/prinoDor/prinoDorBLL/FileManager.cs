@@ -784,7 +784,7 @@ namespace prinoDor.prinoDorBLL
                 ShellFileOperation fo = new ShellFileOperation();
                 string[] source_Files = new string[] { FullPath };
                 fo.Operation = ShellFileOperation.FileOperations.FO_DELETE;
-                fo.OwnerWindow = FormHandle.Handle;
+                fo.OwnerWindow = FormHandle == null ? IntPtr.Zero : FormHandle.Handle;
                 fo.SourceFiles = source_Files;
                 bool suc = fo.DoOperation();
                 if (suc)
@@ -1503,6 +1503,7 @@ namespace prinoDor.prinoDorBLL
             List<string> fullpath = new List<string>();
             fullpath.Add(CurrentPath);
             if (RootPath.Equals(CurrentPath)) return fullpath;
+            CurrentPath = Path.GetDirectoryName(CurrentPath);
             while (!RootPath.Equals(CurrentPath) && CurrentPath != null)
             {
                 fullpath.Add(CurrentPath);

@@ -140,7 +140,7 @@ namespace prinoDor.prinoDorBLL
             {
                 TreeViewFolderData tfd = (TreeViewFolderData)li.Tag;
                 string strfullpath = Path.GetFullPath(tfd.FullPath.TrimEnd('\\'));
-                if (strfullpath.IndexOf(Path.GetFullPath(filepath.TrimEnd('\\'))) >= 0)
+                if (strfullpath.StartsWith(Path.GetFullPath(filepath.TrimEnd('\\')) + Path.DirectorySeparatorChar))
                 {
                     vList.Add(li);
                 }
