@@ -51,10 +51,8 @@ namespace prinoDor.Tests
                 form.MainTree.Nodes.Find(list.PlayListName, true).Single().Selected = true;
                 WaitFor(() => form.CurrentAttach.IsBelongPlayList && Rows(form).Count == 2);
                 PlayAndCheck(form, "pl long2.mp3");
-                Func<string, MessageBoxButtons, DialogResult> showMessage = SystemInfo.ShowMessage;
-                SystemInfo.ShowMessage = delegate { return DialogResult.Yes; };
-                try { PlayListManager.DelPlayList(list); }
-                finally { SystemInfo.ShowMessage = showMessage; }
+                // OnMainWindow answers the delete question Yes.
+                PlayListManager.DelPlayList(list);
             });
         }
 
