@@ -1691,7 +1691,7 @@ namespace prinoDor.Albums
 
             string ss = tData.FullPath.Trim();
 
-            FullPathExecute(ss);
+            FullPathExecute(ss, null);
 
         }
 

@@ -1475,7 +1475,7 @@ namespace prinoDor.Albums
            TreeViewFolderData fileinfo = this.filelistView.SelectedItems[0].Tag as TreeViewFolderData;
             if (fileinfo == null)
                 return;
-            OnMyAblumnsClicked(fileinfo.FullPath);
+            FullPathExecute(fileinfo.FullPath);
             
             
             

@@ -149,15 +149,31 @@ namespace prinoDor.Tests
                 Open(form, "radNodMyVideo", Constants.strModuleVideoFullPath);
                 DoubleClick(form, Video);
                 WaitFor(() => At(form, Video) && Listed(form).Contains("mw clip.avi"));
-                string created = Path.Combine(Video, "mw new.avi"), renamed = Path.Combine(Video, "mw renamed.avi");
+                string created = Path.Combine(Video, "mw new.avi"), renamed = Path.Combine(Video, "mw renamed.avi"), folder = (string)SystemInfo.htNewFolderName["NewFolder"];
+                List<string> made = new[] { folder, folder + "1", folder + "2" }.Select(n => Path.Combine(Video, n)).ToList();
+                made.Where(Directory.Exists).ToList().ForEach(d => Directory.Delete(d));
                 File.Delete(renamed);
-                File.WriteAllBytes(created, new byte[10]);
-                WaitFor(() => Listed(form).Contains("mw new.avi"));
-                File.Move(created, renamed);
-                WaitFor(() => Listed(form).Contains("mw renamed.avi") && !Listed(form).Contains("mw new.avi"));
-                File.Delete(renamed);
-                WaitFor(() => !Listed(form).Contains("mw renamed.avi"));
-                Assert.Single(Listed(form), "mw clip.avi");
+                try
+                {
+                    // New Folder in the view: the watcher's event for the folder adds no second row.
+                    made.ForEach(d => form.CurrentView.GetType().GetMethod("radMenuNewFolder_Click").Invoke(form.CurrentView, new object[] { null, EventArgs.Empty }));
+                    File.WriteAllBytes(created, new byte[10]);
+                    WaitFor(() => Listed(form).Contains("mw new.avi"));
+                    File.Move(created, renamed);
+                    WaitFor(() => Listed(form).Contains("mw renamed.avi") && !Listed(form).Contains("mw new.avi"));
+                    File.Delete(renamed);
+                    WaitFor(() => !Listed(form).Contains("mw renamed.avi"));
+                    Assert.Single(Listed(form), "mw clip.avi");
+                    made.ForEach(d => Assert.Single(Listed(form), Path.GetFileName(d)));
+                }
+                finally { made.Where(Directory.Exists).ToList().ForEach(d => Directory.Delete(d)); }
+
+                // My Photos lists the pictures below its folder: one renamed in an album keeps its row.
+                Open(form, "radNodMyPhoto", Constants.strModuleAlbumFullPath);
+                WaitFor(() => Listed(form).Contains("mw pic.png"));
+                File.Move(Path.Combine(Album, "mw pic.png"), Path.Combine(Album, "mw moved.png"));
+                try { WaitFor(() => Listed(form).Contains("mw moved.png") && !Listed(form).Contains("mw pic.png")); }
+                finally { File.Move(Path.Combine(Album, "mw moved.png"), Path.Combine(Album, "mw pic.png")); }
             });
         }
 
@@ -172,6 +188,19 @@ namespace prinoDor.Tests
                 WaitFor(() => At(form, Album));
                 DoubleClick(form, picture);
                 WaitFor(() => opened().Contains(picture));
+
+                // My Photos: a double-click on the picture's row, in details and then thumbnails.
+                Open(form, "radNodMyPhoto", Constants.strModuleAlbumFullPath);
+                foreach (string[] view in new[] { new[] { "frmPhotosViewDetails", "FileTreeListView_DoubleClick" }, new[] { "frmPhotosViewThumbNails", "filelistView_MouseDoubleClick" } })
+                {
+                    if (view[0] == "frmPhotosViewThumbNails")
+                        Click(form, "Thumbnails");
+                    WaitFor(() => Opened(form, "prinoDor.Albums." + view[0]) && Listed(form).Contains("mw pic.png"));
+                    int count = opened().Length;
+                    Rows(form).Single(i => i.Text == "mw pic.png").Selected = true;
+                    form.CurrentView.GetType().GetMethod(view[1], BindingFlags.NonPublic | BindingFlags.Instance).Invoke(form.CurrentView, new object[] { null, new MouseEventArgs(MouseButtons.Left, 2, 0, 0, 0) });
+                    WaitFor(() => opened().Length > count && opened().Last() == picture);
+                }
             }));
         }
 
@@ -278,7 +307,12 @@ namespace prinoDor.Tests
 
         static List<string> Listed(frmMain form)
         {
-            List<string> texts = new List<string>();
+            return Rows(form).Select(i => i.Text).ToList();
+        }
+
+        static List<ListViewItem> Rows(frmMain form)
+        {
+            List<ListViewItem> rows = new List<ListViewItem>();
             Stack<Control> controls = new Stack<Control>(new Control[] { form.CurrentView });
             while (controls.Count > 0)
             {
@@ -286,9 +320,9 @@ namespace prinoDor.Tests
                 foreach (Control child in control.Controls)
                     controls.Push(child);
                 if (control is ListView)
-                    texts.AddRange(((ListView)control).Items.Cast<ListViewItem>().Select(i => i.Text));
+                    rows.AddRange(((ListView)control).Items.Cast<ListViewItem>());
             }
-            return texts;
+            return rows;
         }
     }
 }

@@ -235,7 +235,8 @@ namespace prinoDor.Tests
                 int deep = list.Items.Cast<ListViewItem>().Single(i => i.Text == "mv deep.png").Index;
                 try
                 {
-                    Call(view, "filelistView_AfterLabelEdit", list, new LabelEditEventArgs(deep, "mv renamed.png"));
+                    // Mono's LargeIcon edit box hands on the label with the Enter's line break.
+                    Call(view, "filelistView_AfterLabelEdit", list, new LabelEditEventArgs(deep, "mv renamed.png\n"));
                     Assert.True(File.Exists(renamed));
                     Assert.False(File.Exists(Path.Combine(Album, "mv renamed.png")));
                 }

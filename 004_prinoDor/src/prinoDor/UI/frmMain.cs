@@ -1,7 +1,9 @@
 using System;
+using System.Collections;
 using System.Collections.Generic;
 using System.Drawing;
 using System.IO;
+using System.Linq;
 using System.Reflection;
 using System.Windows.Forms;
 using System.Xml;
@@ -123,6 +125,7 @@ namespace prinoDor
             if (string.IsNullOrEmpty(formType))
                 return;
             openNode = node;
+            removedFolder = null;
             if (CurrentView != null)
                 OnViewClosing(CurrentView);
             Form view = navigation.ShowForm(attach, formType);
@@ -187,25 +190,45 @@ namespace prinoDor
             return new PlayListItem { PlayListName = attach.FolderFullPath, PlayListIndex = attach.PlayListIndex };
         }
 
+        /// <summary>Folder of the last row a deletion took from the open view: Mono reports a rename as a deletion and a creation.</summary>
+        private string removedFolder;
+
         /// <summary>
         /// A change in a module folder, on the watcher's thread (the views' methods marshal to the UI
-        /// thread themselves): a file or folder created in the open folder is added, unless the view
-        /// added it itself (copy, paste, new folder); deleted and renamed ones are looked up by the view.
+        /// thread themselves): a file or folder created in the open folder, or in a folder the view shows
+        /// rows of, is added unless the view added it itself (copy, paste, new folder), which is checked on
+        /// the UI thread after the view's own handler; deleted and renamed ones are looked up by the view.
         /// </summary>
         private void OnFileChanged(FileOperationType OperationType, string strFullPath, string strOldFullPath)
         {
             Form view = CurrentView;
-            string key = Path.GetFullPath(strFullPath).TrimEnd('\\');
-            if (OperationType == FileOperationType.Created && Path.GetDirectoryName(key) == Path.GetFullPath(CurrentAttach.FolderFullPath).TrimEnd('\\'))
+            string key = Path.GetFullPath(strFullPath).TrimEnd('\\'), folder = Path.GetDirectoryName(key);
+            if (OperationType == FileOperationType.Created && view != null)
             {
                 FileManager.Waiting(strFullPath);
-                if (!SystemInfo.htTableTreeListViewItem.Contains(key) && !SystemInfo.htTableListViewItem.Contains(key))
-                    Call(view, "AddNewItem", strFullPath);
+                view.Invoke((MethodInvoker)delegate
+                {
+                    List<string> rows = Rows(view);
+                    if (!rows.Contains(key) && (folder == Path.GetFullPath(CurrentAttach.FolderFullPath).TrimEnd('\\') || folder == removedFolder || rows.Exists(row => Path.GetDirectoryName(row) == folder)))
+                        Call(view, "AddNewItem", strFullPath);
+                });
             }
-            else if (OperationType == FileOperationType.Deleted)
-                Call(view, "RemoveDeletedItems", strFullPath);
+            else if (OperationType == FileOperationType.Deleted && view != null)
+                view.Invoke((MethodInvoker)delegate
+                {
+                    if (Rows(view).Contains(key))
+                        removedFolder = folder;
+                    Call(view, "RemoveDeletedItems", strFullPath);
+                });
             else if (OperationType == FileOperationType.Renamed)
                 Call(view, "RefreshFileRename", strOldFullPath, strFullPath);
+        }
+
+        /// <summary>The full paths of the rows <paramref name="view"/> shows, from the tables the views keep in SystemInfo.</summary>
+        private static List<string> Rows(Form view)
+        {
+            return SystemInfo.htTableListViewItem.Cast<DictionaryEntry>().Concat(SystemInfo.htTableTreeListViewItem.Cast<DictionaryEntry>())
+                .Where(row => ((ListViewItem)row.Value).ListView != null && ((ListViewItem)row.Value).ListView.FindForm() == view).Select(row => (string)row.Key).ToList();
         }
 
         /// <summary>Calls the view's public method <paramref name="method"/> if its type has one (the module views share no interface).</summary>

@@ -1411,6 +1411,7 @@ namespace prinoDor.prinoDorBLL
         /// <param name="e">LabelEditEventArgs</param>
         public bool FileRename(string OldFullPath, string NewFullPath, LabelEditEventArgs e)
         {
+            NewFullPath = NewFullPath.TrimEnd('\n'); //Mono's LargeIcon edit box keeps the Enter's line break
             ShellFileOperation fo = new ShellFileOperation();
             FileInfo info = new FileInfo(OldFullPath);
             string parten = OldFullPath.Substring(0, OldFullPath.LastIndexOf("\\") + 1);
