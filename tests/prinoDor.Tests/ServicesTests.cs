@@ -255,6 +255,8 @@ namespace prinoDor.Tests
             File.WriteAllBytes(src, new byte[10]);
             string music = Path.Combine(Constants.strModuleMusicFullPath, "dropped song.mp3");
             string home = Path.Combine(Constants.strModuleHomeFullPath, "dropped song.mp3");
+            Directory.CreateDirectory(Constants.strModuleMusicFullPath); // a drive's module folder, whichever test runs first
+            Directory.CreateDirectory(Constants.strModuleHomeFullPath);
             try
             {
                 ListViewManager manager = new ListViewManager();
