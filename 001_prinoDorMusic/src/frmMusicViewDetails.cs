@@ -421,7 +421,7 @@ namespace prinoDor.Music
 
                 }
 
-                LoadMusicHash();
+                this.Invoke(new MethodInvoker(delegate { if (strThreadName == strThreadFlg && blnActiveWindow) { LoadMusicHash(); } }));
 
             }
             catch
@@ -1093,7 +1093,6 @@ namespace prinoDor.Music
 
         private void CopyItemInListView(List<string> AllFileList, string fullpath)
         {
-            strThreadFlg = Guid.NewGuid().ToString();
             Thread scan = new Thread(AddItemInListView);
 
             scan.IsBackground = true;

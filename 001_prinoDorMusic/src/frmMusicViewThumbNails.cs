@@ -467,7 +467,7 @@ namespace prinoDor.Music
 						GetAllFilesByKeyWordFromDirectory(hashtable);
 					}
 				}
-				LoadMusicHash();
+				Invoke(new MethodInvoker(delegate { if (name == strThreadFlg && blnActiveWindow) { LoadMusicHash(); } }));
 			}
 			catch
 			{
@@ -697,7 +697,6 @@ namespace prinoDor.Music
 
 		private void CopyItemInListView(List<string> AllFileList, string fullpath)
 		{
-			strThreadFlg = Guid.NewGuid().ToString();
 			Thread thread = new Thread(AddItemInListView);
 			thread.IsBackground = true;
 			thread.Name = strThreadFlg;

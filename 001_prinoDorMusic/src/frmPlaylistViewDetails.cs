@@ -400,8 +400,8 @@ namespace prinoDor.Music
                     }
                 }
 
-                //add hash value to load all music by paging
-                LoadMusicHash();
+                //add hash value to load all music by paging, on the UI thread and only for the current load
+                this.Invoke(new MethodInvoker(delegate { if (strCurrThreadName == this.strThreadFlg && blnActiveWindow) { LoadMusicHash(); } }));
             }
             catch
             {

@@ -224,8 +224,8 @@ namespace prinoDor.Music
         /// <summary>
         /// Resolves each playlist entry to a file by joining the music root, without its trailing
         /// backslash, to the entry's stored path. For example "C:\Music\" and "\x\a.mp3" give
-        /// "C:\Music\x\a.mp3". Missing files are skipped. LoadMusicHash runs when the loop ends,
-        /// whether it ran to the end or broke off.
+        /// "C:\Music\x\a.mp3". Missing files are skipped. When the loop ends, LoadMusicHash runs on
+        /// the UI thread if this load is still the current one.
         /// </summary>
         private void GetAllMusicFromPlayList(object htp)
         {
@@ -322,7 +322,9 @@ namespace prinoDor.Music
                         }
                     }
                 }
-                LoadMusicHash();
+                // Published on the UI thread, and only while this load is still the current one.
+                string strLoadName = System.Threading.Thread.CurrentThread.Name;
+                this.Invoke(new MethodInvoker(delegate { if (strLoadName == this.strThreadFlg && blnActiveWindow) { LoadMusicHash(); } }));
             }
             catch 
             {

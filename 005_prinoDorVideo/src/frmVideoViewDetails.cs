@@ -632,14 +632,17 @@ namespace prinoDor.Video
                 }
                 catch (System.ComponentModel.Win32Exception)
                 {
-                    try { System.Diagnostics.Process.Start("rundll32.exe", "shell32,OpenAs_RunDLL " + fullPath); } catch (System.ComponentModel.Win32Exception) { }
+                    try { System.Diagnostics.Process.Start("rundll32.exe", "shell32,OpenAs_RunDLL " + fullPath)?.Dispose(); } catch (System.ComponentModel.Win32Exception) { }
+                }
+                finally
+                {
+                    p.Dispose();
                 }
             }
         }
 
         private void CopyItemInListView(string[] AllFileList, string fullpath)
         {
-            strThreadFlg = Guid.NewGuid().ToString();
             Thread searchThread = new Thread(new ParameterizedThreadStart(this.AddItemInListView));
             searchThread.IsBackground = true;
             searchThread.Name = strThreadFlg;
@@ -1285,7 +1288,7 @@ namespace prinoDor.Video
             if (item != null)
             {
                 string path = e.Label;
-                string newFile = TreeManager.CurrentFolderPath.TrimEnd(new char[] { '\\' }) + "\\" + path;
+                string newFile = Path.GetDirectoryName(((TreeViewFolderData)item.Tag).FullPath.TrimEnd(new char[] { '\\' })) + "\\" + path;
                 TreeViewFolderData data = (TreeViewFolderData)item.Tag;
                 string fullPath = data.FullPath;
                 if (!_FileManager.FileRename(fullPath, newFile, null))

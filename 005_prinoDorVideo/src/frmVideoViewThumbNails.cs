@@ -572,7 +572,6 @@ namespace prinoDor.Video
 
         private void CopyItemInListView(string[] AllFileList, string fullpath)
         {
-            strThreadFlg = System.Guid.NewGuid().ToString();
             Thread th = new Thread(AddItemInListView);
             th.IsBackground = true;
             th.Name = strThreadFlg;
@@ -760,7 +759,7 @@ namespace prinoDor.Video
             {
                 string NewFileName = e.Label;
                 //Full paths are
-                string NewFileFullPath = TreeManager.CurrentFolderPath.TrimEnd('\\') + "\\" + NewFileName;
+                string NewFileFullPath = IOPath.GetDirectoryName(((TreeViewFolderData)item.Tag).FullPath.TrimEnd('\\')) + "\\" + NewFileName;
                 TreeViewFolderData tvdData = item.Tag as TreeViewFolderData;
 
                 string OldFileFullPath = tvdData.FullPath;
@@ -924,7 +923,11 @@ namespace prinoDor.Video
                 }
                 catch (System.ComponentModel.Win32Exception)
                 {
-                    try { Process.Start("rundll32.exe", @"shell32,OpenAs_RunDLL " + fullPath); } catch (System.ComponentModel.Win32Exception) { }
+                    try { Process.Start("rundll32.exe", @"shell32,OpenAs_RunDLL " + fullPath)?.Dispose(); } catch (System.ComponentModel.Win32Exception) { }
+                }
+                finally
+                {
+                    p.Dispose();
                 }
                 #endregion
             }

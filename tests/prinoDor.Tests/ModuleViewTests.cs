@@ -90,6 +90,40 @@ namespace prinoDor.Tests
         }
 
         [Fact]
+        public void A_playlist_thumbnails_load_hands_the_play_order_over_on_the_ui_thread_and_only_when_current()
+        {
+            PlayListItem list = new PlayListItem { PlayListName = "ModuleView order " + Guid.NewGuid().ToString("N"), PlayListIndex = PlayListManager.GetMaxPlayListIndex() };
+            PlayListManager.AddPlayList(list);
+            PlayListManager.AddMusicInPlayList(list, new MusicItem { MusicName = "mv one.mp3", FullPath = "\\ModuleView\\mv one.mp3" });
+            PlayListManager.AddMusicInPlayList(list, new MusicItem { MusicName = "mv two.mp3", FullPath = "\\ModuleView\\Sub\\mv two.mp3" });
+            try
+            {
+                OnView(list.PlayListName, null, "strThumbnailsModePath", view =>
+                {
+                    WaitFor(() => Idle(view) && Listed(view).Count == 2);
+                    SystemInfo.CurrDoubleClick_Page = "listViewThumbNails";
+                    ReadTable before = new ReadTable();
+                    SystemInfo.infoHashlist = before;
+                    // A refresh, and a second one that supersedes it before it has listed anything.
+                    Call(view, "SearchFiles", "", "");
+                    Call(view, "SearchFiles", "", "");
+                    WaitFor(() => Idle(view) && SystemInfo.infoHashlist != before);
+                    Assert.Equal(new[] { System.Threading.Thread.CurrentThread }, before.Readers);
+                    Assert.Equal(2, SystemInfo.infoHashlist.Count);
+                    Assert.EndsWith("mv one.mp3", (string)SystemInfo.infoHashlist[0]);
+                    Assert.EndsWith("mv two.mp3", (string)SystemInfo.infoHashlist[1]);
+                });
+            }
+            finally
+            {
+                Func<string, MessageBoxButtons, DialogResult> showMessage = SystemInfo.ShowMessage;
+                SystemInfo.ShowMessage = delegate { return DialogResult.Yes; };
+                try { PlayListManager.DelPlayList(list); }
+                finally { SystemInfo.ShowMessage = showMessage; }
+            }
+        }
+
+        [Fact]
         public void Album_views_list_the_albums_at_the_root_and_every_photo_below_an_album()
         {
             foreach (string mode in new[] { "strDetailsModePath", "strThumbnailsModePath" })
@@ -247,6 +281,34 @@ namespace prinoDor.Tests
             });
         }
 
+        [Fact]
+        public void Renaming_a_search_result_of_a_sub_folder_in_the_video_views_keeps_it_in_its_folder()
+        {
+            string deep = Path.Combine(Video, "Sub", "mv deep clip.avi"), renamed = Path.Combine(Video, "Sub", "mv renamed.avi"), moved = Path.Combine(Video, "mv renamed.avi");
+            foreach (string mode in new[] { "strDetailsModePath", "strThumbnailsModePath" })
+                OnView("radNodMyVideo", Video, mode, view =>
+                {
+                    ListView list = Lists(view).Single();
+                    Call(view, "SearchFiles", Video, "CLIP");
+                    WaitFor(() => Listed(view).SetEquals(new[] { "mv deep clip.avi" }));
+                    try
+                    {
+                        if (list is TreeListView)
+                            Call(view, "FileTreeListView_AfterLabelEdit", list, new TreeListViewLabelEditEventArgs((TreeListViewItem)list.Items[0], "mv renamed.avi"));
+                        else
+                            Call(view, "filelistView_AfterLabelEdit", list, new LabelEditEventArgs(0, "mv renamed.avi\n"));
+                        Assert.True(File.Exists(renamed));
+                        Assert.False(File.Exists(moved));
+                    }
+                    finally
+                    {
+                        foreach (string done in new[] { renamed, moved }.Where(File.Exists))
+                            File.Move(done, deep);
+                        Directory.SetLastWriteTime(Path.Combine(Video, "Sub"), new DateTime(2000, 1, 1));
+                    }
+                });
+        }
+
         /// <summary>Opens the view <paramref name="mode"/> of tree node <paramref name="node"/> on <paramref name="folder"/>
         /// (null: the node's own folder) as NavigationManager does, then runs <paramref name="test"/> on the UI thread.</summary>
         static void OnView(string node, string folder, string mode, Action<Form> test)
@@ -322,6 +384,21 @@ namespace prinoDor.Tests
         static void Call(Form view, string method, params object[] args)
         {
             view.GetType().GetMethod(method, BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.Instance).Invoke(view, args);
+        }
+
+        /// <summary>A play order table that notes each thread reading its size (as a view does before replacing it).</summary>
+        class ReadTable : System.Collections.Hashtable
+        {
+            public readonly List<System.Threading.Thread> Readers = new List<System.Threading.Thread>();
+
+            public override int Count
+            {
+                get
+                {
+                    lock (Readers) Readers.Add(System.Threading.Thread.CurrentThread);
+                    return base.Count;
+                }
+            }
         }
 
         static void Clip(string name, int size, int year)
