@@ -82,7 +82,7 @@ namespace prinoDor.Tests
         }
 
         [Fact]
-        public void History_rules_duplicates_left_by_deletion_and_no_earlier_folder()
+        public void History_rules_duplicates_left_by_deletion_and_no_earlier_or_later_folder()
         {
             string a = Dir("A"), b = Dir("B"), c = Dir("C");
             HistoryManager h = new HistoryManager();
@@ -101,6 +101,15 @@ namespace prinoDor.Tests
             Assert.Null(h2.Back_Folder());
             for (int i = 0; i < 12; i++) h2.Goto(Dir("N" + i));
             Assert.Equal(Path.Combine(dir, "N2"), h2.History(0));
+
+            // At B in [B,C], C is gone: there is no later folder.
+            HistoryManager h3 = new HistoryManager();
+            h3.Goto(Dir("B"));
+            h3.Goto(c);
+            h3.Back();
+            Directory.Delete(c);
+            Assert.Null(h3.Forward_Folder());
+            Assert.Equal(Dir("B"), h3.Current);
         }
 
         [Fact]
@@ -318,6 +327,40 @@ namespace prinoDor.Tests
                 watcher.CancelListener();
             }
             new global::prinoDorBLL.FileWatcherManager().CancelListener();
+        }
+
+        [Fact]
+        public void The_file_watcher_drops_a_deleted_file_from_its_folders_list()
+        {
+            string folder = Dir("watch");
+            string x = Touch(Path.Combine(folder, "x.txt")), y = Touch(Path.Combine(folder, "y.txt"));
+            List<object> listed = new List<object> { new DirectorySource(new FileInfo(x)), new DirectorySource(new FileInfo(y)) };
+            SystemInfo.htprinoDorFiles[folder] = listed;
+            global::prinoDorBLL.FileWatcherManager watcher = new global::prinoDorBLL.FileWatcherManager();
+            watcher.FilesListener(folder);
+            try
+            {
+                File.Delete(x);
+                WaitFor(() => listed.Count == 1);
+                Assert.Equal(y, ((FileInfoObj)listed[0]).FullName);
+            }
+            finally
+            {
+                watcher.CancelListener();
+                SystemInfo.htprinoDorFiles.Remove(folder);
+            }
+        }
+
+        [Fact]
+        public void Removing_all_child_nodes_empties_the_parent()
+        {
+            RadTreeNode parent = new RadTreeNode();
+            foreach (string name in new[] { "a", "b", "c", "d" })
+                parent.Nodes.Add(new RadTreeNode { Name = name });
+            parent.Nodes[3].Nodes.Add(new RadTreeNode { Name = "e" });
+            parent.Nodes[3].Nodes.Add(new RadTreeNode { Name = "f" });
+            TreeManager.RemoveAllChildNodes(parent);
+            Assert.Equal(0, parent.Nodes.Count);
         }
 
         [Fact]

@@ -159,7 +159,9 @@ namespace prinoDorBLL
                 {
                     SystemInfo.htprinoDorFiles.Remove(strFullName);
                 }
-                return;
+                //a deleted path goes on: its attributes read as all set, so it is taken from its folder's list below;
+                if (FileType != FileOperationType.Deleted)
+                    return;
             }
 
             FileInfo fsinfo = new FileInfo(strFullName);

@@ -93,8 +93,8 @@ namespace prinoDor.prinoDorBLL
                 {//真正获取文件的缩略图
                     try
                     {
-                        Image im = Image.FromFile(di.FullName);
-                        img = im.GetThumbnailImage(32, 32, null, IntPtr.Zero);
+                        using (Image im = Image.FromFile(di.FullName))
+                            img = im.GetThumbnailImage(32, 32, null, IntPtr.Zero);
                     }
                     catch//非图片
                     {
@@ -254,6 +254,7 @@ namespace prinoDor.prinoDorBLL
                 op.SourceFiles = sourcePath;
                 op.DestFiles = destinationPathArray;
                 op.Operation = ShellFileOperation.FileOperations.FO_COPY;
+                SystemInfo.IsCopyInProcess = true;
                 bool flag = op.DoOperation();
                 SystemInfo.IsCopyInProcess = false;
                 return flag;

@@ -110,6 +110,8 @@ namespace prinoDor.prinoDorBLL
             string newStr = "";
             foreach (XmlNode xmlNodNavigationItemsChildren in xmlDoc.DocumentElement.SelectSingleNode("/NavigationItems"))
             {
+                if (xmlNodNavigationItemsChildren.NodeType != XmlNodeType.Element)
+                    continue;
                 newStr = xmlNodNavigationItemsChildren.Attributes["Tag"].Value.Replace(" ", "");
                 _hashNavigationItems[newStr] = xmlNodNavigationItemsChildren.Attributes["Name"].Value.Replace(" ", "");
             }

@@ -303,11 +303,12 @@ namespace prinoDor.prinoDorBLL
                 if (ParentNode.Nodes[i].Nodes.Count > 0)
                 {
                     RemoveAllChildNodes(ParentNode.Nodes[i]);
+                    i--;
                 }
                 else
                 {
                     ParentNode.Nodes.Remove(ParentNode.Nodes[i]);
-                    i = 0;
+                    i--;
                 }
             }
         }

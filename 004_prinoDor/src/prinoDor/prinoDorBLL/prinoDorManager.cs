@@ -143,12 +143,13 @@ namespace prinoDor.prinoDorBLL
                         {
                             string region = node.Attributes["Region"].Value;
                             // Builds root\Region\LanguageCode; the root's trailing backslashes are
-                            // trimmed first so exactly one separator joins the parts.
+                            // trimmed first so exactly one separator joins the parts. A folder that
+                            // resolves outside the banner root is left alone.
                             string temp_Path = Constants.strBanerFullpath.TrimEnd("\\".ToCharArray()) + "\\" + region + "\\" + node.Attributes["LanguageCode"].Value;
                             string[] temp_Banner_ids = temp_Id_String.Split(",".ToCharArray());
                             DirectoryInfo temp_Directory = new DirectoryInfo(temp_Path);
 
-                            if (temp_Directory.Exists)
+                            if (temp_Directory.Exists && Path.GetFullPath(temp_Path).StartsWith(Path.GetFullPath(Constants.strBanerFullpath.TrimEnd("\\".ToCharArray()) + "\\")))
                             {
                                 foreach (DirectoryInfo temp_Child_Directory in temp_Directory.GetDirectories())
                                 {
