@@ -232,6 +232,40 @@ namespace prinoDor.Tests
         }
 
         [Fact]
+        public void File_manager_keeps_a_file_renamed_to_its_own_name_and_pastes_nothing_without_a_drop_effect()
+        {
+            string root = Dir("same");
+            string a = Touch(Path.Combine(root, "a.txt"));
+            // The overwrite question is answered Yes: the file is not deleted as its own target.
+            FileManager fm = new FileManager();
+            fm.FilePathList.Add(root + "\\a.txt");
+            Assert.True(fm.FileRename("a"));
+            Assert.Equal(10, File.ReadAllBytes(a).Length);
+
+            // Files on the clipboard without a copy or cut effect: nothing to paste.
+            OnUiThread(() =>
+            {
+                Clipboard.SetDataObject(new DataObject(DataFormats.FileDrop, new[] { a }));
+                Assert.False(fm.PasteFiles(Dir("dest"), new List<string> { ".txt" }, new List<string>()));
+                Clipboard.Clear();
+            });
+        }
+
+        [Fact]
+        public void File_manager_lists_one_level_of_files_of_the_given_types_and_files_of_one_name_and_two_types()
+        {
+            Touch(Path.Combine(dir, "a.txt"));
+            Touch(Path.Combine(dir, "a.png"));
+            Touch(Path.Combine(dir, "b.png"));
+            Touch(Path.Combine(dir, "sub", "c.png"));
+            FileManager fm = new FileManager();
+            List<DirectorySource> found = new List<DirectorySource>();
+            fm.GetOneLevelFilterFilesFromDirectory(dir, new List<string> { ".png" }, found);
+            Assert.Equal(new[] { "a.png", "b.png" }, found.Select(f => f.Name).OrderBy(n => n));
+            Assert.Equal(new[] { "a", "b" }, fm.GetAllDirectoryFullPathByDirectory(dir).Keys.Cast<string>().OrderBy(k => k));
+        }
+
+        [Fact]
         public void Startup_indexes_music_and_photos_in_every_sub_folder_and_prunes_unlisted_banners()
         {
             string music = Path.Combine(Constants.strModuleMusicFullPath, "Business"), photos = Path.Combine(Constants.strModuleAlbumFullPath, "Business");

@@ -189,6 +189,28 @@ namespace prinoDor.Tests
         }
 
         [Fact]
+        public void A_banner_download_that_is_no_zip_leaves_the_banners_as_they_were_and_the_update_not_done()
+        {
+            string whatsNew = Path.Combine(Constants.strResourcesFull_WhatsNew_Path, "ZZ", "old");
+            Page(whatsNew, "old");
+            Page(Path.Combine(region, lang, "Banner9"), "9");
+            foreach (string kind in new[] { "whatsnew", "dash" })
+            {
+                Directory.CreateDirectory(Path.Combine(folder, kind));
+                File.WriteAllText(Path.Combine(folder, kind, "4.zip"), "<html>not found</html>");
+            }
+            Client("1.0.0.0").UpdateWhatsNewImage();
+            WaitFor(() => messages.Count > 0 || Attr(Constants.strAppConfigPath, "//WhatsNew", "UpdateWhatsNewSuccess") == "True");
+            WaitFor(() => File.Exists(Path.GetTempPath() + "4Ads.zip") || Attr(Constants.strAdsDownloadPath, DashXPath, "UpdateDashBoardSuccess") == "True");
+            Thread.Sleep(1000);
+            Assert.True(File.Exists(Path.Combine(whatsNew, "index.htm")));
+            Assert.Equal("False", Attr(Constants.strAppConfigPath, "//WhatsNew", "UpdateWhatsNewSuccess"));
+            Assert.True(File.Exists(Path.Combine(region, lang, "Banner9", "index.htm")));
+            Assert.Equal("False", Attr(Constants.strAdsDownloadPath, DashXPath, "UpdateDashBoardSuccess"));
+            File.Delete(Path.GetTempPath() + "4Ads.zip");
+        }
+
+        [Fact]
         public void GetUrl_rotates_over_the_unpacked_banners_and_records_each_view_and_drops_a_deleted_one()
         {
             Page(Path.Combine(region, lang, "Banner3"), "3");

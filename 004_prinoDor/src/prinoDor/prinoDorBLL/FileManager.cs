@@ -182,9 +182,11 @@ namespace prinoDor.prinoDorBLL
             string AppName = _status.item.AppName;
             string unzipAppPath = Constants.strModuleAppsFullPath;
             bool blnRetuvalue = false;
+            ICSharpCode.SharpZipLib.Zip.ZipInputStream s = null;
+            FileStream streamWriter = null;
             try
             {
-                ICSharpCode.SharpZipLib.Zip.ZipInputStream s = new ICSharpCode.SharpZipLib.Zip.ZipInputStream(File.OpenRead(_FilePath));
+                s = new ICSharpCode.SharpZipLib.Zip.ZipInputStream(File.OpenRead(_FilePath));
                 ICSharpCode.SharpZipLib.Zip.ZipEntry theEntry;
                 while ((theEntry = s.GetNextEntry()) != null)
                 {
@@ -196,7 +198,7 @@ namespace prinoDor.prinoDorBLL
                         {
                             unzipAppPath += @"\";
                         }
-                        FileStream streamWriter = File.Create(unzipAppPath + AppName + Path.GetExtension(theEntry.Name));
+                        streamWriter = File.Create(unzipAppPath + AppName + Path.GetExtension(theEntry.Name));
                         int size = 2048;
                         byte[] data = new byte[2048];
                         while (true)
@@ -205,11 +207,7 @@ namespace prinoDor.prinoDorBLL
 
                             if (size > 0)
                             {
-                                try
-                                {
-                                    streamWriter.Write(data, 0, size);
-                                }
-                                catch { }
+                                streamWriter.Write(data, 0, size);
                             }
                             else
                                 break;
@@ -235,6 +233,8 @@ namespace prinoDor.prinoDorBLL
                         SystemInfo.SysInformation(string.Format(SystemInfo.MyResManager.GetString("ErrorInfoNotEnoughSpace", SystemInfo.MyCulture), Path.GetPathRoot(Constants.strApplicationStartupPath)));
                     }
                     blnRetuvalue = false;
+                    if (s != null) s.Close();
+                    if (streamWriter != null) streamWriter.Close();
                 }
                 catch
                 { }
@@ -695,6 +695,10 @@ namespace prinoDor.prinoDorBLL
             }
             string[] fileList = (string[])file.GetData(DataFormats.FileDrop);
             MemoryStream stream = (MemoryStream)file.GetData("Preferred DropEffect", true);
+            if (stream == null)
+            {
+                return false;
+            }
             int flag = stream.ReadByte();
             switch (flag)
             {
@@ -841,7 +845,8 @@ namespace prinoDor.prinoDorBLL
                                 try
                                 {
                                     string NewFlie = strNewFullPath + OldFileExtensionString;
-                                    File.Delete(NewFlie);
+                                    if (!string.Equals(NewFlie, FilePath, StringComparison.OrdinalIgnoreCase))
+                                        File.Delete(NewFlie);
                                     File.Move(FilePath, NewFlie);
                                     result = true;
                                 }
@@ -957,7 +962,7 @@ namespace prinoDor.prinoDorBLL
                 FileInfo info = new FileInfo(fileLists[i].FullName);
                 if ((info.Attributes & FileAttributes.Hidden) == 0)
                 {
-                    htAllFiles.Add(info.Name.Replace(info.Extension, string.Empty), info.FullName);
+                    htAllFiles[info.Name.Replace(info.Extension, string.Empty)] = info.FullName;
                 }
             }
             return htAllFiles;
@@ -1285,7 +1290,7 @@ namespace prinoDor.prinoDorBLL
             try
             {
                 DirectoryInfo directoryInfo = new DirectoryInfo(path);
-                fileLists = directoryInfo.GetDirectories();
+                fileLists = directoryInfo.GetFileSystemInfos();
             }
             catch (Exception ex)
             {
@@ -1296,7 +1301,7 @@ namespace prinoDor.prinoDorBLL
                 FileInfo info = new FileInfo(fileLists[i].FullName);
                 if ((info.Attributes & FileAttributes.Hidden) == 0)
                 {
-                    if ((fileLists[i].Attributes & FileAttributes.Directory) == 0)//Not Directory Only is Files
+                    if ((fileLists[i].Attributes & FileAttributes.Directory) == 0 && FiterExtensionNameList.Contains(info.Extension.ToLower()))//Not Directory Only is Files
                     {
                         DirectorySource source = new DirectorySource(fileLists[i]);
                         list.Add(source);

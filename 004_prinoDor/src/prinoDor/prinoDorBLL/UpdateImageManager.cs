@@ -250,7 +250,8 @@ namespace prinoDor.prinoDorBLL
                     }
                     System.IO.File.Move(tempFilePath + fileName, filePath);
 
-                    System.IO.Directory.Delete(System.IO.Path.Combine(tempFilePath, fileName));
+                    if (System.IO.Directory.Exists(System.IO.Path.Combine(tempFilePath, fileName)))
+                        System.IO.Directory.Delete(System.IO.Path.Combine(tempFilePath, fileName));
                     this.OnurFoozSignCompleted(filePath);
                 }
             }
@@ -665,7 +666,7 @@ namespace prinoDor.prinoDorBLL
                                     {
                                         try
                                         {
-                                            if (!string.IsNullOrEmpty(this.strclient_soft_ID) && int.Parse(this.strclient_soft_ID) <= 0)
+                                            if (string.IsNullOrEmpty(this.strclient_soft_ID) || int.Parse(this.strclient_soft_ID) <= 0)
                                             {
                                                 this.MyUpdateEventHandler(this._uuid, this.strclient_soft_ID, strSessionID, string.Empty, string.Empty, string.Empty, string.Empty);
                                             }
@@ -1030,11 +1031,13 @@ namespace prinoDor.prinoDorBLL
 
         public void UnZip(string folderOrFilePath, string ZipPath)
         {
+            ICSharpCode.SharpZipLib.Zip.ZipInputStream zipInput = null;
+            FileStream FileOutput = null;
             try
             {
                 folderOrFilePath = folderOrFilePath.TrimEnd('\\') + "\\";
                 string baseFullPath = Path.GetFullPath(folderOrFilePath);
-                ICSharpCode.SharpZipLib.Zip.ZipInputStream zipInput = new ICSharpCode.SharpZipLib.Zip.ZipInputStream(File.OpenRead(ZipPath));
+                zipInput = new ICSharpCode.SharpZipLib.Zip.ZipInputStream(File.OpenRead(ZipPath));
                 ICSharpCode.SharpZipLib.Zip.ZipEntry zip;
 
                 while ((zip = zipInput.GetNextEntry()) != null)
@@ -1054,7 +1057,7 @@ namespace prinoDor.prinoDorBLL
                     if (DName != string.Empty)
                     {
 
-                        FileStream FileOutput = File.Create(entryFullPath);
+                        FileOutput = File.Create(entryFullPath);
 
                         int Size = 2048;
                         byte[] data = new byte[2048];
@@ -1075,8 +1078,11 @@ namespace prinoDor.prinoDorBLL
                 }
                 zipInput.Close();
             }
-            catch
+            catch (Exception ex)
             {
+                if (zipInput != null) zipInput.Close();
+                if (FileOutput != null) FileOutput.Close();
+                throw new IOException(ex.Message, ex);
             }
         }
 
@@ -1304,7 +1310,7 @@ namespace prinoDor.prinoDorBLL
                 }
                 clientDone.Reset();
                 MemoryStream file = new MemoryStream(getByteData(strValue.ToString()));
-                byte[] postPostData = Encoding.ASCII.GetBytes(string.Format(this.UsageTracking_DATA_TEMPLATE, this.API_KEY, this._session_id, strValue.ToString()));
+                byte[] postPostData = Encoding.ASCII.GetBytes(string.Format(this.UsageTracking_DATA_TEMPLATE, this.API_KEY, this._session_id, System.Net.WebUtility.UrlEncode(strValue.ToString())));
                 UrFoozWebPostAction postAction = new UrFoozWebPostAction(postPostData, this.USAGETRACKING_URL);
                 postAction.Completed += PostUsageTrackingToServercompleted;
                 postAction.Post();

@@ -37,7 +37,7 @@ namespace prinoDor.prinoDorBLL
  * **/
         public void Post()
         {
-            if (_data.Length == 0
+            if (_data == null || _data.Length == 0
                 || string.IsNullOrEmpty(_url))
             {
                 throw new System.ArgumentException("Post data is invalid or URL is invalid");
@@ -84,11 +84,13 @@ namespace prinoDor.prinoDorBLL
             try
             {
                 HttpWebRequest req = (HttpWebRequest)iar.AsyncState;
-                Stream stream = req.EndGetRequestStream(iar);
-                stream.Write(_data, 0, _data.Length);
-                req.BeginGetResponse(new System.AsyncCallback(endResponse), req);
-                stream.Close();
-                stream.Dispose();
+                using (Stream stream = req.EndGetRequestStream(iar))
+                {
+                    stream.Write(_data, 0, _data.Length);
+                    req.BeginGetResponse(new System.AsyncCallback(endResponse), req);
+                    stream.Close();
+                    stream.Dispose();
+                }
             }
             catch (System.Exception ex)
             {
@@ -104,10 +106,11 @@ namespace prinoDor.prinoDorBLL
          * **/
         private void endResponse(System.IAsyncResult iar)
         {
+            WebResponse resp = null;
             try
             {
                 HttpWebRequest req = (HttpWebRequest)iar.AsyncState;
-                WebResponse resp = req.EndGetResponse(iar);
+                resp = req.EndGetResponse(iar);
                 Stream stream = resp.GetResponseStream();
                 string strResponse = new StreamReader(stream, System.Text.Encoding.ASCII).ReadToEnd();
 
@@ -127,6 +130,13 @@ namespace prinoDor.prinoDorBLL
                 if (_completed != null)
                 {
                     _completed(string.Empty);
+                }
+            }
+            finally
+            {
+                if (resp != null)
+                {
+                    resp.Close();
                 }
             }
         }
