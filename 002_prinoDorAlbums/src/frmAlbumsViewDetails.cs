@@ -1333,6 +1333,7 @@ namespace prinoDor.Albums
                 {
                     try { Process.Start("rundll32.exe", "shell32,OpenAs_RunDLL " + fullPath); } catch (System.ComponentModel.Win32Exception) { }
                 }
+                process.Dispose();
             }
         }
         #endregion

@@ -914,6 +914,7 @@ namespace prinoDor.Albums
                 {
                     try { System.Diagnostics.Process.Start("rundll32.exe", "shell32,OpenAs_RunDLL " + fullPath); } catch (System.ComponentModel.Win32Exception) { }
                 }
+                p.Dispose();
             }
         }
 

@@ -728,6 +728,7 @@ namespace prinoDor.Albums
             {
                 try { System.Diagnostics.Process.Start("rundll32.exe", "shell32,OpenAs_RunDLL " + fullPath); } catch (System.ComponentModel.Win32Exception) { }
             }
+            process.Dispose();
         }
 
         #endregion
@@ -1377,10 +1378,12 @@ namespace prinoDor.Albums
         /// <param name="e"></param>
         private void FileTreeListView_AfterLabelEdit(object sender, TreeListViewLabelEditEventArgs e)
         {
+            IsRenameinProcess = false;
+
             if (FileTreeListView.SelectedItems == null || FileTreeListView.SelectedItems.Count == 0)
                 return;
 
-            TreeListViewItem lvItem = FileTreeListView.SelectedItems[_FileManager.FilePathList.Count - 1];
+            TreeListViewItem lvItem = e.Item;
 
             if (e.Label == null)
             {

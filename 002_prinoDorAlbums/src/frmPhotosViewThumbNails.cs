@@ -565,6 +565,7 @@ namespace prinoDor.Albums
 
             //绘制（拷贝）图片到(0,0)的位置  
             g.DrawImage(img, new Point(0, 0));
+            g.Dispose();
             return bitmap;
 
         }
@@ -923,6 +924,7 @@ namespace prinoDor.Albums
                 {
                     try { System.Diagnostics.Process.Start("rundll32.exe", "shell32,OpenAs_RunDLL " + fullPath); } catch (System.ComponentModel.Win32Exception) { }
                 }
+                exep.Dispose();
 
             }
         }
@@ -1419,7 +1421,11 @@ namespace prinoDor.Albums
             {
                 e.LEEventArgs.CancelEdit = true;
                 ListViewItem lvi = this.filelistView.SelectedItems[this._FileManager.FilePathList.Count - 1];
-                lvi.Remove();
+                if (lvi != NewItem)
+                {
+                    lvi.Remove();
+                    SystemInfo.htTableListViewItem.Remove(Path.GetFullPath(e.OldFileFullPath).TrimEnd(new char[] { '\\' }));
+                }
             }
 
         }
@@ -1508,7 +1514,9 @@ namespace prinoDor.Albums
                 }
                 catch (System.ComponentModel.Win32Exception)
                 {
+                    try { System.Diagnostics.Process.Start("rundll32.exe", "shell32,OpenAs_RunDLL " + fileName); } catch (System.ComponentModel.Win32Exception) { }
                 }
+                exep.Dispose();
 
             }
 

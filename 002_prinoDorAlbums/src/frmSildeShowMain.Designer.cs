@@ -6,6 +6,8 @@ namespace prinoDor.Albums
 
         protected override void Dispose(bool disposing)
         {
+            if (disposing)
+                ChangeNowPhoto -= new deleChangeNowPhoto(NowPhoto);
             if (disposing && (components != null))
             {
                 components.Dispose();

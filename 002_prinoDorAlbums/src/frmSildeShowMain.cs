@@ -23,7 +23,7 @@ namespace prinoDor.Albums
     public partial class frmSildeShowMain : ShapedForm
     {
         /// <summary>
-        /// Position of the next picture in hashlist, valid from 0 to Count-1; every step that moves
+        /// Position of the picture shown in hashlist, valid from 0 to Count-1; every step that moves
         /// it wraps it back into that range.
         /// </summary>
         int _index = 0;
@@ -54,7 +54,8 @@ namespace prinoDor.Albums
         public event EventHandler MyACloseClicked;
 
         /// <summary>
-        /// Static, so invoking it reaches every instance whose Load has subscribed NowPhoto.
+        /// Static, so invoking it reaches every instance whose Load has subscribed NowPhoto and
+        /// that is not yet disposed.
         /// </summary>
         public static deleChangeNowPhoto ChangeNowPhoto;
 
@@ -163,20 +164,20 @@ namespace prinoDor.Albums
                         }
                     }
 
+                    // Example: with 3 pictures and _index 2, _index wraps to 0 and the first
+                    // picture is shown, so _index stays on the picture on screen.
+                    _index++;
+                    if (_index >= hashlist.Count)
+                    {
+                        _index = 0;
+                    }
+
                     // Indexing by _index depends on the keys being the ints 0 to Count-1.
                     strPath = hashlist[_index].ToString();
 
                     this.AddSiglePicture(strPath);
 
                     blnFirst = false;
-
-                    // Example: with 3 pictures and _index 2, the third picture is shown and _index
-                    // wraps to 0 for the next tick.
-                    _index++;
-                    if (_index >= hashlist.Count)
-                    {
-                        _index = 0;
-                    }
                 }
             }
             catch
@@ -284,9 +285,8 @@ namespace prinoDor.Albums
                     else
                     {
                         DirectoryInfo di = new DirectoryInfo(Filepath);
-                        // A folder is walked only when its attributes equal Directory and nothing
-                        // else.
-                        if (di.Attributes == FileAttributes.Directory)
+                        // A folder is walked whatever other attributes it has.
+                        if ((di.Attributes & FileAttributes.Directory) == FileAttributes.Directory)
                         {
                             FileInfo[] files = di.GetFiles();
                             foreach (FileInfo file in files)
@@ -381,15 +381,21 @@ namespace prinoDor.Albums
                                new Rectangle(0, 0, img.Width, img.Height), GraphicsUnit.Pixel);
                     g.Dispose();
                     
+                    Image oldImage = this.picbackimage.Image;
                     this.picbackimage.Image = bmp;
+                    if (oldImage != null)
+                        oldImage.Dispose();
 
                     strRecordpath = filepath;
-
-                    // The stream is closed only after the image has been copied into bmp, because
-                    // an Image from FromStream reads from its stream.
-                    fs.Dispose();
                 }
                 catch { }
+                finally
+                {
+                    // The stream is closed only after the image has been copied into bmp, because
+                    // an Image from FromStream reads from its stream.
+                    img.Dispose();
+                    fs.Dispose();
+                }
             }
             catch
             {
@@ -569,7 +575,8 @@ namespace prinoDor.Albums
                 // Reloads the current path from disk and fits it again to the box's new size; any
                 // failure keeps the current image.
                 fs  = new FileStream(_Filepath, FileMode.Open, FileAccess.Read);
-                FitPicture(System.Drawing.Image.FromStream(fs, true, false));
+                using (Image img = System.Drawing.Image.FromStream(fs, true, false))
+                    FitPicture(img);
             }
             catch
             { }
@@ -616,7 +623,10 @@ namespace prinoDor.Albums
                        new Rectangle(0, 0, img.Width, img.Height), GraphicsUnit.Pixel);
             g.Dispose();
 
+            Image oldImage = this.picbackimage.Image;
             this.picbackimage.Image = bmp;
+            if (oldImage != null)
+                oldImage.Dispose();
         }
 
         /// <summary>

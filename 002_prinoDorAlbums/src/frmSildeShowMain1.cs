@@ -27,8 +27,7 @@ namespace prinoDor.Albums
         /// </summary>
         private string _Filepath = string.Empty;
         /// <summary>
-        /// The timer draws the entry at _index and then moves past it, while the step buttons move
-        /// first and then draw.
+        /// The entry on screen; the timer and the step buttons move first and then draw.
         /// </summary>
         private int _index = 0;
         public frmSildeShowMain1()
@@ -84,9 +83,8 @@ namespace prinoDor.Albums
             }
             if (USlideShowControlerLeft.isPlay)
             {
-                // Play starts timer1; its first tick, one interval later, redraws the entry at
-                // _index and then steps past it, so the starting picture stays on screen for two
-                // intervals.
+                // Play starts timer1; its first tick, one interval later, steps past the entry at
+                // _index and draws the next one.
                 this.picPlay_Click(sender, e);
             }
         }
@@ -97,17 +95,17 @@ namespace prinoDor.Albums
         private int _timerIndex = 0;
         private void timer1_Tick(object sender, EventArgs e)
         {
-            // With 3 entries and _index 2, this draws entry 2, raises _index to 3 and wraps it to
+            // With 3 entries and _index 2, this raises _index to 3, wraps it to 0 and draws entry
             // 0.
             if (hashlist.Count > 0 && _index < hashlist.Count)
             {
-                string strVal = hashlist[this._index].ToString();
-                this.AddSiglePicture(strVal);
                 _index++;
                 if (_index >= hashlist.Count)
                 {
                     this._index = 0;
                 }
+                string strVal = hashlist[this._index].ToString();
+                this.AddSiglePicture(strVal);
             }
         }
 
@@ -154,9 +152,8 @@ namespace prinoDor.Albums
                     }
                     foreach (DictionaryEntry de in hashlist)
                     {
-                        // Folder-scanned paths are stored lowercased, so the comparison ignores
-                        // case and surrounding spaces. If nothing matches, _index keeps its value,
-                        // which is 0 on a new form.
+                        // The comparison ignores case and surrounding spaces. If nothing matches,
+                        // _index keeps its value, which is 0 on a new form.
                         if (this.Filepath.ToLower().Trim() == de.Value.ToString().ToLower().Trim())
                         {
                             this._index = (int)de.Key;
@@ -191,16 +188,9 @@ namespace prinoDor.Albums
                     }
                     else
                     {
-                        if (frmSildeShowMain.strCurrNodeText != "radNodMyPhoto")
-                        {
-                            // Any node other than "radNodMyPhoto" swaps the folder for
-                            // StartupPath\..\Photos\ followed by the node text.
-                            Filepath = System.Windows.Forms.Application.StartupPath + "\\..\\Photos\\" + frmSildeShowMain.strCurrNodeText;
-                        }
                         DirectoryInfo info = new DirectoryInfo(Filepath);
-                        // Only an exact match passes, so a folder with any further attribute bit
-                        // set, such as ReadOnly, adds nothing.
-                        if (info.Attributes == FileAttributes.Directory)
+                        // A folder is read whatever other attributes it has.
+                        if ((info.Attributes & FileAttributes.Directory) == FileAttributes.Directory)
                         {
                             // Only files directly in this folder are read; subfolders are not
                             // visited.
@@ -210,8 +200,8 @@ namespace prinoDor.Albums
                                 if (UpperPath.EndsWith(".png") || UpperPath.EndsWith(".gif") || UpperPath.EndsWith(".jpg") || UpperPath.EndsWith(".jpeg"))
                                 {
                                     // The recursive call lands in the single-picture branch, so
-                                    // the path is stored in its lowercased form.
-                                    AddFilepath(UpperPath);
+                                    // the path is stored as the folder lists it.
+                                    AddFilepath(file.FullName);
                                 }
                             }
                         }
@@ -265,7 +255,7 @@ namespace prinoDor.Albums
                 defaultWidth = this.Width;
                 defaultHeight = System.Convert.ToInt32(bilv * imgHeight);
             }
-            if (imgWidth < imgHeight)
+            else if (imgWidth < imgHeight)
             {
                 // Portrait branch: a 600×800 image on a 1920×1080 form gives bilv 1.35, height
                 // 1080 and width 810.
@@ -350,12 +340,19 @@ namespace prinoDor.Albums
                     gra.Dispose();
                     // The designer centers the form's background image, so this scaled copy is
                     // what appears on screen.
+                    Image oldImage = this.BackgroundImage;
                     this.BackgroundImage = userImage;
-                    fs.Dispose();
+                    if (oldImage != null)
+                        oldImage.Dispose();
                 }
                 catch
                 {
 
+                }
+                finally
+                {
+                    img.Dispose();
+                    fs.Dispose();
                 }
             }
             catch (Exception)

@@ -247,6 +247,46 @@ namespace prinoDor.Tests
             });
         }
 
+        [Fact]
+        public void A_rename_left_unchanged_or_cancelled_ends_and_a_rename_with_the_path_list_empty_renames_the_edited_row()
+        {
+            string renamed = Path.Combine(Album, "mv renamed.png");
+            OnView("radNodMyPhoto", Album, "strDetailsModePath", view =>
+            {
+                TreeListView list = view.Controls.OfType<TreeListView>().Single();
+                WaitFor(() => Listed(view).Count == 2);
+                TreeListViewItem row = list.Items.Cast<TreeListViewItem>().Single(i => i.Text == "mv pic.png");
+                row.Selected = true;
+                // The name confirmed unchanged ends the rename: files dragged onto the list are taken again.
+                Call(view, "FileTreeListView_BeforeLabelEdit", list, new TreeListViewBeforeLabelEditEventArgs(row));
+                Call(view, "FileTreeListView_AfterLabelEdit", list, new TreeListViewLabelEditEventArgs(row, "mv pic.png"));
+                DragEventArgs drag = new DragEventArgs(new DataObject(DataFormats.FileDrop, new[] { renamed }), 0, 0, 0, DragDropEffects.Copy, DragDropEffects.None);
+                Call(view, "FileTreeListView_DragEnter", list, drag);
+                Assert.Equal(DragDropEffects.Copy, drag.Effect);
+
+                // The view's path list emptied (as opening an entry does) while the row stays selected.
+                ((FileManager)view.GetType().GetField("_FileManager", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(view)).FilePathList.Clear();
+                try
+                {
+                    Call(view, "FileTreeListView_AfterLabelEdit", list, new TreeListViewLabelEditEventArgs(row, "mv renamed.png"));
+                    Assert.True(File.Exists(renamed));
+                }
+                finally
+                {
+                    if (File.Exists(renamed)) File.Move(renamed, Path.Combine(Album, "mv pic.png"));
+                }
+            });
+            OnView("radNodMyAlbums", Constants.strModuleAlbumFullPath, "strDetailsModePath", view =>
+            {
+                TreeListView list = view.Controls.OfType<TreeListView>().Single();
+                WaitFor(() => Listed(view).Contains("ModuleView Album"));
+                TreeListViewItem row = list.Items.Cast<TreeListViewItem>().Single(i => i.Text == "ModuleView Album");
+                // A cancelled rename hands on no label.
+                Call(view, "FileTreeListView_AfterLabelEdit", list, new TreeListViewLabelEditEventArgs(row, null));
+                Assert.True(Directory.Exists(Album));
+            });
+        }
+
         /// <summary>Opens the view <paramref name="mode"/> of tree node <paramref name="node"/> on <paramref name="folder"/>
         /// (null: the node's own folder) as NavigationManager does, then runs <paramref name="test"/> on the UI thread.</summary>
         static void OnView(string node, string folder, string mode, Action<Form> test)

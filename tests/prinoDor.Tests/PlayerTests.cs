@@ -1,13 +1,16 @@
 using System;
+using System.Collections;
 using System.Collections.Generic;
 using System.Drawing;
 using System.IO;
 using System.Linq;
 using System.Reflection;
 using System.Windows.Forms;
+using prinoDor.Albums;
 using prinoDor.Entities;
 using prinoDor.prinoDorBLL;
 using prinoDor.Utility;
+using Telerik.WinControls.UI;
 using Xunit;
 using static prinoDor.Tests.TestHelper;
 
@@ -155,6 +158,121 @@ namespace prinoDor.Tests
                 Image preview = form.slideShowPreview.Controls.OfType<PictureBox>().Single().Image;
                 Assert.InRange(preview.Width / (double)preview.Height, last * 2 - 0.5, last * 2 + 0.5);
             });
+        }
+
+        [Fact]
+        public void Both_slideshows_step_one_picture_from_the_one_shown_and_free_the_picture_they_replace()
+        {
+            string pa1 = Path.Combine(Album, "pa1.png"), pa3 = Path.Combine(Album, "pa3.png");
+            Hashtable shared = PhotoAlbumViewerElement.hashPath;
+            PhotoAlbumViewerElement.hashPath = new Hashtable { { 0, pa1 }, { 1, pa3 } };
+            USlideShowControlerLeft.isPlay = false;
+            frmSildeShowMain.strRecordpath = string.Empty;
+            try
+            {
+                OnUiThread(() =>
+                {
+                    Start();
+                    frmSildeShowMain preview = new frmSildeShowMain(pa1, false);
+                    using (preview)
+                    {
+                        preview.Show();
+                        Image first = preview.Controls.OfType<PictureBox>().Single().Image;
+                        // A tick shows the next picture; Forward and Next then step from it.
+                        Raise(preview, "timer1_Tick");
+                        Assert.Equal(pa3, frmSildeShowMain.strRecordpath);
+                        Assert.True(Disposed(first));
+                        preview.ForwardPreImg();
+                        Assert.Equal(pa1, frmSildeShowMain.strRecordpath);
+                        Raise(preview, "timer1_Tick");
+                        preview.ForwardNextImg();
+                        Assert.Equal(pa1, frmSildeShowMain.strRecordpath);
+                    }
+                    // A disposed preview no longer takes the full-screen show's picture.
+                    Assert.DoesNotContain(preview, (frmSildeShowMain.ChangeNowPhoto?.GetInvocationList() ?? new Delegate[0]).Select(d => d.Target));
+
+                    frmSildeShowMain.strRecordpath = string.Empty;
+                    using (frmSildeShowMain1 show = new frmSildeShowMain1(pa1))
+                    {
+                        show.Show();
+                        Image shown = show.BackgroundImage;
+                        Raise(show, "timer1_Tick");
+                        Assert.Equal(6, Ratio(show.BackgroundImage));
+                        Assert.True(Disposed(shown));
+                        Raise(show, "picForward_Click");
+                        Assert.Equal(2, Ratio(show.BackgroundImage));
+                        Raise(show, "timer1_Tick");
+                        Raise(show, "picNext_Click");
+                        Assert.Equal(2, Ratio(show.BackgroundImage));
+                    }
+                });
+            }
+            finally { PhotoAlbumViewerElement.hashPath = shared; }
+        }
+
+        [Fact]
+        public void The_preview_lists_a_read_only_folder_and_the_full_screen_show_the_picture_folder_at_the_album_root()
+        {
+            Hashtable shared = PhotoAlbumViewerElement.hashPath;
+            string node = frmSildeShowMain.strCurrNodeText;
+            PhotoAlbumViewerElement.hashPath = new Hashtable();
+            USlideShowControlerLeft.isPlay = false;
+            frmSildeShowMain.strRecordpath = string.Empty;
+            frmSildeShowMain.strCurrNodeText = "radNodMyAlbums";
+            try
+            {
+                OnUiThread(() =>
+                {
+                    Start();
+                    using (frmSildeShowMain1 show = new frmSildeShowMain1(Path.Combine(Album, "pa1.png")))
+                    {
+                        show.Show();
+                        Assert.Equal(2, Ratio(show.BackgroundImage));
+                    }
+                    new DirectoryInfo(Album).Attributes |= FileAttributes.ReadOnly;
+                    try
+                    {
+                        using (frmSildeShowMain preview = new frmSildeShowMain(Album, false))
+                        {
+                            preview.Show();
+                            Assert.NotNull(preview.Controls.OfType<PictureBox>().Single().Image);
+                        }
+                    }
+                    finally { new DirectoryInfo(Album).Attributes &= ~FileAttributes.ReadOnly; }
+                });
+            }
+            finally
+            {
+                PhotoAlbumViewerElement.hashPath = shared;
+                frmSildeShowMain.strCurrNodeText = node;
+            }
+        }
+
+        [Fact]
+        public void The_full_screen_size_of_a_landscape_picture_keeps_its_proportions()
+        {
+            OnUiThread(() =>
+            {
+                using (frmSildeShowMain1 show = new frmSildeShowMain1 { Width = 400, Height = 300 })
+                using (Bitmap picture = new Bitmap(200, 100))
+                    Assert.Equal(new Size(400, 200), show.SetSize(picture));
+            });
+        }
+
+        static void Raise(Form form, string method)
+        {
+            form.GetType().GetMethod(method, BindingFlags.NonPublic | BindingFlags.Instance).Invoke(form, new object[] { null, EventArgs.Empty });
+        }
+
+        static int Ratio(Image picture)
+        {
+            return (int)Math.Round(picture.Width / (double)picture.Height);
+        }
+
+        static bool Disposed(Image picture)
+        {
+            try { return picture.Width < 0; }
+            catch (ArgumentException) { return true; }
         }
 
         static void OpenMusic(frmMain form, int rows = 3)
