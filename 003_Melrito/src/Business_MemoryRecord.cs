@@ -42,11 +42,13 @@ namespace Melrito
             Close();
         }
         /// <summary>
-        /// Empties the list, but the collection stays usable and stays attached to any parent that
-        /// holds it.
+        /// Empties the list of a top-level collection. A subkey stays attached to the parent that
+        /// holds it, so closing it keeps its values for the next CreateSubKey of that name.
         /// </summary>
         public void Close()
         {
+            if (bIsSubKey)
+                return;
             while (records.Count > 0)
             {
                 records.RemoveAt(0);

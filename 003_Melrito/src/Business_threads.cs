@@ -191,6 +191,14 @@ namespace Melrito
                         threadParams.status = downloadStatus.downloading;
                         threadParams.hndEventResponse.Set();
                     }
+                    // Suspend Event. A job that is not reading (not started, waiting to retry or
+                    // already suspended) answers here.
+                    bSignaled = threadParams.hndEventSuspendNotify.WaitOne(0, false);
+                    if (bSignaled)
+                    {
+                        threadParams.status = downloadStatus.suspended;
+                        threadParams.hndEventResponse.Set();
+                    }
                     // Stop Event.
                     bSignaled = threadParams.hndEventQuitNotify.WaitOne(0, false);
                     if (bSignaled)
@@ -200,13 +208,14 @@ namespace Melrito
                     }
 
                     // Any other status skips the download. While the job is suspended, the outer
-                    // loop therefore keeps polling resume and quit without pausing.
+                    // loop therefore keeps polling resume, suspend and quit without pausing.
                     if ((threadParams.status == downloadStatus.downloading) ||
                        (threadParams.status == downloadStatus.waitRetry) ||
                        (threadParams.status == downloadStatus.init))
                     {
                         try
                         {
+                            bGetWebResponse = false;
                             //*************** File part *********************
                             if (File.Exists(strTmpFile))
                                 File.Delete(strTmpFile);
@@ -311,9 +320,9 @@ namespace Melrito
                         catch (UnauthorizedAccessException e01)
                         {
                             // Each exception type maps to its own status, and all the file and web
-                            // errors below are retried. Other exception types, such as IOException
-                            // from the file calls, reach the outermost catch. That catch ends the
-                            // thread without setting hndEventResponse or closing the events.
+                            // errors below are retried. Other exception types reach the outermost
+                            // catch. That catch ends the thread without setting hndEventResponse or
+                            // closing the events.
                             threadParams.status = downloadStatus.errFileOpAccess;
                             threadParams.errMsg = string.Format("Error occured during file process. Msg = {0} !", e01.Message);
                         }
@@ -343,6 +352,25 @@ namespace Melrito
                         {
                             threadParams.status = downloadStatus.errWebOpDownload;
                             threadParams.errMsg = string.Format("Error occured during web process. Msg = {0} !", e05.Message);
+                        }
+                        catch (IOException e07)
+                        {
+                            // A connection dropped during Read, or an I/O error from the file calls.
+                            if (bGetWebResponse)
+                            {
+                                threadParams.status = downloadStatus.errWebOpDownload;
+                            }
+                            else
+                            {
+                                threadParams.status = downloadStatus.errFileOpAccess;
+                            }
+                            threadParams.errMsg = string.Format("Error occured during file or web process. Msg = {0} !", e07.Message);
+                        }
+                        catch (Exception e08) when (e08 is UriFormatException || e08 is NotSupportedException)
+                        {
+                            // WebRequest.Create refuses a malformed URL or an unknown scheme.
+                            threadParams.status = downloadStatus.errWebOpRequest;
+                            threadParams.errMsg = string.Format("Error occured during web process. Msg = {0} !", e08.Message);
                         }
 
                         // The writer and the file stream must be closed before the temp file can

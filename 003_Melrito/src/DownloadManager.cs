@@ -70,9 +70,10 @@ namespace Melrito
         public bool Start()
         {
             bClosed = false;
-            // mKey is a new, empty store, so the lookup below returns its default "0" and
-            // JobIDIndex starts from 0.
-            mKey = new MemoryRecordCollect();
+            // The store is kept across Close and Start, so the job counter and the jobs saved by
+            // Close are read back; only the first Start, or one after Stop, begins from "0".
+            if (mKey == null)
+                mKey = new MemoryRecordCollect();
             string tempVal = mKey.GetValue("UNI_ID","0"); 
 
             JobIDIndex = Convert.ToInt64(tempVal);
@@ -203,7 +204,7 @@ namespace Melrito
                 inx.threadParams.uid = JobIDIndex = JobIDIndex + 1;
                 inx.threadParams.CurrentAppItem = AppItem;
                 
-                mKey.SetValue("UNI_ID", JobIDIndex);
+                mKey.SetValue("UNI_ID", JobIDIndex.ToString());
 
                 jobID = inx.threadParams.uid;
                 inx.threadParams.parent = threadManager;
@@ -441,8 +442,9 @@ namespace Melrito
             return false;
         }
         /// <summary>
-        /// The worker looks at the suspend event only between chunks of an active download, and
-        /// this call waits for its answer without a timeout.
+        /// The worker looks at the suspend event between chunks of an active download and at the
+        /// top of each pass, and this call waits for its answer without a timeout. A job whose
+        /// worker has ended (null event) is not suspended.
         /// </summary>
         public bool JobSuspend(Int32 jobID)
         {
@@ -450,6 +452,8 @@ namespace Melrito
             job = findjob(jobID);
             if (job != null)
             {
+                if (job.hndEventSuspendNotify == null)
+                    return false;
                 job.hndEventSuspendNotify.Set();
                 job.hndEventResponse.WaitOne();
                 return true;
@@ -457,8 +461,8 @@ namespace Melrito
             return false;
         }
         /// <summary>
-        /// The worker checks resume at the top of each pass and answers at once; the download then
-        /// restarts from byte zero.
+        /// Only a suspended job is resumed. The worker checks resume at the top of each pass and
+        /// answers at once; the download then restarts from byte zero.
         /// </summary>
         public bool JobResume(Int32 jobID)
         {
@@ -466,6 +470,8 @@ namespace Melrito
             job = findjob(jobID);
             if (job != null)
             {
+                if (job.status != downloadStatus.suspended)
+                    return false;
                 job.hndEventResumeNotify.Set();
                 job.hndEventResponse.WaitOne();
                 return true;

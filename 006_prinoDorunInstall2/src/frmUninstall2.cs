@@ -3,9 +3,9 @@
  * timers. The one-shot trigger timer runs UninstallAsync through a delegate's BeginInvoke, so the
  * removal happens on a pool thread while the UI thread animates the bar. The removal kills
  * processes by name, waits, then deletes a folder and three root files, and it swallows each
- * error. CallBack sets shared flags that the progress timer polls. When they are set, the timer
- * shows the success or failure text in a modal dialog and closes the form, and closing exits the
- * application.
+ * error; a failed folder deletion or an early error marks the run as failed. CallBack sets shared
+ * flags that the progress timer polls. When they are set, the timer shows the success or failure
+ * text in a modal dialog and closes the form, and closing exits the application.
  */
 namespace prinoDor.unInstall2
 {
@@ -29,11 +29,12 @@ namespace prinoDor.unInstall2
         private string strFailed = string.Empty;
         private string sDriveRoot;
         /// <summary>
-        /// Set only by CallBack after EndInvoke returns, while bReady2Exit is also set on failure
-        /// paths; the progress timer ends the run on bReady2Exit and picks the message by
-        /// bUninstallComplete.
+        /// Set only by CallBack after EndInvoke returns, unless UninstallAsync set bUninstallFailed,
+        /// while bReady2Exit is also set on failure paths; the progress timer ends the run on
+        /// bReady2Exit and picks the message by bUninstallComplete.
         /// </summary>
         private bool bUninstallComplete;
+        private bool bUninstallFailed;
         private bool bReady2Exit;
         private IContainer components;
         private ProgressBar progressBar1;
@@ -53,7 +54,7 @@ namespace prinoDor.unInstall2
         {
             UninstallDelegate asyncDelegate = (UninstallDelegate) ((AsyncResult) ar).AsyncDelegate;
             asyncDelegate.EndInvoke(ar);
-            this.bUninstallComplete = true;
+            this.bUninstallComplete = !this.bUninstallFailed;
             this.bReady2Exit = true;
         }
 
@@ -104,8 +105,7 @@ namespace prinoDor.unInstall2
                 {
                     // '#' stands for a space and '*' separates four fields; "E:*OK*Done#!*Failed"
                     // gives root "E:", success text "Done !" and failure text "Failed". With fewer
-                    // fields the indexing throws, the empty catch swallows it and the timers stay
-                    // off.
+                    // fields the indexing throws, and the catch shows the usage and closes.
                     string str = commandLineArgs[1].Replace("#", " ");
                     this.sDriveRoot = str.Split(new char[] { '*' })[0];
                     this.strOK = str.Split(new char[] { '*' })[1];
@@ -124,6 +124,8 @@ namespace prinoDor.unInstall2
             }
             catch
             {
+                this.showResult("Invalid parameter!" + Environment.NewLine + "Usage: unInstall2 <root path>");
+                base.Close();
             }
         }
 
@@ -166,8 +168,8 @@ namespace prinoDor.unInstall2
 
         /// <summary>
         /// Names are compared after ToUpper, so case is ignored; a process whose name cannot be read
-        /// (it has ended) is skipped; if Kill throws for one match, break leaves the loop and later
-        /// matches are not tried.
+        /// (it has ended) is skipped; if Kill throws for one match, the later matches are still
+        /// tried.
         /// </summary>
         private void Kill(string sApp)
         {
@@ -184,7 +186,7 @@ namespace prinoDor.unInstall2
                     }
                     catch
                     {
-                        break;
+                        continue;
                     }
                 }
             }
@@ -333,6 +335,7 @@ namespace prinoDor.unInstall2
                     }
                     catch
                     {
+                        this.bUninstallFailed = true;
                     }
                 }
                 // Each deletion has its own catch so one failure does not stop the rest; errors
@@ -361,6 +364,7 @@ namespace prinoDor.unInstall2
             }
             catch
             {
+                this.bUninstallFailed = true;
                 this.bReady2Exit = true;
             }
         }

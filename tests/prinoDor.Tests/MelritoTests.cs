@@ -171,6 +171,8 @@ namespace prinoDor.Tests
             downloadStatus status = downloadStatus.none;
             WaitFor(() => dm.JobStatusGetEx((int)id, ref status) && status == downloadStatus.webFileNotExist);
             Assert.False(File.Exists(Path.Combine(dir, "dest", "short.bin")));
+            string tmp = Path.Combine(dir, "tmp", "urdrv_tmp_" + id);
+            WaitFor(() => { try { new FileStream(tmp, FileMode.Open, FileAccess.ReadWrite, FileShare.None).Dispose(); return true; } catch (IOException) { return false; } });
 
             markCompleted = false;
             Assert.True(dm.JobAdd(new Uri(Source(100)).AbsoluteUri, new DownLoadItem(), ref id, null, null, null, OnCompleted));
@@ -179,6 +181,105 @@ namespace prinoDor.Tests
             Assert.True(dm.JobStatusGetEx((int)id, ref status));
             Assert.Equal(downloadStatus.finished, status);
             Assert.Equal(2, Listed());
+        }
+
+        [Fact]
+        public void AccessErrorAndDroppedReadAreRetried()
+        {
+            WebRequest.RegisterPrefix("drop:", new DropOnce());
+            string blocker = Path.Combine(dir, "tmp", "urdrv_tmp_1");
+            Directory.CreateDirectory(blocker);
+            long id = 0;
+            Assert.True(dm.JobAdd("drop://host/drop.bin", new DownLoadItem(), ref id, null, null, null, OnCompleted));
+            downloadStatus status = downloadStatus.none;
+            WaitFor(() => dm.JobStatusGetEx((int)id, ref status) && status == downloadStatus.waitRetry);
+            Directory.Delete(blocker);
+            Assert.True(done.WaitOne(15000));
+            Assert.Equal(2, DropOnce.Requests);
+            Assert.Equal(DropOnce.Body, File.ReadAllBytes(Path.Combine(dir, "dest", "drop.bin")));
+        }
+
+        [Fact]
+        public void MalformedUrlIsRetriedUntilRemoved()
+        {
+            long id = 0;
+            Assert.True(dm.JobAdd("example.com/a.bin", new DownLoadItem(), ref id, null, null, null, OnCompleted));
+            downloadStatus status = downloadStatus.none;
+            WaitFor(() => dm.JobStatusGetEx((int)id, ref status) && status == downloadStatus.waitRetry);
+            Assert.True(Within(() => dm.JobRemove((int)id)));
+        }
+
+        [Fact]
+        public void CloseThenStartReloadsSavedJobAndKeepsCountingIds()
+        {
+            string src = Path.Combine(dir, "late.bin");
+            long id = 0;
+            Assert.True(dm.JobAdd(new Uri(src).AbsoluteUri, new DownLoadItem(), ref id, null, null, null, OnCompleted));
+            downloadStatus status = downloadStatus.none;
+            WaitFor(() => dm.JobStatusGetEx((int)id, ref status) && status == downloadStatus.waitRetry);
+            Assert.True(Within(() => dm.Close()));
+            Assert.Equal(0, Listed());
+
+            Assert.True(dm.Start());
+            Assert.Equal(1, Listed());
+            File.WriteAllBytes(src, new byte[100]);
+            WaitFor(() => File.Exists(Path.Combine(dir, "dest", "late.bin")));
+            Assert.True(dm.JobAdd(new Uri(Source(100)).AbsoluteUri, new DownLoadItem(), ref id, null, null, null, OnCompleted));
+            Assert.Equal(2, id);
+        }
+
+        [Fact]
+        public void SuspendAnswersWhileWaitingToRetryAndEndedJobIsNeitherSuspendedNorResumed()
+        {
+            string src = Path.Combine(dir, "late.bin");
+            long id = 0;
+            Assert.True(dm.JobAdd(new Uri(src).AbsoluteUri, new DownLoadItem(), ref id, null, null, null, OnCompleted));
+            downloadStatus status = downloadStatus.none;
+            WaitFor(() => dm.JobStatusGetEx((int)id, ref status) && status == downloadStatus.waitRetry);
+            Assert.True(Within(() => dm.JobSuspend((int)id)));
+            Assert.True(dm.JobStatusGetEx((int)id, ref status));
+            Assert.Equal(downloadStatus.suspended, status);
+            File.WriteAllBytes(src, new byte[100]);
+            Assert.True(Within(() => dm.JobResume((int)id)));
+            Assert.True(done.WaitOne(15000));
+
+            markCompleted = false;
+            done.Reset();
+            Assert.True(dm.JobAdd(new Uri(Source(100)).AbsoluteUri, new DownLoadItem(), ref id, null, null, null, OnCompleted));
+            Assert.True(done.WaitOne(15000));
+            Assert.False(Within(() => dm.JobSuspend((int)id)));
+            Assert.False(Within(() => dm.JobResume((int)id)));
+        }
+
+        /// <summary>"drop:" URLs: the first response breaks off with an IOException after 8192 bytes, as .NET Framework
+        /// reports a dropped connection; later ones give the whole body.</summary>
+        class DropOnce : WebRequest, IWebRequestCreate
+        {
+            public static readonly byte[] Body = Enumerable.Range(0, 20000).Select(i => (byte)(i * 3)).ToArray();
+            public static int Requests;
+
+            public WebRequest Create(Uri uri) { return this; }
+
+            public override WebResponse GetResponse() { return new Reply(Interlocked.Increment(ref Requests) == 1); }
+
+            class Reply : WebResponse
+            {
+                readonly bool drop;
+                public Reply(bool drop) { this.drop = drop; }
+                public override long ContentLength { get { return Body.Length; } }
+                public override Stream GetResponseStream() { return new Dropping(drop); }
+            }
+
+            class Dropping : MemoryStream
+            {
+                readonly bool drop;
+                public Dropping(bool drop) : base(Body) { this.drop = drop; }
+                public override int Read(byte[] buffer, int offset, int count)
+                {
+                    if (drop && Position >= 8192) throw new IOException("Connection reset by peer");
+                    return base.Read(buffer, offset, count);
+                }
+            }
         }
 
         static HttpListener Serve(Action<HttpListenerContext> handle, out string url)

@@ -86,6 +86,21 @@ static class UninstallHost {
         }
 
         [Fact]
+        public void MissingProgramFolderShowsFailureText()
+        {
+            Directory.CreateDirectory(root);
+            Assert.Equal("Failed", Run(root + "*OK*Done#!*Failed"));
+        }
+
+        [Fact]
+        public void RootWithoutMessageTextsShowsUsageAndExits()
+        {
+            Directory.CreateDirectory(Path.Combine(root, "prinoDor"));
+            Assert.Equal("Invalid parameter!" + Environment.NewLine + "Usage: unInstall2 <root path>", Run(root));
+            Assert.True(Directory.Exists(Path.Combine(root, "prinoDor")));
+        }
+
+        [Fact]
         public void WithoutArgumentShowsUsageAndExits()
         {
             Assert.Equal("Invalid parameter!" + Environment.NewLine + "Usage: unInstall2 <root path>", Run(null));
