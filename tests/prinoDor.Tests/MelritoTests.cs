@@ -61,6 +61,16 @@ namespace prinoDor.Tests
             return all.Count;
         }
 
+        /// <summary>Adds a job for <paramref name="url"/> and waits until it waits to retry; returns its id.</summary>
+        int AddRetrying(string url, DownLoadItem item = default(DownLoadItem))
+        {
+            long id = 0;
+            Assert.True(dm.JobAdd(url, item, ref id, null, null, null, OnCompleted));
+            downloadStatus status = downloadStatus.none;
+            WaitFor(() => dm.JobStatusGetEx((int)id, ref status) && status == downloadStatus.waitRetry);
+            return (int)id;
+        }
+
         string Source(int size)
         {
             string path = Path.Combine(dir, "src.bin");
@@ -126,10 +136,8 @@ namespace prinoDor.Tests
         {
             using (HttpListener server = Serve(ctx => ctx.Response.StatusCode = 404, out string url))
             {
-                long id = 0;
-                Assert.True(dm.JobAdd(url + "missing.bin", new DownLoadItem { AppID = "gone" }, ref id, null, null, null, OnCompleted));
+                long id = AddRetrying(url + "missing.bin", new DownLoadItem { AppID = "gone" });
                 downloadStatus status = downloadStatus.none;
-                WaitFor(() => dm.JobStatusGetEx((int)id, ref status) && status == downloadStatus.waitRetry);
                 Assert.True(Within(() => dm.JobRemove("gone")));
                 Assert.False(dm.JobStatusGetEx((int)id, ref status));
                 Assert.False(dm.JobRemove((int)id));
@@ -189,10 +197,7 @@ namespace prinoDor.Tests
             WebRequest.RegisterPrefix("drop:", new DropOnce());
             string blocker = Path.Combine(dir, "tmp", "urdrv_tmp_1");
             Directory.CreateDirectory(blocker);
-            long id = 0;
-            Assert.True(dm.JobAdd("drop://host/drop.bin", new DownLoadItem(), ref id, null, null, null, OnCompleted));
-            downloadStatus status = downloadStatus.none;
-            WaitFor(() => dm.JobStatusGetEx((int)id, ref status) && status == downloadStatus.waitRetry);
+            long id = AddRetrying("drop://host/drop.bin");
             Directory.Delete(blocker);
             Assert.True(done.WaitOne(15000));
             Assert.Equal(2, DropOnce.Requests);
@@ -202,10 +207,7 @@ namespace prinoDor.Tests
         [Fact]
         public void MalformedUrlIsRetriedUntilRemoved()
         {
-            long id = 0;
-            Assert.True(dm.JobAdd("example.com/a.bin", new DownLoadItem(), ref id, null, null, null, OnCompleted));
-            downloadStatus status = downloadStatus.none;
-            WaitFor(() => dm.JobStatusGetEx((int)id, ref status) && status == downloadStatus.waitRetry);
+            long id = AddRetrying("example.com/a.bin");
             Assert.True(Within(() => dm.JobRemove((int)id)));
         }
 
@@ -213,10 +215,7 @@ namespace prinoDor.Tests
         public void CloseThenStartReloadsSavedJobAndKeepsCountingIds()
         {
             string src = Path.Combine(dir, "late.bin");
-            long id = 0;
-            Assert.True(dm.JobAdd(new Uri(src).AbsoluteUri, new DownLoadItem(), ref id, null, null, null, OnCompleted));
-            downloadStatus status = downloadStatus.none;
-            WaitFor(() => dm.JobStatusGetEx((int)id, ref status) && status == downloadStatus.waitRetry);
+            long id = AddRetrying(new Uri(src).AbsoluteUri);
             Assert.True(Within(() => dm.Close()));
             Assert.Equal(0, Listed());
 
@@ -232,10 +231,8 @@ namespace prinoDor.Tests
         public void SuspendAnswersWhileWaitingToRetryAndEndedJobIsNeitherSuspendedNorResumed()
         {
             string src = Path.Combine(dir, "late.bin");
-            long id = 0;
-            Assert.True(dm.JobAdd(new Uri(src).AbsoluteUri, new DownLoadItem(), ref id, null, null, null, OnCompleted));
+            long id = AddRetrying(new Uri(src).AbsoluteUri);
             downloadStatus status = downloadStatus.none;
-            WaitFor(() => dm.JobStatusGetEx((int)id, ref status) && status == downloadStatus.waitRetry);
             Assert.True(Within(() => dm.JobSuspend((int)id)));
             Assert.True(dm.JobStatusGetEx((int)id, ref status));
             Assert.Equal(downloadStatus.suspended, status);
