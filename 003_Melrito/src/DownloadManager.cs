@@ -565,7 +565,8 @@ namespace Melrito
             {
                 string strKey01;
                 string strKey02;
-                foreach (downloadItem trcd in threadManager)
+                // A copy: a finishing worker and its handler change the list meanwhile.
+                foreach (downloadItem trcd in threadManager.ToArray())
                 {
                     try
                     {

@@ -167,6 +167,8 @@ namespace prinoDor.Tests
                     made.ForEach(d => Assert.Single(Listed(form), Path.GetFileName(d)));
                 }
                 finally { made.Where(Directory.Exists).ToList().ForEach(d => Directory.Delete(d)); }
+                // Deleted outside, the folders leave the view before another view opens.
+                WaitFor(() => !made.Exists(d => Listed(form).Contains(Path.GetFileName(d))));
 
                 // My Photos lists the pictures below its folder: one renamed in an album keeps its row.
                 Open(form, "radNodMyPhoto", Constants.strModuleAlbumFullPath);

@@ -87,8 +87,8 @@ namespace prinoDor.Tests
                     {
                         form.Show();
                         WaitFor(() => form.CurrentAttach.FolderFullPath != null && form.CurrentView != null && form.CurrentView.Visible);
-                        test(form);
-                        form.Close();
+                        try { test(form); }
+                        finally { form.Close(); }
                     }
                 });
             }
