@@ -1288,9 +1288,9 @@ namespace prinoDor.Video
             if (item != null)
             {
                 string path = e.Label;
-                string newFile = Path.GetDirectoryName(((TreeViewFolderData)item.Tag).FullPath.TrimEnd(new char[] { '\\' })) + "\\" + path;
                 TreeViewFolderData data = (TreeViewFolderData)item.Tag;
                 string fullPath = data.FullPath;
+                string newFile = Path.GetDirectoryName(fullPath.TrimEnd(new char[] { '\\' })) + "\\" + path;
                 if (!_FileManager.FileRename(fullPath, newFile, null))
                 {
                     e.Cancel = true;

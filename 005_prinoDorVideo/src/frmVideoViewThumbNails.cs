@@ -759,10 +759,10 @@ namespace prinoDor.Video
             {
                 string NewFileName = e.Label;
                 //Full paths are
-                string NewFileFullPath = IOPath.GetDirectoryName(((TreeViewFolderData)item.Tag).FullPath.TrimEnd('\\')) + "\\" + NewFileName;
                 TreeViewFolderData tvdData = item.Tag as TreeViewFolderData;
 
                 string OldFileFullPath = tvdData.FullPath;
+                string NewFileFullPath = IOPath.GetDirectoryName(OldFileFullPath.TrimEnd('\\')) + "\\" + NewFileName;
                 if (!_FileManager.FileRename(OldFileFullPath, NewFileFullPath, e))
                 {
                     e.CancelEdit = true;
