@@ -421,11 +421,6 @@ namespace prinoDor.Tests
             return (MyGridViewMenu)view.GetType().GetField("myGridViewMenu", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(view);
         }
 
-        static void Call(Form view, string method, params object[] args)
-        {
-            view.GetType().GetMethod(method, BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.Instance).Invoke(view, args);
-        }
-
         /// <summary>A play order table that notes each thread reading its size (as a view does before replacing it).</summary>
         class ReadTable : System.Collections.Hashtable
         {

@@ -179,12 +179,12 @@ namespace prinoDor.Tests
                         preview.Show();
                         Image first = preview.Controls.OfType<PictureBox>().Single().Image;
                         // A tick shows the next picture; Forward and Next then step from it.
-                        Raise(preview, "timer1_Tick");
+                        Call(preview, "timer1_Tick", null, EventArgs.Empty);
                         Assert.Equal(pa3, frmSildeShowMain.strRecordpath);
                         Assert.True(Disposed(first));
                         preview.ForwardPreImg();
                         Assert.Equal(pa1, frmSildeShowMain.strRecordpath);
-                        Raise(preview, "timer1_Tick");
+                        Call(preview, "timer1_Tick", null, EventArgs.Empty);
                         preview.ForwardNextImg();
                         Assert.Equal(pa1, frmSildeShowMain.strRecordpath);
                     }
@@ -196,13 +196,13 @@ namespace prinoDor.Tests
                     {
                         show.Show();
                         Image shown = show.BackgroundImage;
-                        Raise(show, "timer1_Tick");
+                        Call(show, "timer1_Tick", null, EventArgs.Empty);
                         Assert.Equal(6, Ratio(show.BackgroundImage));
                         Assert.True(Disposed(shown));
-                        Raise(show, "picForward_Click");
+                        Call(show, "picForward_Click", null, EventArgs.Empty);
                         Assert.Equal(2, Ratio(show.BackgroundImage));
-                        Raise(show, "timer1_Tick");
-                        Raise(show, "picNext_Click");
+                        Call(show, "timer1_Tick", null, EventArgs.Empty);
+                        Call(show, "picNext_Click", null, EventArgs.Empty);
                         Assert.Equal(2, Ratio(show.BackgroundImage));
                     }
                 });
@@ -257,11 +257,6 @@ namespace prinoDor.Tests
                 using (Bitmap picture = new Bitmap(200, 100))
                     Assert.Equal(new Size(400, 200), show.SetSize(picture));
             });
-        }
-
-        static void Raise(Form form, string method)
-        {
-            form.GetType().GetMethod(method, BindingFlags.NonPublic | BindingFlags.Instance).Invoke(form, new object[] { null, EventArgs.Empty });
         }
 
         static int Ratio(Image picture)

@@ -4,6 +4,7 @@ using System.Drawing;
 using System.Drawing.Imaging;
 using System.IO;
 using System.Linq;
+using System.Reflection;
 using System.Runtime.ExceptionServices;
 using System.Text;
 using System.Threading;
@@ -48,6 +49,12 @@ namespace prinoDor.Tests
         {
             SystemInfo.Init();
             new prinoDorManager().InitNewFolder();
+        }
+
+        /// <summary>Calls the view's method <paramref name="method"/>, public or not, as its own handlers would.</summary>
+        public static void Call(Form view, string method, params object[] args)
+        {
+            view.GetType().GetMethod(method, BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.Instance).Invoke(view, args);
         }
 
         /// <summary>Runs <paramref name="test"/> on a new STA thread, as the program's UI thread, and rethrows what it threw.</summary>
