@@ -106,11 +106,11 @@ namespace prinoDor.unInstall2
                     // '#' stands for a space and '*' separates four fields; "E:*OK*Done#!*Failed"
                     // gives root "E:", success text "Done !" and failure text "Failed". With fewer
                     // fields the indexing throws, and the catch shows the usage and closes.
-                    string str = commandLineArgs[1].Replace("#", " ");
-                    this.sDriveRoot = str.Split(new char[] { '*' })[0];
-                    this.strOK = str.Split(new char[] { '*' })[1];
-                    this.strSucess = str.Split(new char[] { '*' })[2];
-                    this.strFailed = str.Split(new char[] { '*' })[3];
+                    string sParameter = commandLineArgs[1].Replace("#", " ");
+                    this.sDriveRoot = sParameter.Split(new char[] { '*' })[0];
+                    this.strOK = sParameter.Split(new char[] { '*' })[1];
+                    this.strSucess = sParameter.Split(new char[] { '*' })[2];
+                    this.strFailed = sParameter.Split(new char[] { '*' })[3];
                     // The trigger starts the work after its interval while the progress timer
                     // animates and polls for completion.
                     this.tmrTrigger.Enabled = true;
@@ -173,12 +173,12 @@ namespace prinoDor.unInstall2
         /// </summary>
         private void Kill(string sApp)
         {
-            string str = sApp.ToUpper();
+            string sAppUpper = sApp.ToUpper();
             Process[] processes = Process.GetProcesses();
             foreach (Process process in processes)
             {
                 string name; try { name = process.ProcessName; } catch { continue; }
-                if (name.ToUpper() == str)
+                if (name.ToUpper() == sAppUpper)
                 {
                     try
                     {
@@ -196,24 +196,24 @@ namespace prinoDor.unInstall2
         /// Clears the attribute and deletes only read-only files, leaves other files, and recurses
         /// into every subdirectory; any error ends the whole walk silently.
         /// </summary>
-        public void SetFileAttribute(string sFile)
+        public void SetFileAttribute(string sFolder)
         {
             try
             {
-                DirectoryInfo info = new DirectoryInfo(sFile);
+                DirectoryInfo info = new DirectoryInfo(sFolder);
                 if (info.Exists)
                 {
-                    foreach (FileInfo info2 in info.GetFiles())
+                    foreach (FileInfo file in info.GetFiles())
                     {
-                        if ((info2.Attributes & FileAttributes.ReadOnly) != 0)
+                        if ((file.Attributes & FileAttributes.ReadOnly) != 0)
                         {
-                            info2.Attributes = FileAttributes.Normal;
-                            info2.Delete();
+                            file.Attributes = FileAttributes.Normal;
+                            file.Delete();
                         }
                     }
-                    foreach (DirectoryInfo info3 in info.GetDirectories())
+                    foreach (DirectoryInfo subFolder in info.GetDirectories())
                     {
-                        this.SetFileAttribute(info3.FullName);
+                        this.SetFileAttribute(subFolder.FullName);
                     }
                 }
             }
