@@ -140,17 +140,17 @@ namespace prinoDor.unInstall2
             this.progressBar1.Location = new Point(13, 10);
             this.progressBar1.Margin = new Padding(3, 4, 3, 4);
             this.progressBar1.Name = "progressBar1";
-            this.progressBar1.Size = new Size(0x177, 0x13);
+            this.progressBar1.Size = new Size(375, 19);
             this.progressBar1.Step = 1;
             this.progressBar1.TabIndex = 0;
             this.tmrProgressBar.Interval = 200;
             this.tmrProgressBar.Tick += new EventHandler(this.tmrProgressBar_Tick);
-            this.tmrTrigger.Interval = 0x3e8;
+            this.tmrTrigger.Interval = 1000;
             this.tmrTrigger.Tick += new EventHandler(this.tmrTrigger_Tick);
             base.AutoScaleDimensions = new SizeF(6f, 14f);
             base.AutoScaleMode = AutoScaleMode.Font;
             base.AutoValidate = AutoValidate.Disable;
-            base.ClientSize = new Size(400, 0x2a);
+            base.ClientSize = new Size(400, 42);
             base.Controls.Add(this.progressBar1);
             base.Font = new Font("Arial", 8.25f);
             base.FormBorderStyle = FormBorderStyle.None;
@@ -233,7 +233,7 @@ namespace prinoDor.unInstall2
             if (this.bUninstallComplete)
             {
                 this.progressBar1.Value = this.progressBar1.Maximum;
-                Thread.Sleep(0x3e8);
+                Thread.Sleep(1000);
                 this.Hide();
                 this.showResult(this.strSucess);
             }
@@ -281,7 +281,7 @@ namespace prinoDor.unInstall2
             }
             else
             {
-                if (this.progressBar1.Value < 0x5f)
+                if (this.progressBar1.Value < 95)
                 {
                     this.progressBar1.Value += 1;
                 }
@@ -318,7 +318,7 @@ namespace prinoDor.unInstall2
                 // longer held open.
                 this.Kill("prinoDor");
                 this.Kill("unInstaller");
-                Thread.Sleep(0x3e8);
+                Thread.Sleep(1000);
                 string path = this.sDriveRoot + @"\prinoDor";
                 try
                 {
