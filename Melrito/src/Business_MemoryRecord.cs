@@ -143,7 +143,7 @@ namespace Melrito
             MemoryRecordItem itm = this.findItem(kname);
             if (itm != null)
             {
-                return (Int64)itm.nValue;
+                return itm.nValue;
             }
             else
             {

@@ -274,7 +274,7 @@ namespace Melrito
                                     // With 1,000,000 bytes left that is 9.77 s, and averaging with
                                     // the starting -1 gives an ETA of about 4.38 s.
                                     speed = (((double)timeSpan) /  dwSpan);
-                                    speed *= ((threadParams.objectLength - threadParams.progressPosition) / 10000000.0);
+                                    speed *= ((threadParams.objectLength - threadParams.progressPosition) / (double)TimeSpan.TicksPerSecond);
                                     threadParams.ETA = (threadParams.ETA + speed ) / 2;
                                     dwSpan = 0;
                                     timeSpan = 0;

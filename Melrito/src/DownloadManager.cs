@@ -74,9 +74,7 @@ namespace Melrito
             // Close are read back; only the first Start, or one after Stop, begins from "0".
             if (mKey == null)
                 mKey = new MemoryRecordCollect();
-            string tempVal = mKey.GetValue("UNI_ID","0"); 
-
-            JobIDIndex = Convert.ToInt64(tempVal);
+            JobIDIndex = Convert.ToInt64(mKey.GetValue("UNI_ID","0"));
 
             // Creates the subkey used by fSaveJobList and fLoadJobList; saved jobs are reloaded
             // only when a positive job counter was read.
