@@ -317,26 +317,26 @@ namespace Melrito
                                 }
                             } while (true);
                         }
-                        catch (UnauthorizedAccessException e01)
+                        catch (UnauthorizedAccessException ex)
                         {
                             // Each exception type maps to its own status, and all the file and web
                             // errors below are retried. Other exception types reach the outermost
                             // catch. That catch ends the thread without setting hndEventResponse or
                             // closing the events.
                             threadParams.status = downloadStatus.errFileOpAccess;
-                            threadParams.errMsg = string.Format("Error occured during file process. Msg = {0} !", e01.Message);
+                            threadParams.errMsg = string.Format("Error occured during file process. Msg = {0} !", ex.Message);
                         }
-                        catch (DriveNotFoundException e02)
+                        catch (DriveNotFoundException ex)
                         {
                             threadParams.status = downloadStatus.errFileOpDrive;
-                            threadParams.errMsg = string.Format("Error occured during file process. Msg = {0} !", e02.Message);
+                            threadParams.errMsg = string.Format("Error occured during file process. Msg = {0} !", ex.Message);
                         }
-                        catch (DirectoryNotFoundException e03)
+                        catch (DirectoryNotFoundException ex)
                         {
                             threadParams.status = downloadStatus.errFileOpDirectory;
-                            threadParams.errMsg = string.Format("Error occured during file process. Msg = {0} !", e03.Message);
+                            threadParams.errMsg = string.Format("Error occured during file process. Msg = {0} !", ex.Message);
                         }
-                        catch (WebException e04)
+                        catch (WebException ex)
                         {
                             if(bGetWebResponse)
                             {
@@ -346,14 +346,14 @@ namespace Melrito
                             {
                                 threadParams.status = downloadStatus.errWebOpRequest;
                             }
-                            threadParams.errMsg = string.Format("Error occured during web process. Msg = {0} !", e04.Message);
+                            threadParams.errMsg = string.Format("Error occured during web process. Msg = {0} !", ex.Message);
                         }
-                        catch (EndOfStreamException e05)
+                        catch (EndOfStreamException ex)
                         {
                             threadParams.status = downloadStatus.errWebOpDownload;
-                            threadParams.errMsg = string.Format("Error occured during web process. Msg = {0} !", e05.Message);
+                            threadParams.errMsg = string.Format("Error occured during web process. Msg = {0} !", ex.Message);
                         }
-                        catch (IOException e07)
+                        catch (IOException ex)
                         {
                             // A connection dropped during Read, or an I/O error from the file calls.
                             if (bGetWebResponse)
@@ -364,13 +364,13 @@ namespace Melrito
                             {
                                 threadParams.status = downloadStatus.errFileOpAccess;
                             }
-                            threadParams.errMsg = string.Format("Error occured during file or web process. Msg = {0} !", e07.Message);
+                            threadParams.errMsg = string.Format("Error occured during file or web process. Msg = {0} !", ex.Message);
                         }
-                        catch (Exception e08) when (e08 is UriFormatException || e08 is NotSupportedException)
+                        catch (Exception ex) when (ex is UriFormatException || ex is NotSupportedException)
                         {
                             // WebRequest.Create refuses a malformed URL or an unknown scheme.
                             threadParams.status = downloadStatus.errWebOpRequest;
-                            threadParams.errMsg = string.Format("Error occured during web process. Msg = {0} !", e08.Message);
+                            threadParams.errMsg = string.Format("Error occured during web process. Msg = {0} !", ex.Message);
                         }
 
                         // The writer and the file stream must be closed before the temp file can
@@ -397,10 +397,10 @@ namespace Melrito
                                 threadParams.status = downloadStatus.fileIsMoving;
                                 File.Move(strTmpFile, strClientFile);
                             }
-                            catch (Exception e06)
+                            catch (Exception ex)
                             {
                                 threadParams.status = downloadStatus.errMoveFileFail;
-                                threadParams.errMsg = string.Format("Error occured during move the completed file. Msg = {0} !", e06.Message);
+                                threadParams.errMsg = string.Format("Error occured during move the completed file. Msg = {0} !", ex.Message);
                             }
                         }
                     }
@@ -475,9 +475,9 @@ namespace Melrito
                                 }
                             }
                         }
-                        catch (Exception e06)
+                        catch (Exception ex)
                         {
-                            string.Format("Error occured during remove the completed job. Msg = {0} !",e06.Message);
+                            string.Format("Error occured during remove the completed job. Msg = {0} !",ex.Message);
                         }
                     }
                 }

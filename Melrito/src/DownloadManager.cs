@@ -258,10 +258,10 @@ namespace Melrito
                     if (File.Exists(strTmp))
                         File.Delete(strTmp);
                 }
-                catch (Exception e01)
+                catch (Exception ex)
                 {
                     bPass = false;
-                    string.Format("Error occured during Check the Specified path. Msg = {0} !", e01.Message);
+                    string.Format("Error occured during Check the Specified path. Msg = {0} !", ex.Message);
                 }
 
                 if (bPass)
@@ -538,9 +538,9 @@ namespace Melrito
                             allStatus.Add(stPair);
                         }
                     }
-                    catch (Exception e06)
+                    catch (Exception ex)
                     { 
-                        string.Format("Error occured while process the thread Pool ! Err = {0}",e06.Message);
+                        string.Format("Error occured while process the thread Pool ! Err = {0}",ex.Message);
                     }
                 }
                 return true;
@@ -600,9 +600,9 @@ namespace Melrito
                         }
 
                     }
-                    catch (Exception e06)
+                    catch (Exception ex)
                     {
-                        string.Format("Error occured during Registry operation. Msg = {0} !", e06.Message);
+                        string.Format("Error occured during Registry operation. Msg = {0} !", ex.Message);
                     }
                 }
             }
@@ -666,11 +666,11 @@ namespace Melrito
                         // existing destination file.
                         File.Move(str01, str02);
                     }
-                    catch (Exception e06)
+                    catch (Exception ex)
                     {
                         bPass = false;
                         inx.threadParams.status = downloadStatus.errMoveFileFail;
-                        inx.threadParams.errMsg = string.Format("Error occured during move the completed file. Msg = {0} !", e06.Message);
+                        inx.threadParams.errMsg = string.Format("Error occured during move the completed file. Msg = {0} !", ex.Message);
                     }
 
                     if (bPass)
