@@ -278,8 +278,8 @@ namespace prinoDor.Music
 			_FileManager.FilePathList.Clear();
 			strThreadFlg = Guid.NewGuid().ToString();
 			path = Path.GetFullPath(path).TrimEnd('\\');
-			List<string> list2 = new List<string>();
-			list2.Add(".mp3");
+			List<string> newFileExtList = new List<string>();
+			newFileExtList.Add(".mp3");
 			imagelist.Images.Clear();
 			try
 			{
@@ -300,16 +300,16 @@ namespace prinoDor.Music
 			Hashtable hashtable = new Hashtable();
 			hashtable.Add(0, path);
 			hashtable.Add(1, keyword);
-			hashtable.Add(2, list2);
+			hashtable.Add(2, newFileExtList);
 			hashtable.Add(3, isSearch);
 			thread.IsBackground = true;
 			thread.Name = strThreadFlg;
-			SearchThread item = new SearchThread();
-			item.searchdir = path;
-			item.name = thread.Name;
-			item.thrd = thread;
-			item.state = SearchThreadState.New;
-			thrdList.AddItem(item);
+			SearchThread myThread = new SearchThread();
+			myThread.searchdir = path;
+			myThread.name = thread.Name;
+			myThread.thrd = thread;
+			myThread.state = SearchThreadState.New;
+			thrdList.AddItem(myThread);
 			thread.Start(hashtable);
 		}
 
@@ -319,8 +319,8 @@ namespace prinoDor.Music
 			{
 				Hashtable hashtable = htp as Hashtable;
 				string path = hashtable[0] as string;
-				string text = hashtable[1] as string;
-				List<string> list = hashtable[2] as List<string>;
+				string keyword = hashtable[1] as string;
+				List<string> newFileExtList = hashtable[2] as List<string>;
 				FileSystemInfo[] fileSystemInfos;
 				try
 				{
@@ -331,42 +331,36 @@ namespace prinoDor.Music
 				{
 					fileSystemInfos = new FileSystemInfo[0];
 				}
-				string name = Thread.CurrentThread.Name;
-				for (int num = 0; num < fileSystemInfos.Length; num++)
+				string strThreadName = Thread.CurrentThread.Name;
+				for (int i = 0; i < fileSystemInfos.Length; i++)
 				{
-					if (name != strThreadFlg || !blnActiveWindow)
+					if (strThreadName != strThreadFlg || !blnActiveWindow)
 					{
 						break;
 					}
-					string extension = fileSystemInfos[num].Extension.ToLower();
-					MusicFileInfoObject songFileInfoObject = new MusicFileInfoObject(fileSystemInfos[num]);
-					FileInfo fileInfo = new FileInfo(fileSystemInfos[num].FullName);
+					string extension = fileSystemInfos[i].Extension.ToLower();
+					MusicFileInfoObject songFileInfoObject = new MusicFileInfoObject(fileSystemInfos[i]);
+					FileInfo fileInfo = new FileInfo(fileSystemInfos[i].FullName);
 					if ((fileInfo.Attributes & FileAttributes.Hidden) != 0)
 					{
 						continue;
 					}
-					if ((fileSystemInfos[num].Attributes & FileAttributes.Directory) != 0)
+					if ((fileSystemInfos[i].Attributes & FileAttributes.Directory) != 0)
 					{
-						hashtable[0] = fileSystemInfos[num].FullName;
+						hashtable[0] = fileSystemInfos[i].FullName;
 						SearchFilesByKeyWordFromDirectory(hashtable);
 					}
-					else if (songFileInfoObject != null && ((!string.IsNullOrEmpty(songFileInfoObject.Name) && songFileInfoObject.Name.ToLower().IndexOf(text.ToLower()) > -1) || (!string.IsNullOrEmpty(songFileInfoObject.Artist) && songFileInfoObject.Artist.ToLower().IndexOf(text.ToLower()) > -1) || (!string.IsNullOrEmpty(songFileInfoObject.Album) && songFileInfoObject.Album.ToLower().IndexOf(text.ToLower()) > -1)))
+					else if (songFileInfoObject != null && ((!string.IsNullOrEmpty(songFileInfoObject.Name) && songFileInfoObject.Name.ToLower().IndexOf(keyword.ToLower()) > -1) || (!string.IsNullOrEmpty(songFileInfoObject.Artist) && songFileInfoObject.Artist.ToLower().IndexOf(keyword.ToLower()) > -1) || (!string.IsNullOrEmpty(songFileInfoObject.Album) && songFileInfoObject.Album.ToLower().IndexOf(keyword.ToLower()) > -1)))
 					{
-						if (list.Contains(extension))
+						if (newFileExtList.Contains(extension))
 						{
-							if (name != strThreadFlg || !blnActiveWindow)
+							if (strThreadName != strThreadFlg || !blnActiveWindow)
 							{
 								break;
 							}
 							try
 							{
-								AddTreeListViewItemDelegate method = AddADelegate;
-								object[] args = new object[2]
-								{
-									songFileInfoObject,
-									name
-								};
-								Invoke(method, args);
+								Invoke(AddADelegate, songFileInfoObject, strThreadName);
 							}
 							catch
 							{
@@ -386,7 +380,7 @@ namespace prinoDor.Music
 			{
 				Hashtable hashtable = htp as Hashtable;
 				string path = hashtable[0] as string;
-				List<string> list = hashtable[2] as List<string>;
+				List<string> newFileExtList = hashtable[2] as List<string>;
 				FileSystemInfo[] fileSystemInfos;
 				try
 				{
@@ -397,77 +391,65 @@ namespace prinoDor.Music
 				{
 					fileSystemInfos = new FileSystemInfo[0];
 				}
-				List<object> list2 = null;
-				string name = Thread.CurrentThread.Name;
-				for (int num = 0; num < fileSystemInfos.Length; num++)
+				List<object> fileList = null;
+				string strThreadName = Thread.CurrentThread.Name;
+				for (int i = 0; i < fileSystemInfos.Length; i++)
 				{
-					if (name != strThreadFlg || !blnActiveWindow)
+					if (strThreadName != strThreadFlg || !blnActiveWindow)
 					{
 						break;
 					}
-					FileInfo fileInfo = new FileInfo(fileSystemInfos[num].FullName);
+					FileInfo fileInfo = new FileInfo(fileSystemInfos[i].FullName);
 					if ((fileInfo.Attributes & FileAttributes.Hidden) != 0)
 					{
 						continue;
 					}
-					string extension = fileSystemInfos[num].Extension.ToLower();
+					string extension = fileSystemInfos[i].Extension.ToLower();
 					MusicFileInfoObject songFileInfoObject = null;
-					if (SystemInfo.htprinoDorFiles[fileSystemInfos[num].FullName] != null)
+					if (SystemInfo.htprinoDorFiles[fileSystemInfos[i].FullName] != null)
 					{
-						list2 = (SystemInfo.htprinoDorFiles[fileSystemInfos[num].FullName] as List<object>);
-						if (list2 != null && list2.Count > 0)
+						fileList = (SystemInfo.htprinoDorFiles[fileSystemInfos[i].FullName] as List<object>);
+						if (fileList != null && fileList.Count > 0)
 						{
-							songFileInfoObject = (list2[0] as MusicFileInfoObject);
+							songFileInfoObject = (fileList[0] as MusicFileInfoObject);
 						}
 					}
 					try
 					{
 						if (songFileInfoObject == null)
 						{
-							songFileInfoObject = new MusicFileInfoObject(fileSystemInfos[num]);
-							if (list.Contains(extension))
+							songFileInfoObject = new MusicFileInfoObject(fileSystemInfos[i]);
+							if (newFileExtList.Contains(extension))
 							{
-								list2 = new List<object>();
-								list2.Add(songFileInfoObject);
-								SystemInfo.htprinoDorFiles[Path.GetFullPath(songFileInfoObject.FullName)] = list2;
-								if (name != strThreadFlg || !blnActiveWindow)
+								fileList = new List<object>();
+								fileList.Add(songFileInfoObject);
+								SystemInfo.htprinoDorFiles[Path.GetFullPath(songFileInfoObject.FullName)] = fileList;
+								if (strThreadName != strThreadFlg || !blnActiveWindow)
 								{
 									break;
 								}
-								AddTreeListViewItemDelegate method = AddADelegate;
-								object[] args = new object[2]
-								{
-									songFileInfoObject,
-									name
-								};
-								Invoke(method, args);
+								Invoke(AddADelegate, songFileInfoObject, strThreadName);
 							}
 						}
-						else if (list.Contains(extension))
+						else if (newFileExtList.Contains(extension))
 						{
-							if (name != strThreadFlg || !blnActiveWindow)
+							if (strThreadName != strThreadFlg || !blnActiveWindow)
 							{
 								break;
 							}
-							AddTreeListViewItemDelegate method2 = AddADelegate;
-							object[] args2 = new object[2]
-							{
-								songFileInfoObject,
-								name
-							};
-							Invoke(method2, args2);
+							Invoke(AddADelegate, songFileInfoObject, strThreadName);
 						}
 					}
 					catch
 					{
 					}
-					if ((fileSystemInfos[num].Attributes & FileAttributes.Directory) != 0)
+					if ((fileSystemInfos[i].Attributes & FileAttributes.Directory) != 0)
 					{
-						hashtable[0] = fileSystemInfos[num].FullName;
+						hashtable[0] = fileSystemInfos[i].FullName;
 						GetAllFilesByKeyWordFromDirectory(hashtable);
 					}
 				}
-				Invoke(new MethodInvoker(delegate { if (name == strThreadFlg && blnActiveWindow) { LoadMusicHash(); } }));
+				Invoke(new MethodInvoker(delegate { if (strThreadName == strThreadFlg && blnActiveWindow) { LoadMusicHash(); } }));
 			}
 			catch
 			{
@@ -480,7 +462,7 @@ namespace prinoDor.Music
 			{
 				return;
 			}
-			bool flag = false;
+			bool blnAddFlag = false;
 			ListViewItem listViewItem = null;
 			try
 			{
@@ -493,12 +475,12 @@ namespace prinoDor.Music
 				listViewItem.SubItems.Add(entry.Genre);
 				listViewItem.SubItems.Add(entry.FullName);
 				listViewItem.Tag = new TreeViewFolderData(entry.FullName, true);
-				flag = true;
+				blnAddFlag = true;
 			}
 			catch
 			{
 			}
-			if (!flag)
+			if (!blnAddFlag)
 			{
 				return;
 			}
@@ -535,12 +517,7 @@ namespace prinoDor.Music
 				{
 					MusicFileInfoObject entry = new MusicFileInfoObject(fileInfo);
 					AddNewItemDelgete method = AddNewItemInTreeListView;
-					object[] args = new object[2]
-					{
-						entry,
-						false
-					};
-					filelistView.Invoke(method, args);
+					filelistView.Invoke(method, entry, false);
 				}
 				catch
 				{
@@ -565,14 +542,14 @@ namespace prinoDor.Music
 
 		private void filelistView_DragDrop(object sender, DragEventArgs e)
 		{
-			string[] array = e.Data.GetData(DataFormats.FileDrop, false) as string[];
+			string[] files = e.Data.GetData(DataFormats.FileDrop, false) as string[];
 			try
 			{
 				Point point = filelistView.PointToClient(new Point(e.X, e.Y));
 				Thread thread = new Thread(HandleDragDrop);
 				thread.IsBackground = true;
 				Hashtable hashtable = new Hashtable();
-				hashtable.Add(0, array);
+				hashtable.Add(0, files);
 				hashtable.Add(1, point);
 				hashtable.Add(2, base.Handle);
 				thread.Start(hashtable);
@@ -584,27 +561,26 @@ namespace prinoDor.Music
 
 		private void AfterCopyProcess(string[] _Drop_files, string fullpath)
 		{
-			List<string> list = new List<string>();
-			list.Add(".mp3");
-			List<string> list2 = new List<string>();
-			string[] array = _Drop_files;
-			foreach (string text in array)
+			List<string> musicList = new List<string>();
+			musicList.Add(".mp3");
+			List<string> FilterFileList = new List<string>();
+			foreach (string src in _Drop_files)
 			{
-				FileInfo fileInfo = new FileInfo(fullpath.TrimEnd('\\') + "\\" + Path.GetFileName(text));
+				FileInfo fileInfo = new FileInfo(fullpath.TrimEnd('\\') + "\\" + Path.GetFileName(src));
 				if ((fileInfo.Attributes & FileAttributes.Directory) != 0)
 				{
-					string directoryName = Path.GetDirectoryName(text);
-					string folderPath = text.Replace(directoryName, fullpath);
-					_FileManager.GetAllFiterFilesFromDirectory(folderPath, list, list2);
+					string directoryName = Path.GetDirectoryName(src);
+					string folderPath = src.Replace(directoryName, fullpath);
+					_FileManager.GetAllFiterFilesFromDirectory(folderPath, musicList, FilterFileList);
 					continue;
 				}
-				string text2 = fullpath.TrimEnd('\\') + "\\" + Path.GetFileName(text);
-				if (list.Contains(fileInfo.Extension.ToLower()))
+				string pasteFileName = fullpath.TrimEnd('\\') + "\\" + Path.GetFileName(src);
+				if (musicList.Contains(fileInfo.Extension.ToLower()))
 				{
-					list2.Add(text2);
+					FilterFileList.Add(pasteFileName);
 				}
 			}
-			foreach (string item in list2)
+			foreach (string item in FilterFileList)
 			{
 				ListViewItem listViewItem = SystemInfo.htTableListViewItem[Path.GetFullPath(item).TrimEnd('\\')] as ListViewItem;
 				if (listViewItem != null)
@@ -615,7 +591,7 @@ namespace prinoDor.Music
 			}
 			try
 			{
-				CopyItemInListView(list2, fullpath);
+				CopyItemInListView(FilterFileList, fullpath);
 			}
 			catch
 			{
@@ -624,7 +600,7 @@ namespace prinoDor.Music
 
 		private void HandlePaste(object ob)
 		{
-			string text = string.Empty;
+			string fullpath = string.Empty;
 			Hashtable hashtable = ob as Hashtable;
 			string[] files = hashtable[0] as string[];
 			int cutDrop = (int)hashtable[1];
@@ -635,21 +611,16 @@ namespace prinoDor.Music
 			}
 			try
 			{
-				text = TreeManager.CurrentFolderPath;
+				fullpath = TreeManager.CurrentFolderPath;
 			}
 			catch
 			{
 			}
-			_FileManager.PasteFiles(text, files, cutDrop, hWnd);
+			_FileManager.PasteFiles(fullpath, files, cutDrop, hWnd);
 			AfterCopyDelegate method = AfterCopyProcess;
 			try
 			{
-				object[] args = new object[2]
-				{
-					files,
-					text
-				};
-				Invoke(method, args);
+				Invoke(method, files, fullpath);
 			}
 			catch
 			{
@@ -667,24 +638,19 @@ namespace prinoDor.Music
 			}
 			try
 			{
-				string text = string.Empty;
+				string fullpath = string.Empty;
 				try
 				{
-					text = TreeManager.CurrentFolderPath;
+					fullpath = TreeManager.CurrentFolderPath;
 				}
 				catch
 				{
 				}
-				_ListViewManager.DoDragDropFiles(text, files, hWnd);
+				_ListViewManager.DoDragDropFiles(fullpath, files, hWnd);
 				AfterCopyDelegate method = AfterCopyProcess;
 				try
 				{
-					object[] args = new object[2]
-					{
-						files,
-						text
-					};
-					Invoke(method, args);
+					Invoke(method, files, fullpath);
 				}
 				catch
 				{
@@ -703,37 +669,31 @@ namespace prinoDor.Music
 			Hashtable hashtable = new Hashtable();
 			hashtable.Add(0, AllFileList);
 			hashtable.Add(1, fullpath);
-			SearchThread item = new SearchThread();
-			item.name = thread.Name;
-			item.thrd = thread;
-			item.state = SearchThreadState.New;
-			thrdList.AddItem(item);
+			SearchThread myThread = new SearchThread();
+			myThread.name = thread.Name;
+			myThread.thrd = thread;
+			myThread.state = SearchThreadState.New;
+			thrdList.AddItem(myThread);
 			thread.Start(hashtable);
 		}
 
 		private void AddItemInListView(object o)
 		{
 			Hashtable hashtable = (Hashtable)o;
-			List<string> list = (List<string>)hashtable[0];
-			string name = Thread.CurrentThread.Name;
-			foreach (string item in list)
+			List<string> AllFileList = (List<string>)hashtable[0];
+			string strThreadName = Thread.CurrentThread.Name;
+			foreach (string srcFullname in AllFileList)
 			{
-				if (!FileManager.FileExists(item))
+				if (!FileManager.FileExists(srcFullname))
 				{
 					continue;
 				}
 				try
 				{
-					FileInfo fileInfo = new FileInfo(item);
+					FileInfo fileInfo = new FileInfo(srcFullname);
 					MusicFileInfoObject musicFileInfoObject = new MusicFileInfoObject(fileInfo);
-					musicFileInfoObject.FullName = item;
-					AddTreeListViewItemDelegate method = AddADelegate;
-					object[] args = new object[2]
-					{
-						musicFileInfoObject,
-						name
-					};
-					Invoke(method, args);
+					musicFileInfoObject.FullName = srcFullname;
+					Invoke(AddADelegate, musicFileInfoObject, strThreadName);
 				}
 				catch
 				{
@@ -760,8 +720,7 @@ namespace prinoDor.Music
 					FilePath = fullPath;
 					return;
 				}
-				string obj = fullPath;
-				OnMyListviewItemDoubleClicked(obj);
+				OnMyListviewItemDoubleClicked(fullPath);
 			}
 		}
 
@@ -820,15 +779,15 @@ namespace prinoDor.Music
 				return;
 			}
 			MemoryStream memoryStream = (MemoryStream)dataObject.GetData("Preferred DropEffect", autoConvert: true);
-			int num = memoryStream.ReadByte();
-			string[] array = (string[])dataObject.GetData(DataFormats.FileDrop);
+			int dropEffect = memoryStream.ReadByte();
+			string[] files = (string[])dataObject.GetData(DataFormats.FileDrop);
 			try
 			{
 				Thread thread = new Thread(HandlePaste);
 				thread.IsBackground = true;
 				Hashtable hashtable = new Hashtable();
-				hashtable.Add(0, array);
-				hashtable.Add(1, num);
+				hashtable.Add(0, files);
+				hashtable.Add(1, dropEffect);
 				hashtable.Add(2, base.Handle);
 				thread.Start(hashtable);
 			}
@@ -852,11 +811,7 @@ namespace prinoDor.Music
 			try
 			{
 				AfterCutRefresh method = CutRefresh;
-				object[] args = new string[1]
-				{
-					FullPath
-				};
-				Invoke(method, args);
+				Invoke(method, FullPath);
 			}
 			catch
 			{
@@ -968,8 +923,8 @@ namespace prinoDor.Music
 				myGridViewMenu.radMenuPaste.Enabled = true;
 				try
 				{
-					MemoryStream memoryStream2 = (MemoryStream)dataObject.GetData("Preferred DropEffect", autoConvert: true);
-					memoryStream2.ReadByte();
+					MemoryStream memoryStream = (MemoryStream)dataObject.GetData("Preferred DropEffect", autoConvert: true);
+					memoryStream.ReadByte();
 				}
 				catch
 				{
@@ -1026,13 +981,7 @@ namespace prinoDor.Music
 					{
 						MusicItem musicItem = new MusicItem();
 						TreeViewFolderData treeViewFolderData = (TreeViewFolderData)selectedItem.Tag;
-						MusicItem musicItem2 = musicItem;
-						string fullPath = treeViewFolderData.FullPath;
-						char[] trimChars = new char[1]
-						{
-							'\\'
-						};
-						musicItem2.FullPath = fullPath.TrimEnd(trimChars).Replace(Path.GetFullPath(Constants.strModuleMusicFullPath.TrimEnd('\\')), "").Trim();
+						musicItem.FullPath = treeViewFolderData.FullPath.TrimEnd('\\').Replace(Path.GetFullPath(Constants.strModuleMusicFullPath.TrimEnd('\\')), "").Trim();
 						PlayListManager.AddMusicInPlayList(playListItem, musicItem);
 					}
 					RadTreeView radTreeView = base.Tag as RadTreeView;
@@ -1072,17 +1021,16 @@ namespace prinoDor.Music
 			{
 				if (SystemInfo.CurrDoubleClick_Page == "ViewDetails" || SystemInfo.CurrDoubleClick_Page == "ViewThumbNails")
 				{
-					int num = SystemInfo.MusicIndex;
+					int currMusicIndex = SystemInfo.MusicIndex;
 					string currentFile = string.Empty;
-					if (SystemInfo.infoHashlist != null && SystemInfo.infoHashlist.Count > num)
+					if (SystemInfo.infoHashlist != null && SystemInfo.infoHashlist.Count > currMusicIndex)
 					{
-						currentFile = SystemInfo.infoHashlist[num].ToString();
+						currentFile = SystemInfo.infoHashlist[currMusicIndex].ToString();
 					}
 					Hashtable hashtable = new Hashtable();
 					foreach (ListViewItem item in filelistView.Items)
 					{
-						int index = item.Index;
-						hashtable.Add(index, ((TreeViewFolderData)item.Tag).FullPath);
+						hashtable.Add(item.Index, ((TreeViewFolderData)item.Tag).FullPath);
 					}
 					if (hashtable != null && hashtable.Count > 0)
 					{
@@ -1134,14 +1082,14 @@ namespace prinoDor.Music
 
 		private void ExecuteRefresh(string OldFileFullPath, string NewFileFullPath)
 		{
-			string path = Path.GetFileName(NewFileFullPath);
-			string extension = new FileInfo(OldFileFullPath).Extension;
-			string extension2 = new FileInfo(NewFileFullPath).Extension;
-			if (extension2.Length == 0)
+			string newFileName = Path.GetFileName(NewFileFullPath);
+			string srcFileExtension = new FileInfo(OldFileFullPath).Extension;
+			string dstFileExtension = new FileInfo(NewFileFullPath).Extension;
+			if (dstFileExtension.Length == 0)
 			{
-				path += extension;
+				newFileName += srcFileExtension;
 			}
-			string text = Path.GetDirectoryName(OldFileFullPath.TrimEnd('\\')) + "\\" + path;
+			string renamedFilePath = Path.GetDirectoryName(OldFileFullPath.TrimEnd('\\')) + "\\" + newFileName;
 			ListViewItem listViewItem = SystemInfo.htTableListViewItem[Path.GetFullPath(OldFileFullPath).TrimEnd('\\')] as ListViewItem;
 			if (OldFileFullPath.ToLower().Equals(NewFileFullPath.ToLower()))
 			{
@@ -1151,18 +1099,18 @@ namespace prinoDor.Music
 				listViewItem.SubItems[2].Text = musicFileInfoObject.Artist;
 				listViewItem.SubItems[3].Text = musicFileInfoObject.Album;
 				listViewItem.SubItems[4].Text = musicFileInfoObject.Genre;
-				SystemInfo.htprinoDorFiles.Remove(text);
+				SystemInfo.htprinoDorFiles.Remove(renamedFilePath);
 			}
 			else
 			{
-				MusicFileInfoObject musicFileInfoObject2 = new MusicFileInfoObject(new FileInfo(NewFileFullPath));
-				listViewItem.Text = musicFileInfoObject2.Name;
-				listViewItem.Tag = new TreeViewFolderData(text, false);
+				MusicFileInfoObject fileNew = new MusicFileInfoObject(new FileInfo(NewFileFullPath));
+				listViewItem.Text = fileNew.Name;
+				listViewItem.Tag = new TreeViewFolderData(renamedFilePath, false);
 			}
 			_FileManager.FilePathList.Clear();
-			_FileManager.FilePathList.Add(text);
+			_FileManager.FilePathList.Add(renamedFilePath);
 			SystemInfo.htTableListViewItem.Remove(Path.GetFullPath(OldFileFullPath).TrimEnd('\\'));
-			SystemInfo.htTableListViewItem.Add(Path.GetFullPath(text).TrimEnd('\\'), listViewItem);
+			SystemInfo.htTableListViewItem.Add(Path.GetFullPath(renamedFilePath).TrimEnd('\\'), listViewItem);
 		}
 
 		public void RefreshFileRename(string OldFileFullPath, string NewFileFullPath)
@@ -1170,12 +1118,7 @@ namespace prinoDor.Music
 			try
 			{
 				RefreshFileRenameDelegate method = ExecuteRefresh;
-				object[] args = new string[2]
-				{
-					OldFileFullPath,
-					NewFileFullPath
-				};
-				Invoke(method, args);
+				Invoke(method, OldFileFullPath, NewFileFullPath);
 			}
 			catch
 			{
