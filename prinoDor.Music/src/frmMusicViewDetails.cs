@@ -25,7 +25,7 @@ namespace prinoDor.Music
         private delegate void FileTreeListBind();
 
         private List<GridViewColumn> columnsTemplate;
-        private OnMp3PlayerEventHandler d;
+        private OnMp3PlayerEventHandler myMusicItemDoubleClicked;
         private bool IsAnimation;
         private string FilePath = "";
         private ImageList imagelist;
@@ -46,11 +46,11 @@ namespace prinoDor.Music
         {
             add
             {
-                d = (OnMp3PlayerEventHandler)Delegate.Combine(d, value);
+                myMusicItemDoubleClicked = (OnMp3PlayerEventHandler)Delegate.Combine(myMusicItemDoubleClicked, value);
             }
             remove
             {
-                d = (OnMp3PlayerEventHandler)Delegate.Remove(d, value);
+                myMusicItemDoubleClicked = (OnMp3PlayerEventHandler)Delegate.Remove(myMusicItemDoubleClicked, value);
             }
         }
 
@@ -244,11 +244,11 @@ namespace prinoDor.Music
         {
             try
             {
-                Hashtable obj = htp as Hashtable;
-                string path = obj[0] as string;
-                string keyword = obj[1] as string;
-                List<string> newFileExtList = obj[2] as List<string>;
-                bool isSearch = (bool)obj[3];
+                Hashtable hashtable = htp as Hashtable;
+                string path = hashtable[0] as string;
+                string keyword = hashtable[1] as string;
+                List<string> newFileExtList = hashtable[2] as List<string>;
+                bool isSearch = (bool)hashtable[3];
                 FileSystemInfo[] directoryInfos;
 
                 try
@@ -278,8 +278,8 @@ namespace prinoDor.Music
                     {
                         if ((directoryInfos[i].Attributes & FileAttributes.Directory) != 0)
                         {
-                            obj[0] = directoryInfos[i].FullName;
-                            SearchFilesByKeyWordFromDirectory(obj);
+                            hashtable[0] = directoryInfos[i].FullName;
+                            SearchFilesByKeyWordFromDirectory(hashtable);
                         }
                         else
                         {
@@ -320,11 +320,11 @@ namespace prinoDor.Music
         {
             try
             {
-                Hashtable obj = htp as Hashtable;
-                string path = obj[0] as string;
-                string keyword = obj[1] as string;
-                List<string> newFileExtList = obj[2] as List<string>;
-                bool isSearch = (bool)obj[3];
+                Hashtable hashtable = htp as Hashtable;
+                string path = hashtable[0] as string;
+                string keyword = hashtable[1] as string;
+                List<string> newFileExtList = hashtable[2] as List<string>;
+                bool isSearch = (bool)hashtable[3];
                 FileSystemInfo[] directoryInfos;
 
                 try
@@ -413,8 +413,8 @@ namespace prinoDor.Music
 
                         if ((directoryInfos[i].Attributes & FileAttributes.Directory) != 0)
                         {
-                            obj[0] = directoryInfos[i].FullName;
-                            GetAllFilesByKeyWordFromDirectory(obj);
+                            hashtable[0] = directoryInfos[i].FullName;
+                            GetAllFilesByKeyWordFromDirectory(hashtable);
                         }
                     }
                    
@@ -621,16 +621,15 @@ namespace prinoDor.Music
             FileInfo _FileInfo = new FileInfo(fullPath);
             if ((_FileInfo.Attributes & FileAttributes.Directory) == 0)
             {
-                string strTitleName = fullPath;
-                this.OnMyListviewItemDoubleClicked(strTitleName);
+                this.OnMyListviewItemDoubleClicked(fullPath);
             }
         }
 
         protected virtual void OnMyListviewItemDoubleClicked(string strFullPath)
         {
-            if (d != null)
+            if (myMusicItemDoubleClicked != null)
             {
-                d(strFullPath);
+                myMusicItemDoubleClicked(strFullPath);
             }
         }
         #endregion
@@ -773,10 +772,10 @@ namespace prinoDor.Music
             }
             this._FileManager.PasteFiles(fullpath, _Drop_files, dropEffect, handle);
 
-            AfterCopyDelegate d = AfterCopyProcess;
+            AfterCopyDelegate delegateAfterCopy = AfterCopyProcess;
             try
             {
-                this.Invoke(d, _Drop_files, fullpath);
+                this.Invoke(delegateAfterCopy, _Drop_files, fullpath);
             }
             catch { }
         }
@@ -1073,11 +1072,11 @@ namespace prinoDor.Music
 
                 _ListViewManager.DoDragDropFiles(fullpath, _Drop_files, handle);
 
-                AfterCopyDelegate d = AfterCopyProcess;
+                AfterCopyDelegate delegateAfterCopy = AfterCopyProcess;
                 
                 try
                 {                    
-                    this.Invoke(d, _Drop_files, fullpath);
+                    this.Invoke(delegateAfterCopy, _Drop_files, fullpath);
 
                 }
                 catch { }
@@ -1250,10 +1249,9 @@ namespace prinoDor.Music
                     }
 
                     Hashtable HashFileInfo = new Hashtable();
-                    foreach (TreeListViewItem item2 in this.FileTreeListView.Items)
+                    foreach (TreeListViewItem item in this.FileTreeListView.Items)
                     {
-                        int num2 = item2.Index;
-                        HashFileInfo.Add(num2, ((TreeViewFolderData)(item2.Tag)).FullPath);
+                        HashFileInfo.Add(item.Index, ((TreeViewFolderData)(item.Tag)).FullPath);
                     }
 
                     if (HashFileInfo != null && HashFileInfo.Count > 0)
@@ -1339,46 +1337,46 @@ namespace prinoDor.Music
         }
         private void ExecuteRefresh(string OldFileFullPath, string NewFileFullPath)
         {
-            string tapname = Path.GetFileName(NewFileFullPath);
+            string newFileName = Path.GetFileName(NewFileFullPath);
             string srcFileExtension = new FileInfo(OldFileFullPath).Extension;
             string dstFileExtension = new FileInfo(NewFileFullPath).Extension;
 
             if (dstFileExtension.Length == 0)
             {
-                tapname += srcFileExtension;
+                newFileName += srcFileExtension;
             }
 
-            FileInfoObj file;
-            string oldFilePath;
+            MusicFileInfoObject file;
+            string renamedFilePath;
             TreeListViewItem _item;
 
-            oldFilePath = Path.GetDirectoryName(OldFileFullPath.TrimEnd('\\')) + "\\" + tapname;
+            renamedFilePath = Path.GetDirectoryName(OldFileFullPath.TrimEnd('\\')) + "\\" + newFileName;
             _item = SystemInfo.htTableTreeListViewItem[Path.GetFullPath(OldFileFullPath).TrimEnd('\\')] as TreeListViewItem;
 
             if (OldFileFullPath.ToLower().Equals(NewFileFullPath.ToLower()))
             {
                 file = new MusicFileInfoObject(new FileInfo(OldFileFullPath));
                 _item.Text = file.Name;
-                _item.SubItems[1].Text = ((MusicFileInfoObject)file).Track;
-                _item.SubItems[2].Text = ((MusicFileInfoObject)file).Artist;
-                _item.SubItems[3].Text = ((MusicFileInfoObject)file).Album;
-                _item.SubItems[4].Text = ((MusicFileInfoObject)file).Genre;
+                _item.SubItems[1].Text = file.Track;
+                _item.SubItems[2].Text = file.Artist;
+                _item.SubItems[3].Text = file.Album;
+                _item.SubItems[4].Text = file.Genre;
 
-                SystemInfo.htprinoDorFiles.Remove(oldFilePath);
+                SystemInfo.htprinoDorFiles.Remove(renamedFilePath);
             }
             else
             {
                 MusicFileInfoObject fileNew = new MusicFileInfoObject(new FileInfo(NewFileFullPath));
                 _item.Text = fileNew.Name;
-                _item.Tag = new TreeViewFolderData(oldFilePath, false);
+                _item.Tag = new TreeViewFolderData(renamedFilePath, false);
             }
 
 
             _FileManager.FilePathList.Clear();
-            _FileManager.FilePathList.Add(oldFilePath);
+            _FileManager.FilePathList.Add(renamedFilePath);
 
             SystemInfo.htTableTreeListViewItem.Remove(Path.GetFullPath(OldFileFullPath).TrimEnd('\\'));
-            SystemInfo.htTableTreeListViewItem.Add(Path.GetFullPath(oldFilePath).TrimEnd('\\'), _item);
+            SystemInfo.htTableTreeListViewItem.Add(Path.GetFullPath(renamedFilePath).TrimEnd('\\'), _item);
 
         }
         public void RefreshFileRename(string OldFileFullPath, string NewFileFullPath)
