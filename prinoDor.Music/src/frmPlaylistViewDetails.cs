@@ -271,7 +271,7 @@ namespace prinoDor.Music
                 return;
             }
             TreeListViewItem item = null;
-            bool doext = false;
+            bool blnAddFlag = false;
             try
             {
                 item = new TreeListViewItem(entry.Name);
@@ -281,13 +281,13 @@ namespace prinoDor.Music
                 item.SubItems.Add(new ListViewItem.ListViewSubItem(item, entry.Genre));
 
                 item.Tag = new TreeViewFolderData(entry.FullName, true);
-                doext = true;
+                blnAddFlag = true;
             }
             catch
             {
             }
 
-            if (doext)
+            if (blnAddFlag)
             {
                 try
                 {
@@ -506,8 +506,7 @@ namespace prinoDor.Music
 
             if ((fi.Attributes & FileAttributes.Directory) == 0)
             {
-                string strFullPath = fullPath;
-                OnMyListviewItemDoubleClicked(strFullPath);
+                OnMyListviewItemDoubleClicked(fullPath);
             }
         }
 

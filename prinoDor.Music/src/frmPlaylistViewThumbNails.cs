@@ -232,9 +232,9 @@ namespace prinoDor.Music
             try
             {
 
-                Hashtable hToathBegin = (Hashtable)htp;
-                PlayListItem playListItem = (PlayListItem)hToathBegin[0]; 
-                List<string> musicExts = (List<string>)hToathBegin[2];
+                Hashtable htBegin = (Hashtable)htp;
+                PlayListItem playListItem = (PlayListItem)htBegin[0]; 
+                List<string> musicExts = (List<string>)htBegin[2];
 
                 List<MusicItem> musicEntryList = PlayListManager.GetMusicEntryFromPlayList(playListItem);
 
@@ -244,8 +244,8 @@ namespace prinoDor.Music
                     // Checked on each entry so a superseded or deactivated load stops early.
                     if (CurrThreadName != this.strThreadFlg || blnActiveWindow == false) { break; }
 
-                    List<object> flst_ = null;
-                    MusicFileInfoObject fi_ = null;
+                    List<object> fileList = null;
+                    MusicFileInfoObject objfileinfo = null;
 
                     String sKey = Constants.strModuleMusicFullPath.TrimEnd('\\') + musicEntryList[i].FullPath;
 
@@ -258,26 +258,26 @@ namespace prinoDor.Music
                         // file's MusicFileInfoObject; a hit skips building a new one.
                         if (prinoDor.Utility.SystemInfo.htprinoDorFiles != null && prinoDor.Utility.SystemInfo.htprinoDorFiles[sKey] != null)
                         {
-                            flst_ = prinoDor.Utility.SystemInfo.htprinoDorFiles[sKey] as List<object>;
-                            if (flst_ != null && flst_.Count > 0) { fi_ = flst_[0] as MusicFileInfoObject; }
+                            fileList = prinoDor.Utility.SystemInfo.htprinoDorFiles[sKey] as List<object>;
+                            if (fileList != null && fileList.Count > 0) { objfileinfo = fileList[0] as MusicFileInfoObject; }
                         }
 
                         try
                         {
                             // Cache miss: the object is built and cached only when its extension
                             // is in the allowed list.
-                            if (fi_ == null)
+                            if (objfileinfo == null)
                             {
                                 FileInfo fi = new FileInfo(sKey);
-                                fi_ = new MusicFileInfoObject(fi);
+                                objfileinfo = new MusicFileInfoObject(fi);
 
-                                if (musicExts.Contains(fi_.ExtensionName.ToLower()))
+                                if (musicExts.Contains(objfileinfo.ExtensionName.ToLower()))
                                 {
-                                    flst_ = flst_ == null ? new List<object>() : flst_;
+                                    fileList = fileList == null ? new List<object>() : fileList;
                                     // An existing list is reused and emptied so the cache entry
                                     // holds exactly one object.
-                                    flst_.Clear();
-                                    flst_.Add(fi_);
+                                    fileList.Clear();
+                                    fileList.Add(objfileinfo);
 
                                     CurrThreadName = System.Threading.Thread.CurrentThread.Name;
                                     // Checked again right before Invoke, because building the
@@ -289,27 +289,27 @@ namespace prinoDor.Music
                                         // Invoke blocks until the UI thread has added the item.
                                         // Failures, such as a closed form, are swallowed so the
                                         // loop continues.
-                                        this.Invoke(this.ALID, new object[] { fi_, CurrThreadName });
+                                        this.Invoke(this.ALID, new object[] { objfileinfo, CurrThreadName });
                                     }
                                     catch
                                     {
                                     }
                                     // The cache entry is written only after the item was handed to
                                     // the view.
-                                    prinoDor.Utility.SystemInfo.htprinoDorFiles[sKey] = flst_;
+                                    prinoDor.Utility.SystemInfo.htprinoDorFiles[sKey] = fileList;
                                 }
                             }
                             else
                             {
                                 // Cache hit: the extension filter still applies.
-                                if (musicExts.Contains(fi_.ExtensionName.ToLower()))
+                                if (musicExts.Contains(objfileinfo.ExtensionName.ToLower()))
                                 {
 
                                     CurrThreadName = System.Threading.Thread.CurrentThread.Name;
                                     if (CurrThreadName != this.strThreadFlg || blnActiveWindow == false) { break; }
                                     try
                                     {
-                                        this.Invoke(this.ALID, new object[] { fi_, CurrThreadName });
+                                        this.Invoke(this.ALID, new object[] { objfileinfo, CurrThreadName });
                                     }
                                     catch
                                     {
