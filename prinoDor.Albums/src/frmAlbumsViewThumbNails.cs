@@ -269,16 +269,16 @@ namespace prinoDor.Albums
                     fileInfos = new FileSystemInfo[0];
                 }
                 string thrdName = Thread.CurrentThread.Name;
-                for (int i = 0; i < (int)fileInfos.Length; i++)
+                for (int i = 0; i < fileInfos.Length; i++)
                 {
                     if (thrdName != strThreadFlg || !blnActiveWindow)
                     {
                         break;
                     }
                     FileInfo loInfo = new FileInfo(fileInfos[i].FullName);
-                    if ((loInfo.Attributes & FileAttributes.Hidden) == (FileAttributes)0)
+                    if ((loInfo.Attributes & FileAttributes.Hidden) == 0)
                     {
-                        if ((fileInfos[i].Attributes & FileAttributes.Directory) != (FileAttributes)0)
+                        if ((fileInfos[i].Attributes & FileAttributes.Directory) != 0)
                         {
                             try //添加异常捕获
                             {
@@ -325,16 +325,16 @@ namespace prinoDor.Albums
                     fileInfos = new FileSystemInfo[0];
                 }
                 string thrdName = Thread.CurrentThread.Name;
-                for (int i = 0; i < (int)fileInfos.Length; i++)
+                for (int i = 0; i < fileInfos.Length; i++)
                 {
                     if (thrdName != strThreadFlg || !blnActiveWindow)
                     {
                         break;
                     }
                     FileInfo loInfo = new FileInfo(fileInfos[i].FullName);
-                    if ((fileInfos[i].Attributes & FileAttributes.Hidden) == (FileAttributes)0)
+                    if ((fileInfos[i].Attributes & FileAttributes.Hidden) == 0)
                     {
-                        if ((fileInfos[i].Attributes & FileAttributes.Directory) != (FileAttributes)0)
+                        if ((fileInfos[i].Attributes & FileAttributes.Directory) != 0)
                         {
                             ht[0] = loInfo.FullName;
                             GetAllFilesByKeyWordFromDirectory(ht);
@@ -394,14 +394,14 @@ namespace prinoDor.Albums
                     fileInfos = new FileSystemInfo[0];
                 }
                 string thrdName = Thread.CurrentThread.Name;
-                for (int i = 0; i < (int)fileInfos.Length; i++)
+                for (int i = 0; i < fileInfos.Length; i++)
                 {
                     if (thrdName == strThreadFlg && blnActiveWindow)
                     {
                         FileInfo loInfo = new FileInfo(fileInfos[i].FullName);
-                        if ((loInfo.Attributes & FileAttributes.Hidden) == (FileAttributes)0)
+                        if ((loInfo.Attributes & FileAttributes.Hidden) == 0)
                         {
-                            if ((fileInfos[i].Attributes & FileAttributes.Directory) != (FileAttributes)0)
+                            if ((fileInfos[i].Attributes & FileAttributes.Directory) != 0)
                             {
                                 ht[0] = fileInfos[i].FullName;
                                 GetDirctoryAndFiterFilesFromDirectory(ht);
@@ -562,7 +562,7 @@ namespace prinoDor.Albums
         {
             prinoDorBLL.FileManager.Waiting(FullPath);
             FileInfo fipath = new FileInfo(FullPath);
-            if (((fipath.Attributes & FileAttributes.Directory) != (FileAttributes)0))   //文件夹
+            if (((fipath.Attributes & FileAttributes.Directory) != 0))   //文件夹
             {
                 string folderPath = Path.GetDirectoryName(FullPath);
                 if (!Constants.strModuleAlbumFullPath.TrimEnd('\\').Equals(folderPath.TrimEnd('\\')))
@@ -669,7 +669,7 @@ namespace prinoDor.Albums
                 if (strAlbumFullPath.Equals(strDic))
                 {
                     //列表图片拷贝
-                    if ((info.Attributes & FileAttributes.Directory) != (FileAttributes)0)
+                    if ((info.Attributes & FileAttributes.Directory) != 0)
                     {
                         AllFileList.Add(strNewPath);
                     }
@@ -677,7 +677,7 @@ namespace prinoDor.Albums
                 else
                 {
                     //单文件拷贝
-                    if ((info.Attributes & FileAttributes.Directory) == (FileAttributes)0)
+                    if ((info.Attributes & FileAttributes.Directory) == 0)
                     {
                         //单图片拷贝
                         if (SystemInfo.htPhotosExtensionNamelist.Contains(info.Extension.ToLower()))
@@ -727,11 +727,11 @@ namespace prinoDor.Albums
             try
             {
                 GetItemAtDelgete GetDelgete = new GetItemAtDelgete(GetItemAtPoint);
-                ListViewItem item = (ListViewItem)((Control)filelistView).Invoke(GetDelgete, new object[] { _Drop_p });
+                ListViewItem item = (ListViewItem)filelistView.Invoke(GetDelgete, new object[] { _Drop_p });
                 TreeViewFolderData tvFolderData = (TreeViewFolderData)item.Tag;
                 string targetPath = tvFolderData.FullPath;
                 FileInfo finfo = new FileInfo(targetPath);
-                if ((finfo.Attributes & FileAttributes.Directory) == (FileAttributes)0)  //非文件夹
+                if ((finfo.Attributes & FileAttributes.Directory) == 0)  //非文件夹
                 {
                     targetPath = TreeManager.CurrentFolderPath;
                     _ListViewManager.DoDragDropFiles(targetPath, _Drop_files, Hwd);
@@ -762,7 +762,7 @@ namespace prinoDor.Albums
             }
             finally
             {
-                _Drop_files = (string[])null;
+                _Drop_files = null;
             }
         }
         #endregion
@@ -838,9 +838,8 @@ namespace prinoDor.Albums
         {
             try
             {
-                MyListview RefreshQuery = this.filelistView;
                 AfterCutRefresh DelFile = new AfterCutRefresh(this.CutRefresh);
-                RefreshQuery.Invoke(DelFile, new object[] { FullPath });
+                this.filelistView.Invoke(DelFile, new object[] { FullPath });
             }
             catch
             {
@@ -872,7 +871,7 @@ namespace prinoDor.Albums
             }
             #endregion
             FileInfo info = new FileInfo(fullPath);
-            if ((info.Attributes & FileAttributes.Directory) != (FileAttributes)0)
+            if ((info.Attributes & FileAttributes.Directory) != 0)
             {
                 _FileManager.FilePathList.Clear();
                 TreeManager.CurrentFolderPath = fullPath;
@@ -1054,13 +1053,13 @@ namespace prinoDor.Albums
                 #region
                 if (_FileManager.FilePathList.Count > 0)
                 {
-                    int intCount = _FileManager.FilePathList.Count - 1;
+                    int index = _FileManager.FilePathList.Count - 1;
                     GetItemByIndexDelgete GetDelgete = new GetItemByIndexDelgete(GetItemByIndex);
-                    TreeViewFolderData tvFolderData = (TreeViewFolderData)(((Control)filelistView).Invoke(GetDelgete, new object[] { intCount }) as ListViewItem).Tag;
+                    TreeViewFolderData tvFolderData = (TreeViewFolderData)(filelistView.Invoke(GetDelgete, new object[] { index }) as ListViewItem).Tag;
                     targetPath = tvFolderData.FullPath;
                     targetPath = Path.GetFullPath(targetPath.TrimEnd('\\'));
                     FileInfo finfo = new FileInfo(targetPath);
-                    if ((finfo.Attributes & FileAttributes.Directory) != (FileAttributes)0)  //文件夹
+                    if ((finfo.Attributes & FileAttributes.Directory) != 0)  //文件夹
                     {
                         _FileManager.PasteFiles(targetPath, copyFromPath, intDropEffect, Hwd);
                     }
@@ -1199,7 +1198,7 @@ namespace prinoDor.Albums
                 if (FilePathList != null && FilePathList.Count > 0)
                 {//判断文件是否为文件夹
                     FileInfo fileinfo = new FileInfo(FilePathList[0].ToString());
-                    if ((fileinfo.Attributes & FileAttributes.Directory) == (FileAttributes)0)
+                    if ((fileinfo.Attributes & FileAttributes.Directory) == 0)
                     {
                         myGridViewMenu.radMenuPaste.Enabled = false;
                     }
