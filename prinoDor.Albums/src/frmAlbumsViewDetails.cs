@@ -839,7 +839,7 @@ namespace prinoDor.Albums
             string fileOrDreFullPath = String.Empty;
             Hashtable htParams = ob as Hashtable;
             string[] AllFileList = htParams[0] as string[];
-            int Value = (int)htParams[1];
+            int DE_Value = (int)htParams[1];
             IntPtr cmdHandle = (IntPtr)htParams[2];
             if (AllFileList == null) return;
 
@@ -856,12 +856,12 @@ namespace prinoDor.Albums
                     FileInfo info = new FileInfo(fileOrDreFullPath);
                     if ((info.Attributes & FileAttributes.Directory) != 0)
                     {
-                        _FileManager.PasteFiles(fileOrDreFullPath, AllFileList, Value, cmdHandle);
+                        _FileManager.PasteFiles(fileOrDreFullPath, AllFileList, DE_Value, cmdHandle);
                     }
                     else
                     {
                         fileOrDreFullPath = TreeManager.CurrentFolderPath;
-                        _FileManager.PasteFiles(fileOrDreFullPath, AllFileList, Value, cmdHandle);
+                        _FileManager.PasteFiles(fileOrDreFullPath, AllFileList, DE_Value, cmdHandle);
 
                         AfterCopyDelegate CopyDel = new AfterCopyDelegate(AfterCopyProcess);
                         try
@@ -876,7 +876,7 @@ namespace prinoDor.Albums
                 else
                 {
                     fileOrDreFullPath = TreeManager.CurrentFolderPath;
-                    _FileManager.PasteFiles(fileOrDreFullPath, AllFileList, Value, cmdHandle);
+                    _FileManager.PasteFiles(fileOrDreFullPath, AllFileList, DE_Value, cmdHandle);
 
                     AfterCopyDelegate CopyDel = new AfterCopyDelegate(AfterCopyProcess);
                     try
@@ -1340,7 +1340,7 @@ namespace prinoDor.Albums
 
         protected virtual void OnMyAblumnsClicked(string strFullPath)
         {
-            if ((object)MyAblumnsClicked != null)
+            if (MyAblumnsClicked != null)
                 MyAblumnsClicked(strFullPath);
         }
 
@@ -1350,7 +1350,7 @@ namespace prinoDor.Albums
             
             this.BindEntriesToTreeListView(FilePath, "", false);
 
-            if ((object)MyItemClicked != null)
+            if (MyItemClicked != null)
                 MyItemClicked(FilePath);
         }
 
@@ -1533,7 +1533,7 @@ namespace prinoDor.Albums
             {
                 PhotoAlbumViewerElement.hashPath = htPath;
 
-                if ((object)MyItemClicked != null && FileTreeListView.SelectedItems.Count > 0)
+                if (MyItemClicked != null && FileTreeListView.SelectedItems.Count > 0)
                 {
                     MyItemClicked(((TreeViewFolderData)FileTreeListView.SelectedItems[0].Tag).FullPath);
                 }
