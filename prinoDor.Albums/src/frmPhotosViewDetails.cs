@@ -441,18 +441,18 @@ namespace prinoDor.Albums
         /// </summary>
         public void CreateTreeListViewColumns()
         {
-            ((System.Windows.Forms.ListView)(this.FileTreeListView)).Columns.Clear();
+            this.FileTreeListView.Columns.Clear();
 
-            System.Windows.Forms.ColumnHeader colhead1 = CreateTemplateViewColumn(SystemInfo.MyResManager.GetString("GridHeader_Name_Caption", SystemInfo.MyCulture), 196, 0);
-            ((System.Windows.Forms.ListView)(this.FileTreeListView)).Columns.Add(colhead1);
-            System.Windows.Forms.ColumnHeader colhead2 = CreateTemplateViewColumn(SystemInfo.MyResManager.GetString("GridHeader_DateModified_Caption", SystemInfo.MyCulture), 116, 1);
-            ((System.Windows.Forms.ListView)(this.FileTreeListView)).Columns.Add(colhead2);
-            System.Windows.Forms.ColumnHeader colhead3 = CreateTemplateViewColumn(SystemInfo.MyResManager.GetString("GridHeader_Size_Caption", SystemInfo.MyCulture), 80, 2);
-            ((System.Windows.Forms.ListView)(this.FileTreeListView)).Columns.Add(colhead3);
-            System.Windows.Forms.ColumnHeader colhead4 = CreateTemplateViewColumn(SystemInfo.MyResManager.GetString("GridHeader_Kind_Caption", SystemInfo.MyCulture), 105, 3);
-            ((System.Windows.Forms.ListView)(this.FileTreeListView)).Columns.Add(colhead4);
-            System.Windows.Forms.ColumnHeader colhead5 = CreateTemplateViewColumn("LongSize", 0, 4);
-            ((System.Windows.Forms.ListView)(this.FileTreeListView)).Columns.Add(colhead5);
+            System.Windows.Forms.ColumnHeader c_Name = CreateTemplateViewColumn(SystemInfo.MyResManager.GetString("GridHeader_Name_Caption", SystemInfo.MyCulture), 196, 0);
+            this.FileTreeListView.Columns.Add(c_Name);
+            System.Windows.Forms.ColumnHeader c_dateModified = CreateTemplateViewColumn(SystemInfo.MyResManager.GetString("GridHeader_DateModified_Caption", SystemInfo.MyCulture), 116, 1);
+            this.FileTreeListView.Columns.Add(c_dateModified);
+            System.Windows.Forms.ColumnHeader c_Size = CreateTemplateViewColumn(SystemInfo.MyResManager.GetString("GridHeader_Size_Caption", SystemInfo.MyCulture), 80, 2);
+            this.FileTreeListView.Columns.Add(c_Size);
+            System.Windows.Forms.ColumnHeader c_type = CreateTemplateViewColumn(SystemInfo.MyResManager.GetString("GridHeader_Kind_Caption", SystemInfo.MyCulture), 105, 3);
+            this.FileTreeListView.Columns.Add(c_type);
+            System.Windows.Forms.ColumnHeader c_LongSize = CreateTemplateViewColumn("LongSize", 0, 4);
+            this.FileTreeListView.Columns.Add(c_LongSize);
         }
 
         private System.Windows.Forms.ColumnHeader CreateTemplateViewColumn(string headerText, int width, int ShowIndex)
@@ -489,7 +489,7 @@ namespace prinoDor.Albums
             }
             System.Windows.Forms.TreeListViewItem lvItem = null;
             DirectorySource entry = null;
-            bool flg = false;
+            bool IsSuccess = false;
             try
             {
                 List<object> lst = new List<object>();
@@ -517,13 +517,13 @@ namespace prinoDor.Albums
 
                 lvItem.SubItems.Add(new System.Windows.Forms.ListViewItem.ListViewSubItem(lvItem, fileinfo.Length.ToString()));
                 lvItem.Tag = new TreeViewFolderData(entry.FullName, true);
-                flg = true;
+                IsSuccess = true;
             }
             catch
             {
             }
 
-            if (flg == true)
+            if (IsSuccess == true)
             {
                 try
                 {
@@ -573,7 +573,7 @@ namespace prinoDor.Albums
         public void AddNewItemInTreeListView(DirectorySource entry, bool isEdit)
         {
             System.Windows.Forms.TreeListViewItem lvItem = null;
-            bool flg = false;
+            bool IsSuccess = false;
             try
             {
                 lvItem = new System.Windows.Forms.TreeListViewItem(entry.Name, 1);
@@ -590,12 +590,12 @@ namespace prinoDor.Albums
 
                 lvItem.SubItems.Add(new System.Windows.Forms.ListViewItem.ListViewSubItem(lvItem, new FileInfo(entry.FullName).Length.ToString()));
                 lvItem.Tag = new TreeViewFolderData(entry.FullName, true);
-                flg = true;
+                IsSuccess = true;
             }
             catch
             {
             }
-            if (flg == true)
+            if (IsSuccess == true)
             {
                 try
                 {
@@ -710,9 +710,9 @@ namespace prinoDor.Albums
             {
                 //对文件夹操作
                 _FileManager.FilePathList.Clear();
-                RadTreeView webNavigator = this.Tag as RadTreeView;
+                RadTreeView tree = this.Tag as RadTreeView;
                 TreeManager treemanager = new TreeManager();
-                treemanager.CreateNewFolderAndChild(webNavigator,fullPath, false);
+                treemanager.CreateNewFolderAndChild(tree,fullPath, false);
                 TreeManager.CurrentFolderPath = fullPath;
                 return;
             }
@@ -1606,7 +1606,7 @@ namespace prinoDor.Albums
             {
                 if (FileTreeListView.FocusedItem != null)
                 {
-                    TreeViewFolderData data = ((ListViewItem)FileTreeListView.FocusedItem).Tag as TreeViewFolderData;
+                    TreeViewFolderData data = FileTreeListView.FocusedItem.Tag as TreeViewFolderData;
                     frmSildeShowMain.strRecordpath = data.FullPath;
                     MyItemClicked(data.FullPath);
                 }
@@ -1692,9 +1692,9 @@ namespace prinoDor.Albums
             }
             TreeViewFolderData tData = (TreeViewFolderData)FileTreeListView.SelectedItems[0].Tag;
 
-            string ss = tData.FullPath.Trim();
+            string fullPath = tData.FullPath.Trim();
 
-            FullPathExecute(ss, null);
+            FullPathExecute(fullPath, null);
 
         }
 
