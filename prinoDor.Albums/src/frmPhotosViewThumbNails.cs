@@ -273,42 +273,42 @@ namespace prinoDor.Albums
                      //获取需要显示的文件
                 if (isSearch)
                 {
-                    Thread thrd1 = new Thread(new ParameterizedThreadStart(this.SearchFilesByKeyWordFromDirectory));
+                    Thread thrd = new Thread(new ParameterizedThreadStart(this.SearchFilesByKeyWordFromDirectory));
                     //设置线程名称,用于遍历完每个文件失去焦点并退出
-                    thrd1.IsBackground = true;
-                    thrd1.Name = strThreadFlg;
-                    Hashtable tt1 = new Hashtable();
-                    tt1.Add(0, path);
-                    tt1.Add(1, keyword);
-                    tt1.Add(2, FilterExtension);
-                    tt1.Add(3, isSearch);
+                    thrd.IsBackground = true;
+                    thrd.Name = strThreadFlg;
+                    Hashtable tt = new Hashtable();
+                    tt.Add(0, path);
+                    tt.Add(1, keyword);
+                    tt.Add(2, FilterExtension);
+                    tt.Add(3, isSearch);
                     SearchThread SearchThreadOb = new SearchThread();
                     SearchThreadOb.searchdir = path;
-                    SearchThreadOb.name = thrd1.Name;
-                    SearchThreadOb.thrd = thrd1;
+                    SearchThreadOb.name = thrd.Name;
+                    SearchThreadOb.thrd = thrd;
                     SearchThreadOb.state = SearchThreadState.Containing;
                     thrdList.AddItem(SearchThreadOb);
-                    thrd1.Start(tt1);
+                    thrd.Start(tt);
                 }
                 else
                 {
                     //获取当前文件夹中的所有文件
-                    Thread thrd2 = new Thread(new ParameterizedThreadStart(this.GetAllFilesByKeyWordFromDirectory));
+                    Thread thrd = new Thread(new ParameterizedThreadStart(this.GetAllFilesByKeyWordFromDirectory));
                     //设置线程名称,用于遍历完每个文件失去焦点并退出
-                    thrd2.IsBackground = true;
-                    thrd2.Name = strThreadFlg;
-                    Hashtable tt2 = new Hashtable();
-                    tt2.Add(0, path);
-                    tt2.Add(1, keyword);
-                    tt2.Add(2, FilterExtension);
-                    tt2.Add(3, isSearch);
+                    thrd.IsBackground = true;
+                    thrd.Name = strThreadFlg;
+                    Hashtable tt = new Hashtable();
+                    tt.Add(0, path);
+                    tt.Add(1, keyword);
+                    tt.Add(2, FilterExtension);
+                    tt.Add(3, isSearch);
                     SearchThread SearchThreadOb = new SearchThread();
                     SearchThreadOb.searchdir = path;
-                    SearchThreadOb.name = thrd2.Name;
-                    SearchThreadOb.thrd = thrd2;
+                    SearchThreadOb.name = thrd.Name;
+                    SearchThreadOb.thrd = thrd;
                     SearchThreadOb.state = SearchThreadState.Containing;
                     thrdList.AddItem(SearchThreadOb);
-                    thrd2.Start(tt2);
+                    thrd.Start(tt);
                     
                 }
 
@@ -357,7 +357,7 @@ namespace prinoDor.Albums
                     try
                     {
 
-                        FileInfo file1 = new FileInfo(objects[i].FullName);
+                        FileInfo fi = new FileInfo(objects[i].FullName);
 
                         //文件是否被隐藏
                         if ((objects[i].Attributes & FileAttributes.Hidden) == 0)
@@ -366,13 +366,13 @@ namespace prinoDor.Albums
                             if ((objects[i].Attributes & FileAttributes.Directory) != 0)
                             {
                                 //递归遍历子文件
-                                ht[0] = file1.FullName;
+                                ht[0] = fi.FullName;
                                 SearchFilesByKeyWordFromDirectory(ht);
                             }
                             else
                             {
                                 //筛选出文件
-                                if (FilterExtension.Contains(file1.Extension.ToLower()) && file1.Name.ToLower().IndexOf(keyword.ToLower()) >= 0)
+                                if (FilterExtension.Contains(fi.Extension.ToLower()) && fi.Name.ToLower().IndexOf(keyword.ToLower()) >= 0)
                                 {
 
                                     //看看看当前线程是否已经失去焦点和当前页面不可见
@@ -382,7 +382,7 @@ namespace prinoDor.Albums
                                     }
 
                                     //添加列表项
-                                    this.Invoke(ALBIDelegate, new object[] { file1, strThreadName});
+                                    this.Invoke(ALBIDelegate, new object[] { fi, strThreadName});
                                 }
                             }
                         }
@@ -433,8 +433,8 @@ namespace prinoDor.Albums
                         break;
                     }
 
-                    FileInfo file1 = new FileInfo(objects[i].FullName);
-                    if ((file1.Attributes & FileAttributes.Hidden) == 0)
+                    FileInfo fi = new FileInfo(objects[i].FullName);
+                    if ((fi.Attributes & FileAttributes.Hidden) == 0)
                     {
                         // IF DIRECTORY
                         if ((objects[i].Attributes & FileAttributes.Directory) != 0)
@@ -452,9 +452,9 @@ namespace prinoDor.Albums
                                 break;
                             }
                             //筛选出文件
-                            if (FilterExtension.Contains(file1.Extension.ToLower()))
+                            if (FilterExtension.Contains(fi.Extension.ToLower()))
                             {
-                                this.Invoke(ALBIDelegate, new object[] { file1, strThreadName });
+                                this.Invoke(ALBIDelegate, new object[] { fi, strThreadName });
 
                             }
                            
@@ -640,11 +640,11 @@ namespace prinoDor.Albums
             try
             {
                 FileManager.Waiting(FullPath);
-                FileInfo f1 = new FileInfo(FullPath);
+                FileInfo fileInfo = new FileInfo(FullPath);
 
-                if ((f1.Attributes & FileAttributes.Directory) == 0 && FullPath.ToLower().IndexOf(Constants.strModuleAlbumFullPath.ToLower()) >= 0 && SystemInfo.htPhotosExtensionNamelist.Contains(f1.Extension.ToLower()))
+                if ((fileInfo.Attributes & FileAttributes.Directory) == 0 && FullPath.ToLower().IndexOf(Constants.strModuleAlbumFullPath.ToLower()) >= 0 && SystemInfo.htPhotosExtensionNamelist.Contains(fileInfo.Extension.ToLower()))
                 {
-                    DirectorySource entry = new DirectorySource(f1);
+                    DirectorySource entry = new DirectorySource(fileInfo);
 
                     AddNewItemDelgete ansyItemadd = AddNewItemInListView;
 
@@ -710,8 +710,8 @@ namespace prinoDor.Albums
             foreach (string strSrc in _Drop_files)
             {
 
-                FileInfo f1 = new FileInfo(fullpath.TrimEnd(new char[] { '\\' }) + "\\" + Path.GetFileName(strSrc));
-                if ((f1.Attributes & FileAttributes.Directory) != 0)
+                FileInfo tInfo = new FileInfo(fullpath.TrimEnd(new char[] { '\\' }) + "\\" + Path.GetFileName(strSrc));
+                if ((tInfo.Attributes & FileAttributes.Directory) != 0)
                 {
 
                     string strParentPath = Path.GetDirectoryName(strSrc);
@@ -723,7 +723,7 @@ namespace prinoDor.Albums
                 {
 
                     string fname = fullpath.TrimEnd(new char[] { '\\' }) + "\\" + Path.GetFileName(strSrc);
-                    if (FilterExtension.Contains(f1.Extension.ToLower()))
+                    if (FilterExtension.Contains(tInfo.Extension.ToLower()))
                     {
                         AllFileList.Add(fname);
                     }
@@ -733,13 +733,13 @@ namespace prinoDor.Albums
 
 
             //删除老项目
-            foreach (string fs2 in AllFileList)
+            foreach (string strFile in AllFileList)
             {
-                ListViewItem lit = SystemInfo.htTableListViewItem[Path.GetFullPath(fs2).TrimEnd(new char[] { '\\' })] as ListViewItem;
+                ListViewItem lit = SystemInfo.htTableListViewItem[Path.GetFullPath(strFile).TrimEnd(new char[] { '\\' })] as ListViewItem;
                 if (lit != null)
                 {
                     lit.Remove();
-                    SystemInfo.htTableListViewItem.Remove(Path.GetFullPath(fs2).TrimEnd(new char[] { '\\' }));
+                    SystemInfo.htTableListViewItem.Remove(Path.GetFullPath(strFile).TrimEnd(new char[] { '\\' }));
                 }
             }
 
@@ -770,14 +770,14 @@ namespace prinoDor.Albums
 
 
                 //处理文件拖动事件
-                Thread th2 = new Thread(new ParameterizedThreadStart(this.HandleDragDrop));
-                th2.IsBackground = true;
-                Hashtable tt2 = new Hashtable();
-                tt2.Add(0, _Drop_files);
-                tt2.Add(1, pos);
+                Thread thrd = new Thread(new ParameterizedThreadStart(this.HandleDragDrop));
+                thrd.IsBackground = true;
+                Hashtable tt = new Hashtable();
+                tt.Add(0, _Drop_files);
+                tt.Add(1, pos);
                 
-                 tt2.Add(2, this.Handle);
-                th2.Start(tt2);
+                 tt.Add(2, this.Handle);
+                thrd.Start(tt);
 
 
             }
@@ -858,14 +858,14 @@ namespace prinoDor.Albums
             string fullpath = (string)ht[1];
             String strThreadNam = Thread.CurrentThread.Name;
       
-            foreach (string fs2 in AllFileList)
+            foreach (string NewFileFullPath in AllFileList)
             {
-                if (FileManager.FileExists(fs2))
+                if (FileManager.FileExists(NewFileFullPath))
                 {
                     // Add The New item
                     try
                     {
-                        FileInfo fileinfo = new FileInfo(fs2);
+                        FileInfo fileinfo = new FileInfo(NewFileFullPath);
 
                         AddTreeListViewItemDelegate ansyItemadd = ALBIDelegate;
                         this.Invoke(ansyItemadd, new object[] { fileinfo, strThreadNam });
@@ -944,9 +944,9 @@ namespace prinoDor.Albums
             {
                 if (this.filelistView.FocusedItem != null)
                 {
-                    TreeViewFolderData fileinfo1 = this.filelistView.FocusedItem.Tag as TreeViewFolderData;
-                    frmSildeShowMain.strRecordpath = fileinfo1.FullPath;
-                    MyItemClicked(fileinfo1.FullPath);
+                    TreeViewFolderData folderData = this.filelistView.FocusedItem.Tag as TreeViewFolderData;
+                    frmSildeShowMain.strRecordpath = folderData.FullPath;
+                    MyItemClicked(folderData.FullPath);
                 }
                 else
                 {
@@ -958,8 +958,8 @@ namespace prinoDor.Albums
                 {
 
                     TreeViewFolderData fileinfo = (TreeViewFolderData)dv.Tag;
-                    string filepath11 = fileinfo.FullPath;
-                    this._FileManager.FilePathList.Add(filepath11);
+                    string strFileFullPath = fileinfo.FullPath;
+                    this._FileManager.FilePathList.Add(strFileFullPath);
                 }
             }
             catch { }
@@ -1076,13 +1076,13 @@ namespace prinoDor.Albums
                 try
                 {
                     //启动子进程处理拷贝
-                    Thread th2 = new Thread(new ParameterizedThreadStart(this.HandlePaste));
-                    th2.IsBackground = true;
-                    Hashtable tt2 = new Hashtable();
-                    tt2.Add(0, _Drop_files);
-                    tt2.Add(1, msPreferredDropEffect);
-                    tt2.Add(2, this.Handle);
-                    th2.Start(tt2);
+                    Thread thrd = new Thread(new ParameterizedThreadStart(this.HandlePaste));
+                    thrd.IsBackground = true;
+                    Hashtable tt = new Hashtable();
+                    tt.Add(0, _Drop_files);
+                    tt.Add(1, msPreferredDropEffect);
+                    tt.Add(2, this.Handle);
+                    thrd.Start(tt);
 
                 }
                 catch
@@ -1226,8 +1226,8 @@ namespace prinoDor.Albums
                     //if they have access to selected directory than paste option is available
                     if (_FileManager.FilePathList != null && _FileManager.FilePathList.Count > 0)
                     {
-                        FileInfo f2 = new FileInfo(_FileManager.FilePathList[0].ToString());
-                        if ((f2.Attributes & FileAttributes.Directory) == 0)
+                        FileInfo fInfo = new FileInfo(_FileManager.FilePathList[0].ToString());
+                        if ((fInfo.Attributes & FileAttributes.Directory) == 0)
                         {
 
                             this.myGridViewMenu.radMenuPaste.Enabled = false;
@@ -1364,22 +1364,18 @@ namespace prinoDor.Albums
             {
                 if (OldFileFullPath.ToLower().Equals(NewFileFullPath.ToLower()))
                     return;
-                string absoluteName2 = Path.GetFileName(NewFileFullPath);
+                string newFileName = Path.GetFileName(NewFileFullPath);
                 string oldExtension = new FileInfo(OldFileFullPath).Extension;
                 string newExtension = new FileInfo(NewFileFullPath).Extension;
                 if (newExtension.Length == 0)
                 {
-                    absoluteName2 += oldExtension;
+                    newFileName += oldExtension;
                 }
 
-
-                string fileName = OldFileFullPath;
-
-
-                string newpath = Path.GetDirectoryName(fileName.TrimEnd(new char[] { '\\' })) + "\\" + absoluteName2;
+                string newpath = Path.GetDirectoryName(OldFileFullPath.TrimEnd(new char[] { '\\' })) + "\\" + newFileName;
                 ListViewItem lvi = SystemInfo.htTableListViewItem[Path.GetFullPath(OldFileFullPath).TrimEnd(new char[] { '\\' })] as ListViewItem;
 
-                lvi.Text = absoluteName2;
+                lvi.Text = newFileName;
                 lvi.Tag = new TreeViewFolderData(newpath, false);
                 this._FileManager.FilePathList.Clear();
                 this._FileManager.FilePathList.Add(newpath);
@@ -1404,19 +1400,18 @@ namespace prinoDor.Albums
 
         private void _FileManager_EventFileRename(FileRenameEventArgs e)
         {
-            string absoluteName1 = Path.GetFileName(e.NewFileFullPath);
+            string newFileName = Path.GetFileName(e.NewFileFullPath);
             string oldExtension = new FileInfo(e.OldFileFullPath).Extension;
             string newExtension = new FileInfo(e.NewFileFullPath).Extension;
             if (newExtension.Length == 0)
             {
-                absoluteName1 += oldExtension;
+                newFileName += oldExtension;
             }
-            string newpath = e.OldFileFullPath;
-            string path = Path.GetDirectoryName(newpath.TrimEnd(new char[] { '\\' })) + "\\" + absoluteName1;
+            string newpath = Path.GetDirectoryName(e.OldFileFullPath.TrimEnd(new char[] { '\\' })) + "\\" + newFileName;
 
 
             //判断命名是否存在
-            ListViewItem NewItem = SystemInfo.htTableListViewItem[path] as ListViewItem;
+            ListViewItem NewItem = SystemInfo.htTableListViewItem[newpath] as ListViewItem;
             if (this.filelistView.SelectedItems != null && this._FileManager.FilePathList.Count > 0 && this.filelistView.SelectedItems.Count >= this._FileManager.FilePathList.Count && NewItem != null)
             {
                 e.LEEventArgs.CancelEdit = true;
