@@ -205,10 +205,10 @@ namespace prinoDor.Albums
                 // An empty path leaves the table cleared and shows nothing.
                 if (!string.IsNullOrEmpty(this.Filepath))
                 {
-                    string extension = this.Filepath.Trim().ToLower();
+                    string strpath = this.Filepath.Trim().ToLower();
                     // A path with a known picture extension stands for its containing folder; any
                     // other path is treated as a folder.
-                    if (this.ExtensionNamelist.Contains(Path.GetExtension(extension)))
+                    if (this.ExtensionNamelist.Contains(Path.GetExtension(strpath)))
                     {         
                         //明细列表
                         string strfilePath = Path.GetDirectoryName(Filepath);
@@ -276,8 +276,8 @@ namespace prinoDor.Albums
                 }
                 else
                 {
-                    string extension = Filepath.Trim().ToLower();
-                    if (this.ExtensionNamelist.Contains(Path.GetExtension(extension)))
+                    string strpath = Filepath.Trim().ToLower();
+                    if (this.ExtensionNamelist.Contains(Path.GetExtension(strpath)))
                     {
                         // Uses the current count as the key, which keeps keys consecutive from 0.
                         this.hashlist.Add(hashlist.Count, Filepath);
@@ -348,23 +348,23 @@ namespace prinoDor.Albums
                 float oldWidth = img.Width;
 
                 //当图片的宽度大于显示图片控件的宽度时
-                float widthPercent = newHeight / oldHeight;
-                float heightPercent = newWidth / oldWidth;
+                float heightPercent = newHeight / oldHeight;
+                float widthPercent = newWidth / oldWidth;
                 double expHeight = 0;
                 double expWidth = 0;
 
                 // Uses the smaller of the two ratios so the whole image fits, enlarging small
                 // images too. Example: box 497x249 and image 2000x400 give ratios 0.6225 and
                 // 0.2485, so the result is 497x99.
-                if (widthPercent > heightPercent)
-                {
-                    expHeight = Convert.ToInt32(oldHeight * heightPercent);
-                    expWidth = Convert.ToInt32(oldWidth * heightPercent);
-                }
-                else
+                if (heightPercent > widthPercent)
                 {
                     expHeight = Convert.ToInt32(oldHeight * widthPercent);
                     expWidth = Convert.ToInt32(oldWidth * widthPercent);
+                }
+                else
+                {
+                    expHeight = Convert.ToInt32(oldHeight * heightPercent);
+                    expWidth = Convert.ToInt32(oldWidth * heightPercent);
                 }
 
                 Graphics g;
@@ -598,20 +598,20 @@ namespace prinoDor.Albums
             float oldWidth = img.Width;
 
             //当图片的宽度大于显示图片控件的宽度时
-            float widthPercent = newHeight / oldHeight;
-            float heightPercent = newWidth / oldWidth;
+            float heightPercent = newHeight / oldHeight;
+            float widthPercent = newWidth / oldWidth;
             double expHeight = 0;
             double expWidth = 0;
 
-            if (widthPercent > heightPercent)
-            {
-                expHeight = Convert.ToInt32(oldHeight * heightPercent);
-                expWidth = Convert.ToInt32(oldWidth * heightPercent);
-            }
-            else
+            if (heightPercent > widthPercent)
             {
                 expHeight = Convert.ToInt32(oldHeight * widthPercent);
                 expWidth = Convert.ToInt32(oldWidth * widthPercent);
+            }
+            else
+            {
+                expHeight = Convert.ToInt32(oldHeight * heightPercent);
+                expWidth = Convert.ToInt32(oldWidth * heightPercent);
             }
 
             Bitmap bmp = new Bitmap((int)expWidth, (int)expHeight);

@@ -196,8 +196,8 @@ namespace prinoDor.Albums
                             // visited.
                             foreach (FileInfo file in info.GetFiles())
                             {
-                                string UpperPath = file.FullName.ToLower();
-                                if (UpperPath.EndsWith(".png") || UpperPath.EndsWith(".gif") || UpperPath.EndsWith(".jpg") || UpperPath.EndsWith(".jpeg"))
+                                string lowerPath = file.FullName.ToLower();
+                                if (lowerPath.EndsWith(".png") || lowerPath.EndsWith(".gif") || lowerPath.EndsWith(".jpg") || lowerPath.EndsWith(".jpeg"))
                                 {
                                     // The recursive call lands in the single-picture branch, so
                                     // the path is stored as the folder lists it.
@@ -268,9 +268,7 @@ namespace prinoDor.Albums
                 defaultHeight = this.Height;
                 defaultWidth = this.Width;
             }
-            System.Drawing.Size size = new System.Drawing.Size(defaultWidth, defaultHeight);
-
-            return size;
+            return new System.Drawing.Size(defaultWidth, defaultHeight);
         }
         /// <summary>
         /// 添加图片到画布中
@@ -357,8 +355,8 @@ namespace prinoDor.Albums
             }
             catch (Exception)
             {
-                bool flag = false;
-                while (!flag)
+                bool blnTrun = false;
+                while (!blnTrun)
                 {
                     try
                     {
@@ -371,15 +369,15 @@ namespace prinoDor.Albums
                             {
                                 this._index = 0;
                             }
-                            string sss = hashlist[this._index].ToString();
-                            this.AddSiglePicture(sss);
-                            flag = true;
+                            string strPath = hashlist[this._index].ToString();
+                            this.AddSiglePicture(strPath);
+                            blnTrun = true;
                             break;
                         }
                     }
                     catch
                     {
-                        flag = false;
+                        blnTrun = false;
                     }
                 }
             }
