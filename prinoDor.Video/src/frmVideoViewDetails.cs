@@ -287,12 +287,12 @@ namespace prinoDor.Video
             FileTreeListView.Columns.Add(fileNameColumn);
             ColumnHeader dateModifiedColumn = CreateTemplateViewColumn(SystemInfo.MyResManager.GetString("GridHeader_DateModified_Caption", SystemInfo.MyCulture), 116, 1);
             FileTreeListView.Columns.Add(dateModifiedColumn);
-            ColumnHeader kindColumn = CreateTemplateViewColumn(SystemInfo.MyResManager.GetString("GridHeader_Size_Caption", SystemInfo.MyCulture), 80, 2);
-            FileTreeListView.Columns.Add(kindColumn);
-            ColumnHeader sizeColumn = CreateTemplateViewColumn(SystemInfo.MyResManager.GetString("GridHeader_Kind_Caption", SystemInfo.MyCulture), 105, 3);
+            ColumnHeader sizeColumn = CreateTemplateViewColumn(SystemInfo.MyResManager.GetString("GridHeader_Size_Caption", SystemInfo.MyCulture), 80, 2);
             FileTreeListView.Columns.Add(sizeColumn);
-            ColumnHeader footColumn = CreateTemplateViewColumn("LongSize", 0, 4);
-            FileTreeListView.Columns.Add(footColumn);
+            ColumnHeader kindColumn = CreateTemplateViewColumn(SystemInfo.MyResManager.GetString("GridHeader_Kind_Caption", SystemInfo.MyCulture), 105, 3);
+            FileTreeListView.Columns.Add(kindColumn);
+            ColumnHeader longSizeColumn = CreateTemplateViewColumn("LongSize", 0, 4);
+            FileTreeListView.Columns.Add(longSizeColumn);
         }
 
         private ColumnHeader CreateTemplateViewColumn(string headerText, int width, int ShowIndex)
@@ -609,8 +609,8 @@ namespace prinoDor.Video
                     {
                         if (node.Tag != null)
                         {
-                            TreeNodObjAttach obj = (TreeNodObjAttach)node.Tag;
-                            if (Path.GetFullPath(path).TrimEnd(new char[] { '\\' }) == Path.GetFullPath(obj.FolderFullPath).TrimEnd(new char[] { '\\' }))
+                            TreeNodObjAttach nodObjAttach = (TreeNodObjAttach)node.Tag;
+                            if (Path.GetFullPath(path).TrimEnd(new char[] { '\\' }) == Path.GetFullPath(nodObjAttach.FolderFullPath).TrimEnd(new char[] { '\\' }))
                             {
                                 tree.SelectedNode = node;
                                 tree.SelectedNode.Selected = true;
@@ -730,7 +730,7 @@ namespace prinoDor.Video
 
             string[] _Drop_files = htable[0] as string[];
             Point _Drop_p = (Point)htable[1];
-            IntPtr intptr = (IntPtr)htable[2];
+            IntPtr handle = (IntPtr)htable[2];
             if (_Drop_files == null)
                 return;
             try
@@ -745,7 +745,7 @@ namespace prinoDor.Video
                     if ((file.Attributes & FileAttributes.Directory) == 0)
                     {
                         fullPath = TreeManager.CurrentFolderPath;
-                        _ListViewManager.DoDragDropFiles(fullPath, _Drop_files, intptr);
+                        _ListViewManager.DoDragDropFiles(fullPath, _Drop_files, handle);
                         AfterCopyDelegate a = new AfterCopyDelegate(AfterCopyProcess);
                         try
                         {
@@ -758,14 +758,14 @@ namespace prinoDor.Video
                     }
                     else
                     {
-                        _ListViewManager.DoDragDropFiles(fullPath, _Drop_files, intptr);
+                        _ListViewManager.DoDragDropFiles(fullPath, _Drop_files, handle);
                     }
 
                 }
                 catch
                 {
                     string fullPath = TreeManager.CurrentFolderPath;
-                    _ListViewManager.DoDragDropFiles(fullPath, _Drop_files, intptr);
+                    _ListViewManager.DoDragDropFiles(fullPath, _Drop_files, handle);
                     AfterCopyDelegate a = new AfterCopyDelegate(AfterCopyProcess);
                     try
                     {
@@ -952,7 +952,6 @@ namespace prinoDor.Video
         }
         public void radMenuPaste_Click(object sender, EventArgs e)
         {
-            string flag = string.Empty;
             IDataObject idata = Clipboard.GetDataObject() ?? new DataObject();
             if (!idata.GetDataPresent(DataFormats.FileDrop))
             {
@@ -960,7 +959,7 @@ namespace prinoDor.Video
             }
 
             MemoryStream stream = (MemoryStream)idata.GetData("Preferred DropEffect", true);
-            int x = stream.ReadByte();
+            int flag = stream.ReadByte();
 
             string[] files = (string[])idata.GetData(DataFormats.FileDrop);
 
@@ -971,7 +970,7 @@ namespace prinoDor.Video
                 Thrd.IsBackground = true;
                 Hashtable htable = new Hashtable();
                 htable.Add (0 , files);
-                htable.Add(1, x);
+                htable.Add(1, flag);
                 htable.Add (2 ,  this.Handle);
 
                 Thrd.Start(htable);
@@ -998,8 +997,8 @@ namespace prinoDor.Video
 
             string[] files = htable[0] as string[];
             
-            int x = (int)htable[1] ;
-            IntPtr intptr = (IntPtr)htable[2];
+            int flag = (int)htable[1] ;
+            IntPtr handle = (IntPtr)htable[2];
             if( files == null)
                 return;
             try
@@ -1015,12 +1014,12 @@ namespace prinoDor.Video
                     FileInfo fInfo = new FileInfo(fullPath);
                     if ((fInfo.Attributes & FileAttributes.Directory) != 0)
                     {
-                        _FileManager.PasteFiles(fullPath, files, x, intptr);
+                        _FileManager.PasteFiles(fullPath, files, flag, handle);
                     }
                     else
                     {
                         fullPath = TreeManager.CurrentFolderPath;
-                        _FileManager.PasteFiles(fullPath, files, x, intptr);
+                        _FileManager.PasteFiles(fullPath, files, flag, handle);
                         AfterCopyDelegate a = new AfterCopyDelegate(AfterCopyProcess);
                         try
                         {
@@ -1035,7 +1034,7 @@ namespace prinoDor.Video
                 else
                 {
                     fullPath = TreeManager.CurrentFolderPath;
-                    _FileManager.PasteFiles(fullPath, files, x, intptr);
+                    _FileManager.PasteFiles(fullPath, files, flag, handle);
                     AfterCopyDelegate a = new AfterCopyDelegate(AfterCopyProcess);
                     try
                     {
@@ -1287,10 +1286,10 @@ namespace prinoDor.Video
 
             if (item != null)
             {
-                string path = e.Label;
+                string newFileName = e.Label;
                 TreeViewFolderData data = (TreeViewFolderData)item.Tag;
                 string fullPath = data.FullPath;
-                string newFile = Path.GetDirectoryName(fullPath.TrimEnd(new char[] { '\\' })) + "\\" + path;
+                string newFile = Path.GetDirectoryName(fullPath.TrimEnd(new char[] { '\\' })) + "\\" + newFileName;
                 if (!_FileManager.FileRename(fullPath, newFile, null))
                 {
                     e.Cancel = true;
@@ -1310,9 +1309,9 @@ namespace prinoDor.Video
             string name = Path.GetFileName(NewFileFullPath);
 
             string extension = new FileInfo(OldFileFullPath).Extension;
-            string extension1 = new FileInfo(NewFileFullPath).Extension;
+            string newExtension = new FileInfo(NewFileFullPath).Extension;
 
-            if (extension1.Length == 0)
+            if (newExtension.Length == 0)
             {
                 name += extension;
             }
@@ -1352,9 +1351,9 @@ namespace prinoDor.Video
             string name = Path.GetFileName(e.NewFileFullPath);
 
             string extension = new FileInfo(e.OldFileFullPath).Extension;
-            string extension1 = new FileInfo(e.NewFileFullPath).Extension;
+            string newExtension = new FileInfo(e.NewFileFullPath).Extension;
 
-            if (extension1.Length == 0)
+            if (newExtension.Length == 0)
             {
                 name += extension;
             }
