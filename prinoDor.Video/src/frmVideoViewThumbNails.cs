@@ -420,8 +420,8 @@ namespace prinoDor.Video
                 return;
             try
             {
-                DirectorySource fi = new DirectorySource(entry);
-                filelistView.Invoke(new AddNewItemDelgete(AddNewItemInListView), new object[] { fi, false });
+                DirectorySource ds = new DirectorySource(entry);
+                filelistView.Invoke(new AddNewItemDelgete(AddNewItemInListView), new object[] { ds, false });
             }
             catch
             {
@@ -625,9 +625,9 @@ namespace prinoDor.Video
             try
             {
                 this._FileManager.FilePathList.Clear();
-                foreach (ListViewItem list in this.filelistView.SelectedItems)
+                foreach (ListViewItem lvi in this.filelistView.SelectedItems)
                 {
-                    TreeViewFolderData tvFileData = list.Tag as TreeViewFolderData;
+                    TreeViewFolderData tvFileData = lvi.Tag as TreeViewFolderData;
                     string path = tvFileData.FullPath;
                     this._FileManager.FilePathList.Add(path);
                 }
@@ -680,12 +680,12 @@ namespace prinoDor.Video
 
         public void radMenuNewFolderFromSelection_Click(object sender, EventArgs e)
         {
-            string pename = SystemInfo.MyResManager.GetString("NewFolder_Text", SystemInfo.MyCulture);
-            if (string.IsNullOrEmpty(pename))
+            string defaultname = SystemInfo.MyResManager.GetString("NewFolder_Text", SystemInfo.MyCulture);
+            if (string.IsNullOrEmpty(defaultname))
             {
-                pename = "New Folder";
+                defaultname = "New Folder";
             }
-            this._FileManager.CreateNewFolderFromSelection(pename);
+            this._FileManager.CreateNewFolderFromSelection(defaultname);
             this.BindEntriesToListView(_FileManager.FilePathList[_FileManager.FilePathList.Count - 1].ToString(), "", false);
         }
         /// <summary>
@@ -696,11 +696,11 @@ namespace prinoDor.Video
         public void radMenuNewFolder_Click(object sender, EventArgs e)
         {
             string newFolderName = SystemInfo.htNewFolderName["NewFolder"] as string;
-            string fileName = _FileManager.GetLastNameInDirectory(TreeManager.CurrentFolderPath, newFolderName);
-            bool isCreatedSuccess = _FileManager.CreateNewFolder(TreeManager.CurrentFolderPath, fileName);
+            string folderName = _FileManager.GetLastNameInDirectory(TreeManager.CurrentFolderPath, newFolderName);
+            bool isCreatedSuccess = _FileManager.CreateNewFolder(TreeManager.CurrentFolderPath, folderName);
             if (isCreatedSuccess)
             {
-                string FolderFullPath = TreeManager.CurrentFolderPath.TrimEnd('\\') + "\\" + fileName;
+                string FolderFullPath = TreeManager.CurrentFolderPath.TrimEnd('\\') + "\\" + folderName;
                 System.IO.FileSystemInfo di = null;
                 try
                 {
@@ -1029,8 +1029,8 @@ namespace prinoDor.Video
                 if (_FileManager.FilePathList.Count > 0)
                 {
                     int itemindex = _FileManager.FilePathList.Count - 1;
-                    GetItemByIndexDelgete mygetitemat = new GetItemByIndexDelgete(GetItemByIndex);
-                    TreeViewFolderData tvFileData = (filelistView.Invoke(mygetitemat, itemindex) as ListViewItem).Tag as TreeViewFolderData;
+                    GetItemByIndexDelgete mygetitembyindex = new GetItemByIndexDelgete(GetItemByIndex);
+                    TreeViewFolderData tvFileData = (filelistView.Invoke(mygetitembyindex, itemindex) as ListViewItem).Tag as TreeViewFolderData;
                     string FilePath = tvFileData.FullPath;
                     FilePath = IOPath.GetFullPath(FilePath.TrimEnd('\\'));
                     System.IO.FileInfo entry = new System.IO.FileInfo(FilePath);
