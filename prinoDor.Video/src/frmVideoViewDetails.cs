@@ -596,9 +596,7 @@ namespace prinoDor.Video
                 TreeManager.CurrentFolderPath = fullPath;
                 RadTreeView tree = (RadTreeView)this.Tag;
 
-                string path = fullPath;
-
-                string strNodeName = SystemInfo.ModulePathToNodeName(path, NavigationItem.video);
+                string strNodeName = SystemInfo.ModulePathToNodeName(fullPath, NavigationItem.video);
                 RadTreeNode[] nodes = tree.Nodes.Find(strNodeName, true);
 
                 if (nodes != null && nodes.Length > 0)
@@ -610,7 +608,7 @@ namespace prinoDor.Video
                         if (node.Tag != null)
                         {
                             TreeNodObjAttach nodObjAttach = (TreeNodObjAttach)node.Tag;
-                            if (Path.GetFullPath(path).TrimEnd(new char[] { '\\' }) == Path.GetFullPath(nodObjAttach.FolderFullPath).TrimEnd(new char[] { '\\' }))
+                            if (Path.GetFullPath(fullPath).TrimEnd(new char[] { '\\' }) == Path.GetFullPath(nodObjAttach.FolderFullPath).TrimEnd(new char[] { '\\' }))
                             {
                                 tree.SelectedNode = node;
                                 tree.SelectedNode.Selected = true;
@@ -865,7 +863,7 @@ namespace prinoDor.Video
                 if (_FileManager.FilePathList != null && _FileManager.FilePathList.Count > 0)
                 {
 
-                    FileInfo p_Cinfo = new FileInfo(_FileManager.FilePathList[0].ToString());
+                    FileInfo p_Cinfo = new FileInfo(_FileManager.FilePathList[0]);
                     if ((p_Cinfo.Attributes & FileAttributes.Directory) == 0)
                     {
                         myGridViewMenu.radMenuPaste.Enabled = false;
@@ -877,7 +875,7 @@ namespace prinoDor.Video
                         try
                         {
                             MemoryStream stream = (MemoryStream)idata.GetData("Preferred DropEffect", true);
-                            int flag = stream.ReadByte();
+                            stream.ReadByte();
                         }
                         catch
                         {
@@ -892,7 +890,7 @@ namespace prinoDor.Video
                     try
                     {
                         MemoryStream stream = (MemoryStream)idata.GetData("Preferred DropEffect", true);
-                        int flag = stream.ReadByte();
+                        stream.ReadByte();
 
                     }
                     catch

@@ -686,7 +686,7 @@ namespace prinoDor.Video
                 defaultname = "New Folder";
             }
             this._FileManager.CreateNewFolderFromSelection(defaultname);
-            this.BindEntriesToListView(_FileManager.FilePathList[_FileManager.FilePathList.Count - 1].ToString(), "", false);
+            this.BindEntriesToListView(_FileManager.FilePathList[_FileManager.FilePathList.Count - 1], "", false);
         }
         /// <summary>
         /// MyListView ContextMenu:Opration
@@ -890,8 +890,7 @@ namespace prinoDor.Video
                 TreeManager.CurrentFolderPath = fullPath;
                 //Judge whether need to call  have  node  process 
                 RadTreeView tview = (RadTreeView)this.Tag;
-                string str = fullPath;
-                string nodestr = SystemInfo.ModulePathToNodeName(str, NavigationItem.Video);
+                string nodestr = SystemInfo.ModulePathToNodeName(fullPath, NavigationItem.Video);
                 RadTreeNode[] nodes = tview.Nodes.Find(nodestr, true);
                 if (nodes != null && nodes.Length > 0)
                 {
@@ -900,7 +899,7 @@ namespace prinoDor.Video
                         if (tNode.Tag != null)
                         {
                             TreeNodObjAttach tNodeObjAttach = (TreeNodObjAttach)tNode.Tag;
-                            if (IOPath.GetFullPath(str).TrimEnd('\\') == IOPath.GetFullPath(tNodeObjAttach.FolderFullPath).TrimEnd('\\'))
+                            if (IOPath.GetFullPath(fullPath).TrimEnd('\\') == IOPath.GetFullPath(tNodeObjAttach.FolderFullPath).TrimEnd('\\'))
                             {
                                 tview.SelectedNode = tNode;
                                 tview.SelectedNode.Selected = true;
@@ -1109,7 +1108,7 @@ namespace prinoDor.Video
 
             if (_FileManager.FilePathList != null && _FileManager.FilePathList.Count > 0)
             {
-                System.IO.FileInfo entry = new System.IO.FileInfo(_FileManager.FilePathList[0].ToString());
+                System.IO.FileInfo entry = new System.IO.FileInfo(_FileManager.FilePathList[0]);
                 if ((entry.Attributes & System.IO.FileAttributes.Directory) == 0)
                 {
                     this.myGridViewMenu.radMenuPaste.Enabled = false;
