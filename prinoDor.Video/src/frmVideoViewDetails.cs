@@ -863,8 +863,8 @@ namespace prinoDor.Video
                 if (_FileManager.FilePathList != null && _FileManager.FilePathList.Count > 0)
                 {
 
-                    FileInfo p_Cinfo = new FileInfo(_FileManager.FilePathList[0]);
-                    if ((p_Cinfo.Attributes & FileAttributes.Directory) == 0)
+                    FileInfo fInfo = new FileInfo(_FileManager.FilePathList[0]);
+                    if ((fInfo.Attributes & FileAttributes.Directory) == 0)
                     {
                         myGridViewMenu.radMenuPaste.Enabled = false;
 
