@@ -420,8 +420,8 @@ namespace prinoDor.Video
                 return;
             try
             {
-                DirectorySource fi = new DirectorySource(entry);
-                filelistView.Invoke(new AddNewItemDelgete(AddNewItemInListView), new object[] { fi, false });
+                DirectorySource ds = new DirectorySource(entry);
+                filelistView.Invoke(new AddNewItemDelgete(AddNewItemInListView), new object[] { ds, false });
             }
             catch
             {
@@ -625,9 +625,9 @@ namespace prinoDor.Video
             try
             {
                 this._FileManager.FilePathList.Clear();
-                foreach (ListViewItem list in this.filelistView.SelectedItems)
+                foreach (ListViewItem lvi in this.filelistView.SelectedItems)
                 {
-                    TreeViewFolderData tvFileData = list.Tag as TreeViewFolderData;
+                    TreeViewFolderData tvFileData = lvi.Tag as TreeViewFolderData;
                     string path = tvFileData.FullPath;
                     this._FileManager.FilePathList.Add(path);
                 }
@@ -680,13 +680,13 @@ namespace prinoDor.Video
 
         public void radMenuNewFolderFromSelection_Click(object sender, EventArgs e)
         {
-            string pename = SystemInfo.MyResManager.GetString("NewFolder_Text", SystemInfo.MyCulture);
-            if (string.IsNullOrEmpty(pename))
+            string defaultname = SystemInfo.MyResManager.GetString("NewFolder_Text", SystemInfo.MyCulture);
+            if (string.IsNullOrEmpty(defaultname))
             {
-                pename = "New Folder";
+                defaultname = "New Folder";
             }
-            this._FileManager.CreateNewFolderFromSelection(pename);
-            this.BindEntriesToListView(_FileManager.FilePathList[_FileManager.FilePathList.Count - 1].ToString(), "", false);
+            this._FileManager.CreateNewFolderFromSelection(defaultname);
+            this.BindEntriesToListView(_FileManager.FilePathList[_FileManager.FilePathList.Count - 1], "", false);
         }
         /// <summary>
         /// MyListView ContextMenu:Opration
@@ -696,11 +696,11 @@ namespace prinoDor.Video
         public void radMenuNewFolder_Click(object sender, EventArgs e)
         {
             string newFolderName = SystemInfo.htNewFolderName["NewFolder"] as string;
-            string fileName = _FileManager.GetLastNameInDirectory(TreeManager.CurrentFolderPath, newFolderName);
-            bool isCreatedSuccess = _FileManager.CreateNewFolder(TreeManager.CurrentFolderPath, fileName);
+            string folderName = _FileManager.GetLastNameInDirectory(TreeManager.CurrentFolderPath, newFolderName);
+            bool isCreatedSuccess = _FileManager.CreateNewFolder(TreeManager.CurrentFolderPath, folderName);
             if (isCreatedSuccess)
             {
-                string FolderFullPath = TreeManager.CurrentFolderPath.TrimEnd('\\') + "\\" + fileName;
+                string FolderFullPath = TreeManager.CurrentFolderPath.TrimEnd('\\') + "\\" + folderName;
                 System.IO.FileSystemInfo di = null;
                 try
                 {
@@ -890,8 +890,7 @@ namespace prinoDor.Video
                 TreeManager.CurrentFolderPath = fullPath;
                 //Judge whether need to call  have  node  process 
                 RadTreeView tview = (RadTreeView)this.Tag;
-                string str = fullPath;
-                string nodestr = SystemInfo.ModulePathToNodeName(str, NavigationItem.Video);
+                string nodestr = SystemInfo.ModulePathToNodeName(fullPath, NavigationItem.Video);
                 RadTreeNode[] nodes = tview.Nodes.Find(nodestr, true);
                 if (nodes != null && nodes.Length > 0)
                 {
@@ -900,7 +899,7 @@ namespace prinoDor.Video
                         if (tNode.Tag != null)
                         {
                             TreeNodObjAttach tNodeObjAttach = (TreeNodObjAttach)tNode.Tag;
-                            if (IOPath.GetFullPath(str).TrimEnd('\\') == IOPath.GetFullPath(tNodeObjAttach.FolderFullPath).TrimEnd('\\'))
+                            if (IOPath.GetFullPath(fullPath).TrimEnd('\\') == IOPath.GetFullPath(tNodeObjAttach.FolderFullPath).TrimEnd('\\'))
                             {
                                 tview.SelectedNode = tNode;
                                 tview.SelectedNode.Selected = true;
@@ -1029,8 +1028,8 @@ namespace prinoDor.Video
                 if (_FileManager.FilePathList.Count > 0)
                 {
                     int itemindex = _FileManager.FilePathList.Count - 1;
-                    GetItemByIndexDelgete mygetitemat = new GetItemByIndexDelgete(GetItemByIndex);
-                    TreeViewFolderData tvFileData = (filelistView.Invoke(mygetitemat, itemindex) as ListViewItem).Tag as TreeViewFolderData;
+                    GetItemByIndexDelgete mygetitembyindex = new GetItemByIndexDelgete(GetItemByIndex);
+                    TreeViewFolderData tvFileData = (filelistView.Invoke(mygetitembyindex, itemindex) as ListViewItem).Tag as TreeViewFolderData;
                     string FilePath = tvFileData.FullPath;
                     FilePath = IOPath.GetFullPath(FilePath.TrimEnd('\\'));
                     System.IO.FileInfo entry = new System.IO.FileInfo(FilePath);
@@ -1109,7 +1108,7 @@ namespace prinoDor.Video
 
             if (_FileManager.FilePathList != null && _FileManager.FilePathList.Count > 0)
             {
-                System.IO.FileInfo entry = new System.IO.FileInfo(_FileManager.FilePathList[0].ToString());
+                System.IO.FileInfo entry = new System.IO.FileInfo(_FileManager.FilePathList[0]);
                 if ((entry.Attributes & System.IO.FileAttributes.Directory) == 0)
                 {
                     this.myGridViewMenu.radMenuPaste.Enabled = false;
