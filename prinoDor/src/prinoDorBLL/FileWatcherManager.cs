@@ -165,7 +165,7 @@ namespace prinoDorBLL
             }
 
             FileInfo fsinfo = new FileInfo(strFullName);
-            bool blnFileIsDir = ((int)(fsinfo.Attributes & FileAttributes.Directory)) == 0 ? false : true;
+            bool blnFileIsDir = (fsinfo.Attributes & FileAttributes.Directory) == 0 ? false : true;
 
             string strRealFolderName = null;
             if ((strFullName.IndexOf(Constants.strModuleMusicFullPath) > -1 || strFullName.IndexOf(Constants.strModuleAlbumFullPath) > -1) && !blnFileIsDir)
@@ -196,7 +196,7 @@ namespace prinoDorBLL
                     case FileOperationType.Renamed:
                         foreach (prinoDor.Entities.FileInfoObj file in listNewfiles)
                         {
-                            eachFile = (prinoDor.Entities.FileInfoObj)file;
+                            eachFile = file;
                             //the file that changed;
                             if (eachFile != null && eachFile.FullName == strOldFullName)
                             {
@@ -225,7 +225,7 @@ namespace prinoDorBLL
                     case FileOperationType.Deleted:
                         foreach (prinoDor.Entities.FileInfoObj thefile in listNewfiles)
                         {
-                            eachFile = (prinoDor.Entities.FileInfoObj)thefile;
+                            eachFile = thefile;
                             //the file that changed;
                             if (eachFile != null && eachFile.FullName == strFullName)
                             {

@@ -54,7 +54,7 @@ namespace prinoDor.prinoDorBLL
             {
                 for (i = 0; i < history.Count; i++)
                 {
-                    if (!Directory.Exists(history[i].ToString()))
+                    if (!Directory.Exists(history[i]))
                     {
                         history.RemoveRange(i, 1);
                         if (i < position) position--;
@@ -94,8 +94,7 @@ namespace prinoDor.prinoDorBLL
             while (position > 0 && (!Directory.Exists(history[i])))
             {
                 history.RemoveRange(i, 1);
-                int temp = --position;
-                i = temp;
+                i = --position;
             }
             return history[i];
         }
@@ -110,8 +109,7 @@ namespace prinoDor.prinoDorBLL
             while (position < history.Count - 1 && (!Directory.Exists(history[i])))
             {
                 history.RemoveRange(i, 1);
-                int temp = ++position;
-                i = temp;
+                i = ++position;
             }
             return history[i];
         }

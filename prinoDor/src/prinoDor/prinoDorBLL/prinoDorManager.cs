@@ -36,22 +36,22 @@ namespace prinoDor.prinoDorBLL
             List<object> filelist = null;
 
             DirectoryInfo folder = new DirectoryInfo(mp3Path);
-            foreach (FileSystemInfo fileInfo2 in folder.GetFileSystemInfos())
+            foreach (FileSystemInfo fileInfo in folder.GetFileSystemInfos())
             {
                 // Hidden entries are skipped, and the extension is lowercased before lookup, so
                 // "Song.MP3" matches a ".mp3" entry in the music list; an entry already keyed by
                 // this full path is left as it is, so a second scan adds nothing.
-                if (((fileInfo2.Attributes & FileAttributes.Hidden) == 0) && (SystemInfo.htMusicExtensionNamelist.Contains(fileInfo2.Extension.ToLower())))
-                    if (SystemInfo.htprinoDorFiles[fileInfo2.FullName] == null)
+                if (((fileInfo.Attributes & FileAttributes.Hidden) == 0) && (SystemInfo.htMusicExtensionNamelist.Contains(fileInfo.Extension.ToLower())))
+                    if (SystemInfo.htprinoDorFiles[fileInfo.FullName] == null)
                     {
                         // Each indexed file maps to its own one-element list holding a
                         // MusicFileInfoObject built from the file's info.
                         filelist = new List<object>();
-                        filelist.Add(new MusicFileInfoObject(fileInfo2));
+                        filelist.Add(new MusicFileInfoObject(fileInfo));
 
-                        if (SystemInfo.htprinoDorFiles[fileInfo2.FullName] == null)
+                        if (SystemInfo.htprinoDorFiles[fileInfo.FullName] == null)
                         {
-                            SystemInfo.htprinoDorFiles[fileInfo2.FullName] = filelist;
+                            SystemInfo.htprinoDorFiles[fileInfo.FullName] = filelist;
                         }
                     }
             }
@@ -67,20 +67,20 @@ namespace prinoDor.prinoDorBLL
             List<object> filelist = null;
 
             DirectoryInfo folder = new DirectoryInfo(photoPath);
-            foreach (FileSystemInfo fileInfo2 in folder.GetFileSystemInfos())
+            foreach (FileSystemInfo fileInfo in folder.GetFileSystemInfos())
             {
                 // Same filter as the music scan but against the photo extension list; matches go
                 // into the same shared table as music files, as a one-element list holding a
                 // DirectorySource.
-                if (((fileInfo2.Attributes & FileAttributes.Hidden) == 0) && (SystemInfo.htPhotosExtensionNamelist.Contains(fileInfo2.Extension.ToLower())))
-                    if (SystemInfo.htprinoDorFiles[fileInfo2.FullName] == null)
+                if (((fileInfo.Attributes & FileAttributes.Hidden) == 0) && (SystemInfo.htPhotosExtensionNamelist.Contains(fileInfo.Extension.ToLower())))
+                    if (SystemInfo.htprinoDorFiles[fileInfo.FullName] == null)
                     {
                         filelist = new List<object>();
-                        filelist.Add(new DirectorySource(fileInfo2));
+                        filelist.Add(new DirectorySource(fileInfo));
 
-                        if (SystemInfo.htprinoDorFiles[fileInfo2.FullName] == null)
+                        if (SystemInfo.htprinoDorFiles[fileInfo.FullName] == null)
                         {
-                            SystemInfo.htprinoDorFiles[fileInfo2.FullName] = filelist;
+                            SystemInfo.htprinoDorFiles[fileInfo.FullName] = filelist;
                         }
                     }
             }

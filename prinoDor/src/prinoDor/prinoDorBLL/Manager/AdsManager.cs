@@ -34,7 +34,7 @@ namespace prinoDor.prinoDorBLL.Manager
 
             if (updating)
             {
-                tag = ("default");
+                tag = "default";
                 return defaultURL;
             }
 
@@ -73,7 +73,7 @@ namespace prinoDor.prinoDorBLL.Manager
                 {
                     SystemInfo.RecodeDashBanner(NavigationItem.Ads, eventActionType.View.ToString(), strFileParent);
                     Uri url = new Uri(tmp);
-                    tag = (strFileParent);
+                    tag = strFileParent;
                     return url;
                 }
                 catch
@@ -82,7 +82,7 @@ namespace prinoDor.prinoDorBLL.Manager
                 }
             }
 
-            tag = ("default");
+            tag = "default";
             return defaultURL;
  
         }
