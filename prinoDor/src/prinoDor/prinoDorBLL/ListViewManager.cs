@@ -201,9 +201,9 @@ namespace prinoDor.prinoDorBLL
                 op.DestFiles = destinationPathArray;
                 op.Operation = ShellFileOperation.FileOperations.FO_COPY;
                 SystemInfo.IsCopyInProcess = true;
-                bool flag = op.DoOperation();
+                bool result = op.DoOperation();
                 SystemInfo.IsCopyInProcess = false;
-                return flag;
+                return result;
             }
             catch (Exception ex)
             {
@@ -228,9 +228,9 @@ namespace prinoDor.prinoDorBLL
                 op.DestFiles = destinationPathArray;
                 op.Operation = ShellFileOperation.FileOperations.FO_COPY;
                 SystemInfo.IsCopyInProcess = true;
-                bool flag = op.DoOperation();
+                bool result = op.DoOperation();
                 SystemInfo.IsCopyInProcess = false;
-                return flag;
+                return result;
             }
             catch (Exception ex)
             {
@@ -255,9 +255,9 @@ namespace prinoDor.prinoDorBLL
                 op.DestFiles = destinationPathArray;
                 op.Operation = ShellFileOperation.FileOperations.FO_COPY;
                 SystemInfo.IsCopyInProcess = true;
-                bool flag = op.DoOperation();
+                bool result = op.DoOperation();
                 SystemInfo.IsCopyInProcess = false;
-                return flag;
+                return result;
             }
             catch (Exception ex)
             {
@@ -298,7 +298,7 @@ namespace prinoDor.prinoDorBLL
                 string[] destinationPathArray = new string[AllFileList.Count];
                 for (int i = 0; i < AllFileList.Count; i++)
                 {
-                    string strfilename = AllFileList[i].ToString();
+                    string strfilename = AllFileList[i];
                     destinationPathArray[i] = fullpath.TrimEnd('\\') + "\\" + Path.GetFileName(strfilename);
                 }
                 op.OwnerWindow = FormHandle.Handle;
@@ -306,9 +306,9 @@ namespace prinoDor.prinoDorBLL
                 op.DestFiles = destinationPathArray;
                 op.Operation = ShellFileOperation.FileOperations.FO_COPY;
                 SystemInfo.IsCopyInProcess = true;
-                bool flag = op.DoOperation();
+                bool result = op.DoOperation();
                 SystemInfo.IsCopyInProcess = false;
-                return flag;
+                return result;
             }
             catch (Exception ex)
             {
@@ -333,9 +333,9 @@ namespace prinoDor.prinoDorBLL
                 op.DestFiles = destinationPathArray;
                 op.Operation = ShellFileOperation.FileOperations.FO_COPY;
                 SystemInfo.IsCopyInProcess = true;
-                bool flag = op.DoOperation();
+                bool result = op.DoOperation();
                 SystemInfo.IsCopyInProcess = false;
-                return flag;
+                return result;
             }
             catch (Exception ex)
             {
@@ -370,7 +370,7 @@ namespace prinoDor.prinoDorBLL
                 string[] destinationPathArray = new string[allFiles.Count];
                 for (int i = 0; i < allFiles.Count; i++)
                 {
-                    string strfilename = allFiles[i].ToString();
+                    string strfilename = allFiles[i];
                     destinationPathArray[i] = fullpath.TrimEnd('\\') + "\\" + Path.GetFileName(strfilename);
                 }
                 op.OwnerWindow = FormHandle.Handle;
@@ -378,9 +378,9 @@ namespace prinoDor.prinoDorBLL
                 op.DestFiles = destinationPathArray;
                 op.Operation = ShellFileOperation.FileOperations.FO_COPY;
                 SystemInfo.IsCopyInProcess = true;
-                bool flag = op.DoOperation();
+                bool result = op.DoOperation();
                 SystemInfo.IsCopyInProcess = false;
-                return flag;
+                return result;
             }
             catch (Exception ex)
             {

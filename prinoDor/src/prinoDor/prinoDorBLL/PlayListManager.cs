@@ -249,32 +249,32 @@ namespace prinoDor.prinoDorBLL
             xmlDoc.XmlResolver = null;
             xmlDoc.Load(PathFileName);
             XmlNode root = xmlDoc.DocumentElement.SelectSingleNode("/MusicLibrary");
-            int maxstring = 1;           
+            int maxSuffix = 1;           
             foreach (XmlNode itemNode in root)
             {
-                if (itemNode.Attributes["PlayListName"].Value.ToString().ToLower().StartsWith(FileName.ToLower()))
+                if (itemNode.Attributes["PlayListName"].Value.ToLower().StartsWith(FileName.ToLower()))
                 {   
-                    string name = itemNode.Attributes["PlayListName"].Value.ToString();
+                    string name = itemNode.Attributes["PlayListName"].Value;
                     if (!string.IsNullOrEmpty(name))
                     {
                         string sufSt = name.Substring(FileName.Length, name.Length - FileName.Length);
-                        int num = 0;
+                        int suffix = 0;
                         try
                         {
-                            num = Convert.ToInt32(sufSt);
+                            suffix = Convert.ToInt32(sufSt);
                         }
                         catch
                         {
                         }
-                        num++;
-                        if (num > maxstring)
+                        suffix++;
+                        if (suffix > maxSuffix)
                         {
-                            maxstring = num;
+                            maxSuffix = suffix;
                         }
                     }
                 }
             }
-            return FileName + maxstring.ToString();
+            return FileName + maxSuffix.ToString();
         }
 
         /// <summary>
@@ -288,24 +288,24 @@ namespace prinoDor.prinoDorBLL
             xmlDoc.XmlResolver = null;
             xmlDoc.Load(PathFileName);
             XmlNode root = xmlDoc.DocumentElement.SelectSingleNode("/MusicLibrary");
-            int num = 0;
-            int maxnum = 0;
+            int index = 0;
+            int maxIndex = 0;
             foreach (XmlNode itemNode in root)
             {
                 try
                 {
-                    num = Convert.ToInt32(itemNode.Attributes["PlayListIndex"].Value.ToString());
+                    index = Convert.ToInt32(itemNode.Attributes["PlayListIndex"].Value);
                 }
                 catch
                 {
                 }
-                num++;
-                if (num > maxnum)
+                index++;
+                if (index > maxIndex)
                 {
-                    maxnum = num;
+                    maxIndex = index;
                 }
             }
-            return maxnum;
+            return maxIndex;
         }
     }
 }
