@@ -50,7 +50,7 @@ namespace prinoDor.prinoDorBLL
                         String strThumbnailsMode = String.Empty;
                         String strCarouselMode = String.Empty;
                         bool blnHasThreeMode = false;
-                        RadTreeNode xmlNode = null;
+                        RadTreeNode treeNode = null;
                         foreach (XmlNode node in ParNode)
                         {
 
@@ -80,11 +80,11 @@ namespace prinoDor.prinoDorBLL
                                 }
                                 break;
                             }
-                            xmlNode = new RadTreeNode();
-                            xmlNode.Name = strName;
-                            LanguageManager.SetupText(xmlNode, xmlNode.Name + "_Text");
+                            treeNode = new RadTreeNode();
+                            treeNode.Name = strName;
+                            LanguageManager.SetupText(treeNode, treeNode.Name + "_Text");
                             ParentNodeObjAttach.NodeName = strName;
-                            ParentNodeObjAttach.NodeText = xmlNode.Text.Trim();
+                            ParentNodeObjAttach.NodeText = treeNode.Text.Trim();
                             ParentNodeObjAttach.AssemblyFullPath = strAssemblyFullPath;
                             ParentNodeObjAttach.AssemblyName = strAssemblyName;
                             ParentNodeObjAttach.ModuleName = strModuleName;
@@ -93,8 +93,8 @@ namespace prinoDor.prinoDorBLL
                             ParentNodeObjAttach.strCarouselModePath = strCarouselMode;
                             ParentNodeObjAttach.strDetailsModePath = strDetailsMode;
                             ParentNodeObjAttach.strThumbnailsModePath = strThumbnailsMode;
-                            xmlNode.Tag = ParentNodeObjAttach;
-                            radMainTree.Nodes.Add(xmlNode);
+                            treeNode.Tag = ParentNodeObjAttach;
+                            radMainTree.Nodes.Add(treeNode);
                             break;
 
                         }
@@ -145,9 +145,9 @@ namespace prinoDor.prinoDorBLL
                             //移除子节点
                             parentNode.Nodes.Clear();
                             ////创建一儿子节点，添加到父节点
-                            RadTreeNode xmlNode = new RadTreeNode();
-                            xmlNode.Text = "";
-                            parentNode.Nodes.Add(xmlNode);
+                            RadTreeNode treeNode = new RadTreeNode();
+                            treeNode.Text = "";
+                            parentNode.Nodes.Add(treeNode);
                         }
                         return;
                     }
@@ -191,10 +191,10 @@ namespace prinoDor.prinoDorBLL
             {
                 _SysFolderManager = new SysFolderManager();
             }
-            Hashtable hashtable = (new SysFolderManager()).GetNavigationItems();
-            if (hashtable.Contains("MyFiles") && (hashtable["MyFiles"].ToString() != "MyFiles"))
+            Hashtable hashNavigationItems = (new SysFolderManager()).GetNavigationItems();
+            if (hashNavigationItems.Contains("MyFiles") && (hashNavigationItems["MyFiles"].ToString() != "MyFiles"))
             {
-                strModuleName = hashtable["MyFiles"].ToString();
+                strModuleName = hashNavigationItems["MyFiles"].ToString();
             }
             foreach (FileSystemInfo fileInfo in folderEntries)
             {
@@ -482,15 +482,15 @@ namespace prinoDor.prinoDorBLL
             strList.Reverse();
             foreach (String parentpath in strList)
             {
-                RadTreeNode xmlNode1 = new RadTreeNode();
-                DirectoryInfo filefkqForder = new DirectoryInfo(parentpath);
-                DirectorySource source = new DirectorySource(filefkqForder);
+                RadTreeNode treeNode = new RadTreeNode();
+                DirectoryInfo folderInfo = new DirectoryInfo(parentpath);
+                DirectorySource source = new DirectorySource(folderInfo);
                 ParentTreeNodeObjAttach.FolderFullPath = source.FullName;
                 ParentTreeNodeObjAttach.NodeName = source.Name;
-                xmlNode1.Tag = ParentTreeNodeObjAttach;
-                xmlNode1.Text = GetStringByDispLength(radMainTree, source.Name, 70);
-                xmlNode1.ToolTipText = source.Name;
-                radMainTree.Nodes.Add(xmlNode1);
+                treeNode.Tag = ParentTreeNodeObjAttach;
+                treeNode.Text = GetStringByDispLength(radMainTree, source.Name, 70);
+                treeNode.ToolTipText = source.Name;
+                radMainTree.Nodes.Add(treeNode);
             }
         }
         private static String GetStringByDispLength(RadTreeView radMainTree, String NodeName, int MaxWidth)
@@ -503,12 +503,12 @@ namespace prinoDor.prinoDorBLL
 
             for (int i = 1; i <= chr.Length; i++)
             {
-                char[] chr1 = NodeName.ToCharArray(0, i);
-                String str1 = new string(chr1);
+                char[] prefixChars = NodeName.ToCharArray(0, i);
+                String strPrefix = new string(prefixChars);
 
-                if (g.MeasureString(str1, fnt).Width > MaxWidth)
+                if (g.MeasureString(strPrefix, fnt).Width > MaxWidth)
                 {
-                    return str1 + "...";
+                    return strPrefix + "...";
                 }
             }
             return NodeName;
@@ -534,18 +534,18 @@ namespace prinoDor.prinoDorBLL
             {
                 CreateParentNode(radMainTree, path);
             }
-            RadTreeNode xmlNode = new RadTreeNode();
-            DirectoryInfo filefkqFder = new DirectoryInfo(path);
-            DirectorySource source = new DirectorySource(filefkqFder);
-            xmlNode.Name = source.Name;
-            xmlNode.Text = GetStringByDispLength(radMainTree, source.Name, 70);
+            RadTreeNode treeNode = new RadTreeNode();
+            DirectoryInfo folderInfo = new DirectoryInfo(path);
+            DirectorySource source = new DirectorySource(folderInfo);
+            treeNode.Name = source.Name;
+            treeNode.Text = GetStringByDispLength(radMainTree, source.Name, 70);
             ParentTreeNodeObjAttach.FolderFullPath = path;
             ParentTreeNodeObjAttach.IsNeedReturnWhenTreeNodeChanged = true;
             ParentTreeNodeObjAttach.NodeName = source.Name;
-            xmlNode.Tag = ParentTreeNodeObjAttach;
-            xmlNode.ToolTipText = source.Name;
-            radMainTree.SelectedNode = xmlNode;
-            radMainTree.Nodes.Add(xmlNode);
+            treeNode.Tag = ParentTreeNodeObjAttach;
+            treeNode.ToolTipText = source.Name;
+            radMainTree.SelectedNode = treeNode;
+            radMainTree.Nodes.Add(treeNode);
             if (!ShowChildNodes)
                 return;
             foreach (DirectorySource dsource in GetDirectorySource(path))
@@ -561,7 +561,7 @@ namespace prinoDor.prinoDorBLL
                     fNode.Tag = ParentTreeNodeObjAttach;
                     fNode.ToolTipText = dsource.Name;
                     fNode.Expand();
-                    xmlNode.Nodes.Add(fNode);
+                    treeNode.Nodes.Add(fNode);
                 }
             }
         }
@@ -583,13 +583,13 @@ namespace prinoDor.prinoDorBLL
             childNode.FarImage = prinoDor.prinoDorBLL.Properties.Resource.DownArrow;
             radMainTree.Nodes.Insert(selectedNode.Index + 1, childNode);
 
-            RadTreeNode childNode1 = new RadTreeNode();
+            RadTreeNode folderNode = new RadTreeNode();
             ParentTreeNodObjAttach.FolderFullPath = fullname;
             ParentTreeNodObjAttach.NodeText = name;
-            childNode1.Tag = ParentTreeNodObjAttach;
-            childNode1.Text = name;
-            childNode1.TextAlignment = ContentAlignment.MiddleCenter;
-            radMainTree.Nodes.Insert(selectedNode.Index + 2, childNode1);
+            folderNode.Tag = ParentTreeNodObjAttach;
+            folderNode.Text = name;
+            folderNode.TextAlignment = ContentAlignment.MiddleCenter;
+            radMainTree.Nodes.Insert(selectedNode.Index + 2, folderNode);
         }
         public static RadTreeNode GetCurrentModuleNodeByName(RadTreeView MainTreeView, String strCurModuleName)
         {
@@ -623,7 +623,7 @@ namespace prinoDor.prinoDorBLL
             for (int i = 0; i < folderEntries.Length; i++)
             {
 
-                FileSystemInfo entry = (FileSystemInfo)folderEntries[i];
+                FileSystemInfo entry = folderEntries[i];
                 DirectorySource source = new DirectorySource(entry);
                 itemSource.Add(source);
             }
@@ -712,7 +712,7 @@ namespace prinoDor.prinoDorBLL
             String strThumbnailsMode = String.Empty;
             String strCarouselMode = String.Empty;
             bool blnHasThreeMode = false;
-            RadTreeNode xmlNode = null;
+            RadTreeNode treeNode = null;
             foreach (XmlNode node in parXmlNode)
             {
                 TreeNodObjAttach ParentNodeObjAttach = new TreeNodObjAttach();
@@ -726,9 +726,9 @@ namespace prinoDor.prinoDorBLL
                 strDetailsMode = node.Attributes["DetailsMode"] == null ? String.Empty : node.Attributes["DetailsMode"].Value;
                 strThumbnailsMode = node.Attributes["ThumbnailsMode"] == null ? String.Empty : node.Attributes["ThumbnailsMode"].Value;
                 strCarouselMode = node.Attributes["CarouselMode"] == null ? String.Empty : node.Attributes["CarouselMode"].Value;
-                xmlNode = new RadTreeNode();
-                xmlNode.Name = strName;
-                LanguageManager.SetupText(xmlNode, xmlNode.Name + "_Text");
+                treeNode = new RadTreeNode();
+                treeNode.Name = strName;
+                LanguageManager.SetupText(treeNode, treeNode.Name + "_Text");
                 ParentNodeObjAttach.NodeName = strName;
                 ParentNodeObjAttach.NodeText = strText;
                 ParentNodeObjAttach.AssemblyFullPath = strAssemblyFullPath;
@@ -739,15 +739,15 @@ namespace prinoDor.prinoDorBLL
                 ParentNodeObjAttach.strCarouselModePath = strCarouselMode;
                 ParentNodeObjAttach.strDetailsModePath = strDetailsMode;
                 ParentNodeObjAttach.strThumbnailsModePath = strThumbnailsMode;
-                xmlNode.Tag = ParentNodeObjAttach;
-                radMainTree.Nodes.Add(xmlNode);
+                treeNode.Tag = ParentNodeObjAttach;
+                radMainTree.Nodes.Add(treeNode);
                 if (strName == "radNodMyAlbums")
                 {
-                    xmlNode.Expand();
+                    treeNode.Expand();
                 }
                 if (strName == "radNodMyurAppStore")
                 {
-                    LoadChildNodes(xmlNode, node);
+                    LoadChildNodes(treeNode, node);
                 }
             }
         }
@@ -765,7 +765,7 @@ namespace prinoDor.prinoDorBLL
             String strThumbnailsMode = String.Empty;
             String strCarouselMode = String.Empty;
             bool blnHasThreeMode = false;
-            RadTreeNode xmlNode = null;
+            RadTreeNode treeNode = null;
             foreach (XmlNode node in parXmlNode)
             {
                 TreeNodObjAttach ParentNodeObjAttach = new TreeNodObjAttach();
@@ -779,9 +779,9 @@ namespace prinoDor.prinoDorBLL
                 strDetailsMode = node.Attributes["DetailsMode"] == null ? String.Empty : node.Attributes["DetailsMode"].Value;
                 strThumbnailsMode = node.Attributes["ThumbnailsMode"] == null ? String.Empty : node.Attributes["ThumbnailsMode"].Value;
                 strCarouselMode = node.Attributes["CarouselMode"] == null ? String.Empty : node.Attributes["CarouselMode"].Value;
-                xmlNode = new RadTreeNode();
-                xmlNode.Name = strName;
-                LanguageManager.SetupText(xmlNode, xmlNode.Name + "_Text");
+                treeNode = new RadTreeNode();
+                treeNode.Name = strName;
+                LanguageManager.SetupText(treeNode, treeNode.Name + "_Text");
                 ParentNodeObjAttach.NodeName = strName;
                 ParentNodeObjAttach.NodeText = strText;
                 ParentNodeObjAttach.AssemblyFullPath = strAssemblyFullPath;
@@ -792,8 +792,8 @@ namespace prinoDor.prinoDorBLL
                 ParentNodeObjAttach.strCarouselModePath = strCarouselMode;
                 ParentNodeObjAttach.strDetailsModePath = strDetailsMode;
                 ParentNodeObjAttach.strThumbnailsModePath = strThumbnailsMode;
-                xmlNode.Tag = ParentNodeObjAttach;
-                parNode.Nodes.Add(xmlNode);
+                treeNode.Tag = ParentNodeObjAttach;
+                parNode.Nodes.Add(treeNode);
             }
         }
         #endregion
