@@ -179,11 +179,11 @@ namespace prinoDor.prinoDorBLL
                 }
 
                 JsonTextParser parser = new JsonTextParser();
-                JsonObject obj = parser.Parse(result);
-                List<JsonObject> array = (List<JsonObject>)obj.GetValue();
+                JsonObject root = parser.Parse(result);
+                List<JsonObject> fields = (List<JsonObject>)root.GetValue();
 
                 List<JsonObject> banners = new List<JsonObject>();
-                foreach (JsonObject jo in array)
+                foreach (JsonObject jo in fields)
                 {
                     if (jo.Name == "banner_url")
                     {
@@ -281,9 +281,9 @@ namespace prinoDor.prinoDorBLL
             {
                 string status = "";
                 JsonTextParser parser = new JsonTextParser();
-                JsonObject obj = parser.Parse(result);
-                List<JsonObject> array = (List<JsonObject>)obj.GetValue();
-                foreach (JsonObject jo in array)
+                JsonObject root = parser.Parse(result);
+                List<JsonObject> fields = (List<JsonObject>)root.GetValue();
+                foreach (JsonObject jo in fields)
                 {
                     if (jo.Name == "status")
                     {
@@ -427,9 +427,9 @@ namespace prinoDor.prinoDorBLL
                 if (checkJsonStatus(result))
                 {
                     JsonTextParser parser = new JsonTextParser();
-                    JsonObject obj = parser.Parse(result);
-                    List<JsonObject> array = (List<JsonObject>)obj.GetValue();
-                    foreach (JsonObject jo in array)
+                    JsonObject root = parser.Parse(result);
+                    List<JsonObject> fields = (List<JsonObject>)root.GetValue();
+                    foreach (JsonObject jo in fields)
                     {
                         if (jo.Name == "client_soft_id")
                         {
@@ -473,9 +473,9 @@ namespace prinoDor.prinoDorBLL
                 if (checkJsonStatus(result))
                 {
                     JsonTextParser parser = new JsonTextParser();
-                    JsonObject obj = parser.Parse(result);
-                    List<JsonObject> array = (List<JsonObject>)obj.GetValue();
-                    foreach (JsonObject jo in array)
+                    JsonObject root = parser.Parse(result);
+                    List<JsonObject> fields = (List<JsonObject>)root.GetValue();
+                    foreach (JsonObject jo in fields)
                     {
                         if (jo.Name == "db_banner_ids")
                         {
@@ -551,7 +551,7 @@ namespace prinoDor.prinoDorBLL
 
                 string banner_ids = string.Empty;
 
-                string client_soft_id = string.Empty;
+                string db_banner_ids = string.Empty;
 
                 string strRegion = string.Empty;
 
@@ -562,9 +562,9 @@ namespace prinoDor.prinoDorBLL
                 {
 
                     JsonTextParser parser = new JsonTextParser();
-                    JsonObject obj = parser.Parse(result);
-                    List<JsonObject> array = (List<JsonObject>)obj.GetValue();
-                    foreach (JsonObject jo in array)
+                    JsonObject root = parser.Parse(result);
+                    List<JsonObject> fields = (List<JsonObject>)root.GetValue();
+                    foreach (JsonObject jo in fields)
                     {
                         if (jo.Name == "region")
                         {
@@ -588,8 +588,8 @@ namespace prinoDor.prinoDorBLL
                         }
                         else if (jo.Name == "db_banner_ids")
                         {
-                            client_soft_id = jo.GetValue().ToString();
-                            this.strTempDashBannerNewID = client_soft_id;
+                            db_banner_ids = jo.GetValue().ToString();
+                            this.strTempDashBannerNewID = db_banner_ids;
                         }
                         else if (jo.Name == "client_soft_id")
                         {
@@ -716,13 +716,13 @@ namespace prinoDor.prinoDorBLL
 
                                 if (nodeDashBoard != null && SystemInfo.prinoDorDM != null)
                                 {
-                                    if (strTempOldDashBanners != client_soft_id || string.IsNullOrEmpty(strTempIsDashBoardDefult) || strTempIsDashBoardDefult == "False")
+                                    if (strTempOldDashBanners != db_banner_ids || string.IsNullOrEmpty(strTempIsDashBoardDefult) || strTempIsDashBoardDefult == "False")
                                     {
-                                        if (!string.IsNullOrEmpty(client_soft_id) && (!"0".Equals(client_soft_id)))
+                                        if (!string.IsNullOrEmpty(db_banner_ids) && (!"0".Equals(db_banner_ids)))
                                         {
-                                            prinoDor.prinoDorBLL.Manager.AdsManager.UpdateTheStatusOfRelatedDashBanner(strTempReigion, strTempCountry, SystemInfo.DefaultLanguage, client_soft_id, "False");
+                                            prinoDor.prinoDorBLL.Manager.AdsManager.UpdateTheStatusOfRelatedDashBanner(strTempReigion, strTempCountry, SystemInfo.DefaultLanguage, db_banner_ids, "False");
 
-                                            byte[] postPostData = Encoding.ASCII.GetBytes(string.Format(GETINFO_DATA_TEMPLATE, this.API_KEY, this._uuid, strSessionID, client_soft_id));
+                                            byte[] postPostData = Encoding.ASCII.GetBytes(string.Format(GETINFO_DATA_TEMPLATE, this.API_KEY, this._uuid, strSessionID, db_banner_ids));
                                             UrFoozWebPostAction postAction = new UrFoozWebPostAction(postPostData, GETDASHBANNER_URL);
 
                                             postAction.Completed += DoUpdateDashBoard;
@@ -759,14 +759,14 @@ namespace prinoDor.prinoDorBLL
             }
 
             JsonTextParser parser = new JsonTextParser();
-            JsonObject obj = parser.Parse(strResult);
-            List<JsonObject> array = (List<JsonObject>)obj.GetValue();
+            JsonObject root = parser.Parse(strResult);
+            List<JsonObject> fields = (List<JsonObject>)root.GetValue();
 
             string bannerURL = string.Empty;
             string path = string.Empty;
             string appName = string.Empty;
 
-            foreach (JsonObject jo in array)
+            foreach (JsonObject jo in fields)
             {
                 if (jo.Name == "banner_url")
                 {
@@ -912,19 +912,19 @@ namespace prinoDor.prinoDorBLL
 
                 if (parentDir.Exists)
                 {
-                    string strLastFilePath1 = strOtherBannerPath.TrimEnd('\\') + "\\";
+                    string strOtherBannerFolder = strOtherBannerPath.TrimEnd('\\') + "\\";
                     foreach (System.IO.DirectoryInfo cdir in parentDir.GetDirectories())
                     {
                         try
                         {
-                            if (System.IO.Directory.Exists(strLastFilePath1 + strRemoveBanerFolder))
+                            if (System.IO.Directory.Exists(strOtherBannerFolder + strRemoveBanerFolder))
                             {
-                                fileMgr.DeleteDirectory(strLastFilePath1 + strRemoveBanerFolder);
+                                fileMgr.DeleteDirectory(strOtherBannerFolder + strRemoveBanerFolder);
                             }
 
-                            System.IO.Directory.CreateDirectory(strLastFilePath1 + strRemoveBanerFolder);
+                            System.IO.Directory.CreateDirectory(strOtherBannerFolder + strRemoveBanerFolder);
 
-                            fileMgr.CopyDirctoryWithoutReplace(strLastFilePath.TrimEnd('\\') + "\\" + cdir.Name, strLastFilePath1.TrimEnd('\\') + "\\" + strRemoveBanerFolder);
+                            fileMgr.CopyDirctoryWithoutReplace(strLastFilePath.TrimEnd('\\') + "\\" + cdir.Name, strOtherBannerFolder.TrimEnd('\\') + "\\" + strRemoveBanerFolder);
                         }
                         catch
                         {
@@ -991,9 +991,9 @@ namespace prinoDor.prinoDorBLL
 
                 prinoDor.prinoDorBLL.Manager.AdsManager.ReloadContent();
             }
-            catch (System.IO.IOException ex1)
+            catch (System.IO.IOException ex)
             {
-                if (ex1 != null)
+                if (ex != null)
                 {
                     SystemInfo.prinoDorDM.ChangetheDownItemStatusByJobID(e.Message.jobID, Melrito.downloadStatus.Completed);
                 }
@@ -1098,9 +1098,9 @@ namespace prinoDor.prinoDorBLL
                     string strClientVer = string.Empty;
 
                     JsonTextParser parser = new JsonTextParser();
-                    JsonObject obj = parser.Parse(result);
-                    List<JsonObject> array = (List<JsonObject>)obj.GetValue();
-                    foreach (JsonObject jo in array)
+                    JsonObject root = parser.Parse(result);
+                    List<JsonObject> fields = (List<JsonObject>)root.GetValue();
+                    foreach (JsonObject jo in fields)
                     {
                         if (jo.Name == "client_url")
                         {
@@ -1134,14 +1134,14 @@ namespace prinoDor.prinoDorBLL
             try
             {
                 JsonTextParser parser = new JsonTextParser();
-                JsonObject obj = parser.Parse(strResult);
-                List<JsonObject> array = (List<JsonObject>)obj.GetValue();
+                JsonObject root = parser.Parse(strResult);
+                List<JsonObject> fields = (List<JsonObject>)root.GetValue();
 
                 string banner_url = string.Empty;
 
                 string path = string.Empty;
 
-                foreach (JsonObject jo in array)
+                foreach (JsonObject jo in fields)
                 {
                     if (jo.Name == "banner_url")
                     {
@@ -1226,9 +1226,9 @@ namespace prinoDor.prinoDorBLL
                 node.Attributes["UpdateWhatsNewSuccess"].Value = "True";
                 lock (XMLHelper.ConfigLock) doc.Save(Constants.strAppConfigPath);
             }
-            catch (System.IO.IOException ex1)
+            catch (System.IO.IOException ex)
             {
-                if (ex1 != null)
+                if (ex != null)
                 {
                     SystemInfo.prinoDorDM.ChangetheDownItemStatusByJobID(e.Message.jobID, Melrito.downloadStatus.Completed);
                     SystemInfo.SysInformation(string.Format(SystemInfo.MyResManager.GetString("ErrorInfoNotEnoughSpace", SystemInfo.MyCulture),
@@ -1336,8 +1336,7 @@ namespace prinoDor.prinoDorBLL
             try
             {
                 UnicodeEncoding converter = new UnicodeEncoding();
-                byte[] file = converter.GetBytes(str);
-                return file;
+                return converter.GetBytes(str);
             }
             catch
             {
