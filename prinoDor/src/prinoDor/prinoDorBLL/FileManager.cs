@@ -190,9 +190,9 @@ namespace prinoDor.prinoDorBLL
                 ICSharpCode.SharpZipLib.Zip.ZipEntry theEntry;
                 while ((theEntry = s.GetNextEntry()) != null)
                 {
-                    string directoryName = (Path.GetFileName( theEntry.Name));
+                    string fileName = Path.GetFileName( theEntry.Name);
 
-                    if (directoryName != string.Empty)
+                    if (fileName != string.Empty)
                     {
                         if (!unzipAppPath.EndsWith(@"\"))
                         {
@@ -419,7 +419,7 @@ namespace prinoDor.prinoDorBLL
         {
             if (FilePathList == null || FilePathList.Count == 0) return;
             //Get the file's full path 
-            string FilePath = FilePathList[FilePathList.Count - 1].ToString();
+            string FilePath = FilePathList[FilePathList.Count - 1];
             FilePath = FilePath.TrimEnd('\\') + "\\";
             if (FilePath == null || FilePath == "")
             {
@@ -440,7 +440,7 @@ namespace prinoDor.prinoDorBLL
                     }
                     catch (Exception ex)
                     {
-                        SystemInfo.SysInformation(ex.Message.ToString());
+                        SystemInfo.SysInformation(ex.Message);
                     }
                 }
             }
@@ -731,7 +731,7 @@ namespace prinoDor.prinoDorBLL
                     string[] destination_Files = new string[AllFileList.Count];
                     for (int i = 0; i < AllFileList.Count; i++)
                     {
-                        string strFilepath = AllFileList[i].ToString();//文件夹下查找出来的文件的路径
+                        string strFilepath = AllFileList[i];//文件夹下查找出来的文件的路径
                         destination_Files[i] = fullpath.TrimEnd('\\') + "\\" + Path.GetFileName(strFilepath);
                     }
 
@@ -766,11 +766,7 @@ namespace prinoDor.prinoDorBLL
                 fo.SourceFiles = source_Files;
                 try
                 {
-                    bool suc = fo.DoOperation();
-                    if (suc)
-                        return true;
-                    else
-                        return false;
+                    return fo.DoOperation();
                 }
                 catch { return false; }
             }
@@ -790,11 +786,7 @@ namespace prinoDor.prinoDorBLL
                 fo.Operation = ShellFileOperation.FileOperations.FO_DELETE;
                 fo.OwnerWindow = FormHandle == null ? IntPtr.Zero : FormHandle.Handle;
                 fo.SourceFiles = source_Files;
-                bool suc = fo.DoOperation();
-                if (suc)
-                    return true;
-                else
-                    return false;
+                return fo.DoOperation();
             }
             catch { return false; }
         }
@@ -806,7 +798,7 @@ namespace prinoDor.prinoDorBLL
         {
             bool result = false;
             if (FilePathList == null || FilePathList.Count == 0) return false;
-            string FilePath = FilePathList[FilePathList.Count - 1].ToString();//选择的文件
+            string FilePath = FilePathList[FilePathList.Count - 1];//选择的文件
             int pIndexNum = FilePath.LastIndexOf('\\') + 1;//出路径名 
             string strNewFullPath = FilePath.Substring(0, pIndexNum) + strFolderName;
 
@@ -923,13 +915,13 @@ namespace prinoDor.prinoDorBLL
                 else  //File
                 {
                     string destChildFullPath = destDirectory + "\\" + Path.GetFileName(srcChildFullPath);
-                    FileInfo destFileFullPath = new FileInfo(destChildFullPath);
-                    if (destFileFullPath.Exists)
+                    FileInfo destFileInfo = new FileInfo(destChildFullPath);
+                    if (destFileInfo.Exists)
                     {
                         try
                         {
-                            destFileFullPath.Attributes = FileAttributes.Normal;
-                            destFileFullPath.Delete();
+                            destFileInfo.Attributes = FileAttributes.Normal;
+                            destFileInfo.Delete();
                         }
                         catch
                         {
@@ -1429,8 +1421,7 @@ namespace prinoDor.prinoDorBLL
             {
                 strFileName = "\\";
             }
-            bool flag = SystemInfo.IsContainsSpecialChar(strFileName);
-            if (flag) //检查非法字符  
+            if (SystemInfo.IsContainsSpecialChar(strFileName)) //检查非法字符  
             {
                 return false;
             }
@@ -1544,13 +1535,13 @@ namespace prinoDor.prinoDorBLL
             try
             {
                 FileInfo fileInfo = new FileInfo(path);
-                long l;
-                long l2 = fileInfo.Length;
+                long previousLength;
+                long length = fileInfo.Length;
                 do
                 {
-                    l = l2; Thread.Sleep(1000); fileInfo.Refresh(); l2 = fileInfo.Length;
+                    previousLength = length; Thread.Sleep(1000); fileInfo.Refresh(); length = fileInfo.Length;
                 }
-                while (l < l2);
+                while (previousLength < length);
             }
             catch
             {
