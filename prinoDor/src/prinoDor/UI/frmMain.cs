@@ -48,7 +48,7 @@ namespace prinoDor
             navigation.m_rpal = new RadPanel { Dock = DockStyle.Fill };
             MainTree.Dock = DockStyle.Left;
             MainTree.Width = 220;
-            // TreeManager draws folder nodes in white, on the dark tree of the original theme.
+            // TreeManager draws folder nodes in white, for a dark tree.
             MainTree.BackColor = Color.FromArgb(45, 45, 48);
             MainTree.ForeColor = Color.White;
             pnlRight.Dock = DockStyle.Right;
