@@ -1210,8 +1210,8 @@ namespace prinoDor.prinoDorBLL
                     UnZip(strLastTempFilePath, strTempZipFilePath);
                 }
 
-                System.IO.DirectoryInfo dyir1 = new System.IO.DirectoryInfo(strLastFilePath);
-                if (dyir1.Exists == true)
+                System.IO.DirectoryInfo lastDir = new System.IO.DirectoryInfo(strLastFilePath);
+                if (lastDir.Exists == true)
                 {
                     fileMgr.DeleteDirectory(strLastFilePath);
                 }
@@ -1235,10 +1235,10 @@ namespace prinoDor.prinoDorBLL
                         System.IO.Path.GetPathRoot(prinoDor.Utility.Constants.strApplicationStartupPath)));
                 }
 
-                System.IO.DirectoryInfo dyir1 = new System.IO.DirectoryInfo(strLastTempFilePath);
-                if (dyir1.Exists == true)
+                System.IO.DirectoryInfo tempDir = new System.IO.DirectoryInfo(strLastTempFilePath);
+                if (tempDir.Exists == true)
                 {
-                    dyir1.Delete(true);
+                    tempDir.Delete(true);
                 }
             }
         }
