@@ -176,6 +176,16 @@ namespace prinoDor.Tests
                 File.Move(Path.Combine(Album, "mw pic.png"), Path.Combine(Album, "mw moved.png"));
                 try { WaitFor(() => Listed(form).Contains("mw moved.png") && !Listed(form).Contains("mw pic.png")); }
                 finally { File.Move(Path.Combine(Album, "mw moved.png"), Path.Combine(Album, "mw pic.png")); }
+                // A picture made in a new sub-folder, which has no rows yet, is listed once.
+                string trip = Path.Combine(Constants.strModuleAlbumFullPath, "MainWindow Trip");
+                Directory.CreateDirectory(trip);
+                try
+                {
+                    Picture(Path.Combine(trip, "mw trip.png"));
+                    WaitFor(() => Listed(form).Contains("mw trip.png"));
+                    Assert.Single(Listed(form), "mw trip.png");
+                }
+                finally { Directory.Delete(trip, true); }
             });
         }
 

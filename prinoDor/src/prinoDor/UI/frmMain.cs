@@ -209,7 +209,10 @@ namespace prinoDor
                 view.Invoke((MethodInvoker)delegate
                 {
                     List<string> rows = Rows(view);
-                    if (!rows.Contains(key) && (folder == Path.GetFullPath(CurrentAttach.FolderFullPath).TrimEnd('\\') || folder == removedFolder || rows.Exists(row => Path.GetDirectoryName(row) == folder)))
+                    string open = Path.GetFullPath(CurrentAttach.FolderFullPath).TrimEnd('\\');
+                    // My Music and My Photos list the files of every sub-folder of the open folder as well.
+                    if (!rows.Contains(key) && (folder == open || folder == removedFolder || rows.Exists(row => Path.GetDirectoryName(row) == folder)
+                        || (CurrentAttach.ModuleName == "MyMusic" || CurrentAttach.ModuleName == "MyPhotos") && folder.StartsWith(open + Path.DirectorySeparatorChar)))
                         Call(view, "AddNewItem", strFullPath);
                 });
             }
