@@ -179,6 +179,7 @@ namespace prinoDor.Tests
                 // A picture made in a new sub-folder, which has no rows yet, is listed once.
                 string trip = Path.Combine(Constants.strModuleAlbumFullPath, "MainWindow Trip");
                 Directory.CreateDirectory(trip);
+                Thread.Sleep(1000); // Mono's watcher watches a new folder only once it has reported it
                 try
                 {
                     Picture(Path.Combine(trip, "mw trip.png"));
